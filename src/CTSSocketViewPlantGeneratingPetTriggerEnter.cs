@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+
+[Serializable]
+public class CTSSocketViewPlantGeneratingPetTriggerEnter
+{
+    public int ViewId;
+    public SPosition Position;
+}

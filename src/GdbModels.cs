@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+
+
+
+[Serializable]
+public class CTSAchievementsRequestLoadAll
+{
+    public string playername;
+}
+
+[Serializable]
+public class STCAchievementsLoadAll
+{
+    public string playername;
+    public List<SkAchievement> achievements;
+    public List<SkCharacterAchievement> characterAchievements;
+    public List<SkCharacterStat> characterStats;
+}
+
+[Serializable]
+public class CTSAchievementsClaimAchievement
+{
+    public string playername;
+    public string achievement_uuid;
+    public SkChestGain[] gains;
+}
+
+[Serializable]
+public class STCAchievementsClaimAchievement
+{
+	public string nameroom;
+    public string playername;
+    public string achievement_uuid;
+    public SkChestGain[] gains;
+    public bool success;
+    public string message;
+    public SkCharacterAchievement characterAchievement;
+}
+
+[Serializable]
+public class STCAchievementsReadyToClaimAchievement
+{
+    public string playername;
+    public string achievement_uuid;
+    public SkAchievement achievement;
+    public SkCharacterAchievement characterAchievement;
+}
+
+// Skinnable classes
+
+// Achievement - uuid,name,description,stat_target_key,stat_target_value,category,created,updated
+[Serializable]
+public class SkAchievement
+{
+    public string uuid;
+    public string name;
+    public string description;
+    public string stat_target_key;
+    public ulong stat_target_value;
+    public string category;
+    public string type;
+    public string config_json;
+    public string is_active;
+    public string created;
+    public string updated;
+
+    public static SkAchievement FromGdb(GdbAchievement gdb, string language = "en")
+    {
+        if (gdb == null) return null;
+        
+        return new SkAchievement
+        {
+            uuid = gdb.uuid,
+            name = gdb.GetLocalizedName(language),
+            description = gdb.GetLocalizedDescription(language),
+            stat_target_key = gdb.stat_target_key,
+            stat_target_value = gdb.stat_target_value,
+            category = gdb.category,
+            type = gdb.type,
+            config_json = gdb.config_json,
+            is_active = gdb.is_active,
+            created = gdb.created != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.created) : "",
+            updated = gdb.updated != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.updated) : ""
+        };
+    }
+}
+
+// Character Achievement - uuid,playername,achievement_uuid,progress,state,unlocked_at,reward_claimed_at, created, modified
+[Serializable]
+public class SkCharacterAchievement
+{
+    public string uuid;
+    public string playername;
+    public string achievement_uuid;
+    public int progress;
+    public string state;
+    public string unlocked_at;
+    public string reward_claimed_at;
+    public string created;
+    public string modified;
+
+    public static SkCharacterAchievement FromGdb(GdbCharacterAchievement gdb)
+    {
+        if (gdb == null) return null;
+        return new SkCharacterAchievement
+        {
+            uuid = gdb.uuid,
+            playername = gdb.playername,
+            achievement_uuid = gdb.achievement_uuid,
+            progress = gdb.progress,
+            state = gdb.state,
+            unlocked_at = gdb.unlocked_at != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.unlocked_at) : "",
+            reward_claimed_at = gdb.reward_claimed_at != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.reward_claimed_at) : "",
+            created = gdb.created != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.created) : "",
+            modified = gdb.modified != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.modified) : ""
+        };
+    }
+}
+
+// Character Stat - uuid, playername, stat_key, stat_value, created, modified
+[Serializable]
+public class SkCharacterStat
+{
+    public string uuid;
+    public string playername;
+    public string stat_key;
+    public ulong stat_value;
+    public string created;
+    public string modified;
+
+    public static SkCharacterStat FromGdb(GdbCharacterStat gdb)
+    {
+        if (gdb == null) return null;
+        return new SkCharacterStat
+        {
+            uuid = gdb.uuid,
+            playername = gdb.playername,
+            stat_key = gdb.stat_key,
+            stat_value = gdb.stat_value,
+            created = gdb.created != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.created) : "",
+            modified = gdb.modified != default ? CommonUtility.ConvertDateTimeToISO8601String(gdb.modified) : ""
+        };
+    }
+}

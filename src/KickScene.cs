@@ -1,0 +1,18 @@
+using UnityEngine;
+
+using Debug = UnityEngine.Debug;
+
+public class KickScene : MonoBehaviour
+{
+    
+    // Start is called before the first frame update
+    private void Start()
+    {
+    }
+
+    // Update is called once per frame
+    private void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,42 @@
+using SQLite;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using TMPro;
+using Newtonsoft.Json.Linq;
+
+public class RaAccountLoadResult
+{
+	public RaAccountLoadResultCharacter character;
+}
+
+public class RaAccountLoadResultCharacter
+{
+	public string playername;
+	public string current_x;
+	public string current_y;
+	public string room;
+	public string money;
+	public string techtron;
+	public string skin_config;
+	public JObject wardrobe;
+	public string inventory;
+	public string roles;
+	public string rank;
+	public string gender;
+	public string xp;
+	public string hp; // health points
+	public string energy;
+	public string total_played_time;
+	public string premium_type;
+	public string level;
+	public string next_level_xp;
+	public string previous_level_xp;
+	public JArray character_quests;
+}
+
+
+public class RaAccountAddGain
+{
+	// wardrobe are all all items/clothes that have been unlocked
+	public JObject wardrobe;
+}
