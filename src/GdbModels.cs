@@ -143,3 +143,68 @@ public class SkCharacterStat
         };
     }
 }
+
+[Serializable]
+public class SkChestGain
+{
+    public string Type; // "resource", "techtron" or "money"
+    public string Value; // the sprite id for a resource
+    public int Quantity;
+    public string Metadata;
+}
+
+[Serializable]
+public class SkSkinConfig
+{
+    public int hatId;
+    public int haircupId;
+    public int glassesId;
+    public int capeId;
+    public int tshirtId;
+    public int leftGloveId;
+    public int rightGloveId;
+    public int pantId;
+    public int leftShoeId;
+    public int rightShoeId;
+    public int tattooId;
+    public string skinColor;
+}
+
+[Serializable]
+public class SkWardrobe
+{
+    public List<string> hats;
+    public List<string> haircups;
+    public List<string> glasses;
+    public List<string> capes;
+    public List<string> tshirts;
+    public List<string> gloves;
+    public List<string> pants;
+    public List<string> shoes;
+}
+
+[Serializable]
+public class SkInventoryStack
+{
+    public EnumItemId ItemId;
+}
+
+[Serializable]
+public class SkMapPlayersCounter
+{
+    public string MapName;
+    public int counter;
+}
+
+[Serializable]
+public class DataItemQuestsProgress
+{
+}
+
+[Serializable]
+public class MagicBallHitResult
+{
+    public float Damage;
+    public int CritTier;
+    public float PopupScale;
+}

@@ -650,3 +650,104 @@ public class STCModuleQuests_UpdatePlayerQuestsProgress
 	public string UsernameTo;
 	public string UsernameStaff;
 }
+
+[Serializable] public class SPosition
+{
+	public Single X;
+	public Single Y;
+}
+
+[Serializable] public class SequencePosition
+{
+	public Single X;
+	public Single Y;
+}
+
+[Serializable] public class CTSLoginFromJWT
+{
+	// FROM CLIENT TO SERVER
+	public string Jwt;
+}
+
+[Serializable] public class CTSSendGlobalMessage
+{
+	// FROM CLIENT TO SERVER
+	public string Message;
+}
+
+[Serializable] public class CTSSendPlayerSmiley
+{
+	// FROM CLIENT TO SERVER
+	public string From;
+	public int IndexSmiley;
+}
+
+[Serializable] public class CTSSendPetGotHit
+{
+	// FROM CLIENT TO SERVER
+	public int DbID;
+	public string From;
+}
+
+[Serializable] public class CTSRoomServerPrefabPlayerInteract
+{
+	// FROM CLIENT TO SERVER
+	public string GOSID;
+	public string roomName;
+	public string playername;
+}
+
+[Serializable] public class STCSendInfoRoom_WildPets
+{
+	// FROM SERVER TO CLIENT
+	public int IdDb;
+	public int Seed;
+	public DateTime CreatedAt;
+	public Single InitialX;
+	public Single InitialY;
+	public int XP;
+	public string SkinSettings; // colours in hex, separated by commas
+	public Single CurrentHP;
+	public Single FriendlyPercentage;
+	public GdbCharacterInventoryItem[] FavFoodItems;
+	public GdbCharacterInventoryItem[] UsualFoodItems;
+}
+
+[Serializable] public class STCPetAttackAction
+{
+	// FROM SERVER TO CLIENT
+	public string TargetPlayername;
+	public int TargetPetDbId;
+}
+
+[Serializable] public class STCSendRoomMessage
+{
+	// FROM SERVER TO CLIENT GROUP
+	public string From;
+	public string Message;
+}
+
+[Serializable] public class STCSendGlobalMessage
+{
+	// FROM SERVER TO ALL CLIENTS
+	public string From;
+	public string Message;
+}
+
+[Serializable] public class STCSendPrivateMessage
+{
+	// FROM SERVER TO CLIENT
+	public string From;
+	public string To;
+	public string Message;
+}
+
+[Serializable] public class STCWritingRoomMessage
+{
+	// FROM SERVER TO CLIENT GROUP
+	public string From;
+	public string RoomName;
+	public string Message;
+	public Boolean IsMobile;
+	public Boolean IsWriting;
+}

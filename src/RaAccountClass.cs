@@ -40,3 +40,19 @@ public class RaAccountAddGain
 	// wardrobe are all all items/clothes that have been unlocked
 	public JObject wardrobe;
 }
+
+[System.Serializable]
+public class RaQuests
+{
+	public string quest_global_key;
+	public string uuid;
+}
+
+[System.Serializable]
+public class RaNextGameEventSettings
+{
+	public string startDateTimeStringISO8601;
+	public string title_fr;
+	public string title_en;
+	public int durationSeconds;
+}

@@ -10,7 +10,7 @@ public class ReloadScene : MonoBehaviour
     {
         Engine.Main.DisconnectSocket();
         DeleteAll();
-        UnloadAllScenesExcept("Reload");
+        UnloadAllScenesExcept("#Reload");
         
         SceneManager.LoadScene(0);
     }

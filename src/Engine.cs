@@ -1,0 +1,398 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// The game's centre, one in the scene: the player's account, the connection to the game server, and the
+/// hand-over of each server message to the code that acts on it (on the main thread, each frame).
+/// A message travels as {"type": its class name, "data": its JSON}.
+/// </summary>
+public class Engine : MonoBehaviour
+{
+    public static Engine Main;
+    public static bool mustNotTryAutoLoginAnymore;
+
+    public string jwt;
+    public bool isCursorHitEnabled;
+    public float MAX_ZOOM_PIXELS_PER_UNIT = 200;
+    private const float MIN_ZOOM_PIXELS_PER_UNIT = 50;
+    public List<SkMapPlayersCounter> mapPlayersCounters = new List<SkMapPlayersCounter>();
+
+    private static Account account;
+    private static int framesSinceGameStart;
+    private static float timeAtGameStart = -1;
+
+    private ClientWebSocket socket;
+    private CancellationTokenSource socketCancellation;
+    private readonly ConcurrentQueue<string> receivedMessages = new ConcurrentQueue<string>();
+    private bool isConnectedHandled;
+    private readonly Dictionary<string, Action<string>> handlers = new Dictionary<string, Action<string>>();
+    private float realZoomPixelsPerUnit = 100;
+    private float nextEnergyGainTime;
+
+    private void Awake()
+    {
+        Main = this;
+        account = new Account { Energy = 100, HP = CommonSettings.MAX_PLAYER_HP };
+        if (timeAtGameStart < 0)
+        {
+            timeAtGameStart = Time.realtimeSinceStartup;
+        }
+
+        On<RaAccountLoadResult>(LoadAccount);
+        On<STCJoinRoom>(JoinRoom);
+        On<STCLeaveRoom>(message => RemoveCharacter(message.Username));
+        On<STCSendRoomMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM));
+        On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
+        On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
+    }
+
+    private void Start()
+    {
+        Connect();
+    }
+
+    private void Update()
+    {
+        framesSinceGameStart++;
+        if (socket != null && socket.State == WebSocketState.Open && !isConnectedHandled)
+        {
+            isConnectedHandled = true;
+            TryAutoLogin();
+        }
+        while (receivedMessages.TryDequeue(out string text))
+        {
+            HandleMessage(text);
+        }
+        if (Time.time >= nextEnergyGainTime)
+        {
+            nextEnergyGainTime = Time.time + CommonSettings.TIME_BETWEEN_EACH_ENERGY_GAIN_LOOP;
+            account.AddEnergy(CommonSettings.AMOUNT_ENERGY_GAIN_PER_LOOP);
+            CanvasInterface.Instance?.SetEnergyBar(account.Energy / 100f);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        DisconnectSocket();
+    }
+
+    public static Account GetAccount()
+    {
+        return account;
+    }
+
+    // -------------------------------------------------- CONNECTION --------------------------------------------------
+
+    private void Connect()
+    {
+        socket = new ClientWebSocket();
+        socketCancellation = new CancellationTokenSource();
+        ClientWebSocket connectingSocket = socket;
+        CancellationToken cancellation = socketCancellation.Token;
+        string scheme = CommonSettings.ENV == "PRODUCTION" ? "wss" : "ws";
+        Task.Run(async () =>
+        {
+            foreach (string address in new[] { CommonSettings.EXTERNAL_ADRESS, CommonSettings.EXTERNAL_ADRESS_2 })
+            {
+                try
+                {
+                    await connectingSocket.ConnectAsync(new Uri(scheme + "://" + address + ":" + CommonSettings.SOCKET_SERVER_PORT + "/"), cancellation);
+                    break;
+                }
+                catch (Exception e)
+                {
+                    Debug.LogWarning("Game server " + address + " unreachable: " + e.Message);
+                    if (connectingSocket.State != WebSocketState.None)
+                    {
+                        return;
+                    }
+                }
+            }
+            byte[] buffer = new byte[64 * 1024];
+            StringBuilder text = new StringBuilder();
+            while (connectingSocket.State == WebSocketState.Open && !cancellation.IsCancellationRequested)
+            {
+                WebSocketReceiveResult result = await connectingSocket.ReceiveAsync(new ArraySegment<byte>(buffer), cancellation);
+                if (result.MessageType == WebSocketMessageType.Close)
+                {
+                    break;
+                }
+                text.Append(Encoding.UTF8.GetString(buffer, 0, result.Count));
+                if (result.EndOfMessage)
+                {
+                    receivedMessages.Enqueue(text.ToString());
+                    text.Clear();
+                }
+            }
+        });
+    }
+
+    public void DisconnectSocket()
+    {
+        if (socket == null)
+        {
+            return;
+        }
+        ClientWebSocket closingSocket = socket;
+        socket = null;
+        socketCancellation.Cancel();
+        if (closingSocket.State == WebSocketState.Open)
+        {
+            closingSocket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(1000);
+        }
+        closingSocket.Dispose();
+    }
+
+    /// <summary>
+    /// Sends the message as its class name and its JSON; true when it went to an open connection.
+    /// </summary>
+    public bool SendClass<T>(T message)
+    {
+        if (socket == null || socket.State != WebSocketState.Open)
+        {
+            return false;
+        }
+        string type = message.GetType().Name;
+        string text = JsonConvert.SerializeObject(new { type, data = message });
+        if (!IsFilteredOutOfLog(type))
+        {
+            Debug.Log("Sent " + text);
+        }
+        try
+        {
+            socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(text)), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+            return true;
+        }
+        catch (Exception e)
+        {
+            Debug.LogWarning("Not sent: " + e.Message);
+            return false;
+        }
+    }
+
+    private static bool IsFilteredOutOfLog(string type)
+    {
+        return CommonSettings.LOG_FILTER_OUT_SOCKET_CLASSES.Split(',').Contains(type);
+    }
+
+    private void TryAutoLogin()
+    {
+        string token = PlayerPrefs.GetString(Account.PLAYERPREFS_TOKEN_KEY, "");
+        if (!mustNotTryAutoLoginAnymore && token != "")
+        {
+            jwt = token;
+            SendClass(new CTSLoginFromJWT { Jwt = token });
+        }
+    }
+
+    // -------------------------------------------------- SERVER MESSAGES --------------------------------------------------
+
+    private void On<T>(Action<T> handler)
+    {
+        handlers[typeof(T).Name] = data => handler(JsonConvert.DeserializeObject<T>(data));
+    }
+
+    private void HandleMessage(string text)
+    {
+        JObject message = JObject.Parse(text);
+        string type = (string)message["type"];
+        if (!IsFilteredOutOfLog(type))
+        {
+            Debug.Log("Received " + text);
+        }
+        if (handlers.TryGetValue(type, out Action<string> handler))
+        {
+            handler(message["data"].ToString());
+        }
+    }
+
+    private void LoadAccount(RaAccountLoadResult result)
+    {
+        RaAccountLoadResultCharacter character = result.character;
+        account.playername = character.playername;
+        account.role = Enum.Parse<EnumUserRole>(character.roles);
+        account.money = int.Parse(character.money);
+        account.techtron = int.Parse(character.techtron);
+        account.XP = int.Parse(character.xp);
+        account.Level = int.Parse(character.level);
+        account.NextLevelXP = int.Parse(character.next_level_xp);
+        account.PreviousLevelXP = int.Parse(character.previous_level_xp);
+        account.HP = float.Parse(character.hp, CultureInfo.InvariantCulture);
+        account.Energy = float.Parse(character.energy, CultureInfo.InvariantCulture);
+        account.gender = int.Parse(character.gender);
+        account.SkinConfig = JsonConvert.DeserializeObject<SkSkinConfig>(character.skin_config);
+        account.ItemsInventory = JsonConvert.DeserializeObject<List<GdbCharacterInventoryItem>>(character.inventory);
+        SvWardrobe wardrobe = new SvWardrobe();
+        wardrobe.fillFromApiCall(character.wardrobe);
+        account.Wardrobe = wardrobe.exportToSocket(account.role, int.Parse(character.rank));
+        account.SetQuestsProgress(character.character_quests.ToObject<List<GdbCharacterQuest>>());
+        GameAnalytics.Record("login_success", "method", AnalyticsTracker.PendingLoginMethod ?? "auto_jwt");
+        AnalyticsTracker.PendingLoginMethod = null;
+    }
+
+    private void JoinRoom(STCJoinRoom join)
+    {
+        bool isMine = account.playername == null || join.Username == account.playername;
+        if (isMine)
+        {
+            account.playername = join.Username;
+            account.role = (EnumUserRole)join.Role;
+            account.money = join.Money;
+            account.Level = join.Level;
+            account.gender = join.Gender;
+            account.PremiumType = join.PremiumType;
+            account.ColorEventTeam = join.ColorEventTeam;
+            account.roomName = join.RoomName;
+            string[] roomParts = join.RoomName.Split('_');
+            account.roomX = int.Parse(roomParts[1]);
+            account.roomY = int.Parse(roomParts[2]);
+            account.SkinConfig = join.SkinConfig;
+            account.Effects = new List<STCApplyEffect>(join.Effects ?? new STCApplyEffect[0]);
+            CanvasInterface.Instance.Refresh();
+            CanvasInterface.Instance.SetModeRole(account.role);
+            CanvasInterface.Instance.panelTop.SetTechtron(account.techtron);
+        }
+        RemoveCharacter(join.Username);
+        GameObject go = Instantiate(RessourcesManager.Main.CharacterContainerPrefab);
+        go.name = join.Username;
+        go.transform.position = new Vector3(join.X, join.Y, 0);
+        CharacterContainer character = go.GetComponent<CharacterContainer>() ?? go.AddComponent<CharacterContainer>();
+        character.username = join.Username;
+        if (isMine)
+        {
+            CharacterContainer.Mine = character;
+        }
+    }
+
+    private static void RemoveCharacter(string username)
+    {
+        CharacterContainer character = CharacterContainer.Find(username);
+        if (character)
+        {
+            Destroy(character.gameObject);
+        }
+    }
+
+    // -------------------------------------------------- ACCOUNT FLOWS --------------------------------------------------
+
+    /// <summary>Spends the energy and shows it; false, with nothing spent, when there is not enough.</summary>
+    public bool RemoveMyEnergyFullFlow(float amount)
+    {
+        if (account.Energy < amount)
+        {
+            return false;
+        }
+        account.RemoveEnergy(amount);
+        CanvasInterface.Instance.SetEnergyBar(account.Energy / 100f);
+        return true;
+    }
+
+    public void AddMyEnergyFullFlow(float amount)
+    {
+        account.AddEnergy(amount);
+        CanvasInterface.Instance.SetEnergyBar(account.Energy / 100f);
+    }
+
+    public void AddMyHPFullFlow(float amount)
+    {
+        account.AddHP(amount);
+        CanvasInterface.Instance.SetLifeBar(account.HP / CommonSettings.MAX_PLAYER_HP);
+    }
+
+    public void BuyBombByTechtron()
+    {
+    }
+
+    public void BuyRechargeEnergyByTechtron()
+    {
+    }
+
+    /// <summary>A guest is shown the login panel instead of the action.</summary>
+    public bool IsMyPlayerGuestAndTriggerRestrictedFlowIfTrue()
+    {
+        if (!account.hasRole(EnumUserRole.GUEST))
+        {
+            return false;
+        }
+        CanvasInterface.Instance.panelLogin.Show();
+        CanvasInterface.Instance.panelLogin.AutoFocus();
+        return true;
+    }
+
+    // -------------------------------------------------- VIEW --------------------------------------------------
+
+    public static void DisplayActionButtonIfNearby(GameObject target, Transform anchor, float maxDistance, bool isVisible, Func<bool> onAction, Sprite icon = null)
+    {
+        bool isNear = isVisible && CharacterContainer.Mine && Vector2.Distance(CharacterContainer.Mine.transform.position, anchor.position) <= maxDistance;
+        UIMapElementActionButton actionButton = UIMapElementActionButton.FindOrCreate(target, isNear);
+        if (isNear)
+        {
+            actionButton.SetActionAndShow(onAction, anchor, icon);
+        }
+        else if (actionButton)
+        {
+            actionButton.HideDelete();
+        }
+    }
+
+    public static float GetAverageFPSSinceGameStart()
+    {
+        float seconds = Time.realtimeSinceStartup - timeAtGameStart;
+        return seconds > 0 ? framesSinceGameStart / seconds : 0;
+    }
+
+    public void FocusGameView()
+    {
+        EventSystem.current.SetSelectedGameObject(null);
+    }
+
+    public string GetLanguageString()
+    {
+        return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "fr" ? "fr" : "en";
+    }
+
+    public void ToggleCursorHit()
+    {
+        isCursorHitEnabled = !isCursorHitEnabled;
+    }
+
+    public float GetGameAreaZoomPixelsPerUnit()
+    {
+        return Camera.main.GetComponent<PixelPerfectCamera>().assetsPixelsPerUnit;
+    }
+
+    /// <summary>
+    /// The zoom is kept between its bounds; the player's own zoom (isUserZoom) is the one that ResetReal... restores;
+    /// forceResetZoom clamps the camera to the map at once.
+    /// </summary>
+    public void SetGameAreaZoomPixelsPerUnit(float pixelsPerUnit, bool forceResetZoom = false, bool isUserZoom = false)
+    {
+        pixelsPerUnit = Mathf.Clamp(pixelsPerUnit, MIN_ZOOM_PIXELS_PER_UNIT, MAX_ZOOM_PIXELS_PER_UNIT);
+        if (isUserZoom)
+        {
+            realZoomPixelsPerUnit = pixelsPerUnit;
+        }
+        Camera.main.GetComponent<PixelPerfectCamera>().assetsPixelsPerUnit = Mathf.RoundToInt(pixelsPerUnit);
+        Camera.main.orthographicSize = Screen.height / (2f * pixelsPerUnit);
+        if (forceResetZoom)
+        {
+            Camera.main.GetComponent<Camera2DMaxAreaView>().ForceClampCameraPosition();
+        }
+    }
+
+    public void ResetRealGameAreaZoomPixelsPerUnit()
+    {
+        SetGameAreaZoomPixelsPerUnit(realZoomPixelsPerUnit, forceResetZoom: true);
+    }
+}

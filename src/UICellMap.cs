@@ -1,0 +1,22 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// One cell of the world map: its name, its players and its picture.
+/// </summary>
+public class UICellMap : MonoBehaviour
+{
+    public Image image;
+    public TextMeshProUGUI textLabel;
+
+    private string mapName;
+
+    public void Setup(string worldName, int tileX, int tileY, bool isExist, int playersCount, bool isCurrentPlayerMap, Sprite image)
+    {
+        mapName = CommonUtility.ConvertToRoomSceneName(worldName, tileX, tileY);
+        this.image.sprite = image;
+        textLabel.text = isExist ? (isCurrentPlayerMap ? "<b>" + mapName + "</b>" : mapName) + "\n" + playersCount : "";
+        gameObject.SetActive(true);
+    }
+}
