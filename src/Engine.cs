@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The game's centre, one in the scene: the player's account, the connection to the game server, and the
@@ -21,6 +22,7 @@ public class Engine : MonoBehaviour
 {
     public static Engine Main;
     public static bool mustNotTryAutoLoginAnymore;
+    public const string KICK_SCENE = "Kick";
 
     public string jwt;
     public bool isCursorHitEnabled;
@@ -103,37 +105,35 @@ public class Engine : MonoBehaviour
         string scheme = CommonSettings.ENV == "PRODUCTION" ? "wss" : "ws";
         Task.Run(async () =>
         {
-            foreach (string address in new[] { CommonSettings.EXTERNAL_ADRESS, CommonSettings.EXTERNAL_ADRESS_2 })
+            try
             {
-                try
-                {
-                    await connectingSocket.ConnectAsync(new Uri(scheme + "://" + address + ":" + CommonSettings.SOCKET_SERVER_PORT + "/"), cancellation);
-                    break;
-                }
-                catch (Exception e)
-                {
-                    Debug.LogWarning("Game server " + address + " unreachable: " + e.Message);
-                    if (connectingSocket.State != WebSocketState.None)
-                    {
-                        return;
-                    }
-                }
+                await connectingSocket.ConnectAsync(new Uri(scheme + "://" + CommonSettings.EXTERNAL_ADRESS + ":" + CommonSettings.SOCKET_SERVER_PORT + "/"), cancellation);
+            }
+            catch (Exception e)
+            {
+                Debug.LogWarning("Game server unreachable: " + e.Message);
             }
             byte[] buffer = new byte[64 * 1024];
             StringBuilder text = new StringBuilder();
-            while (connectingSocket.State == WebSocketState.Open && !cancellation.IsCancellationRequested)
+            try
             {
-                WebSocketReceiveResult result = await connectingSocket.ReceiveAsync(new ArraySegment<byte>(buffer), cancellation);
-                if (result.MessageType == WebSocketMessageType.Close)
+                while (connectingSocket.State == WebSocketState.Open)
                 {
-                    break;
+                    WebSocketReceiveResult result = await connectingSocket.ReceiveAsync(new ArraySegment<byte>(buffer), cancellation);
+                    text.Append(Encoding.UTF8.GetString(buffer, 0, result.Count));
+                    if (result.EndOfMessage && result.MessageType == WebSocketMessageType.Text)
+                    {
+                        receivedMessages.Enqueue(text.ToString());
+                        text.Clear();
+                    }
                 }
-                text.Append(Encoding.UTF8.GetString(buffer, 0, result.Count));
-                if (result.EndOfMessage)
-                {
-                    receivedMessages.Enqueue(text.ToString());
-                    text.Clear();
-                }
+            }
+            catch (Exception) when (!cancellation.IsCancellationRequested)
+            {
+            }
+            if (!cancellation.IsCancellationRequested)
+            {
+                receivedMessages.Enqueue(null); // the server is gone
             }
         });
     }
@@ -205,6 +205,11 @@ public class Engine : MonoBehaviour
 
     private void HandleMessage(string text)
     {
+        if (text == null)
+        {
+            SceneManager.LoadScene(KICK_SCENE);
+            return;
+        }
         JObject message = JObject.Parse(text);
         string type = (string)message["type"];
         if (!IsFilteredOutOfLog(type))
@@ -262,6 +267,7 @@ public class Engine : MonoBehaviour
             CanvasInterface.Instance.Refresh();
             CanvasInterface.Instance.SetModeRole(account.role);
             CanvasInterface.Instance.panelTop.SetTechtron(account.techtron);
+            CanvasLoading.Instance?.Hide();
         }
         RemoveCharacter(join.Username);
         GameObject go = Instantiate(RessourcesManager.Main.CharacterContainerPrefab);

@@ -22,7 +22,7 @@ public static class GameScene
         typeof(PanelTooltip), typeof(PanelCraftingTable), typeof(PanelMerchant), typeof(PanelPetManager), typeof(PanelRPCMessage),
         typeof(PanelSmileys), typeof(PanelPlayersList), typeof(PanelExchangePlayers), typeof(PanelGameSentenceAlert),
         typeof(PanelHelpBook), typeof(PanelAchievements), typeof(InventoryItemPreviewPanel), typeof(QuantityItemSelectionPanel),
-        typeof(PanelSeedSelection), typeof(PanelRessourcesCraft), typeof(CanvasLoading)
+        typeof(PanelSeedSelection), typeof(PanelRessourcesCraft)
     };
 
     private static readonly Type[] Managers =
@@ -34,7 +34,7 @@ public static class GameScene
     public static void Register()
     {
         SceneManager.BuildScenes.Clear();
-        SceneManager.BuildScenes.AddRange(new[] { GAME, RELOAD });
+        SceneManager.BuildScenes.AddRange(new[] { GAME, RELOAD, Engine.KICK_SCENE });
         SceneManager.SceneLoadRequested = Build;
     }
 
@@ -43,6 +43,12 @@ public static class GameScene
         if (name == RELOAD)
         {
             new GameObject("Reload").AddComponent<ReloadScene>();
+            return;
+        }
+        if (name == Engine.KICK_SCENE)
+        {
+            new GameObject("KickScene").AddComponent<KickScene>();
+            new GameObject("Canvas").AddComponent<PanelKickMessage>();
             return;
         }
 
@@ -57,6 +63,9 @@ public static class GameScene
             new GameObject(manager.Name).AddComponent(manager);
         }
         new GameObject("Engine").AddComponent<Engine>();
+        GameObject loading = new GameObject("CanvasLoading");
+        loading.AddComponent<Canvas>();
+        loading.AddComponent<CanvasLoading>();
 
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<Canvas>();

@@ -82,29 +82,6 @@ namespace UnityEngine
             return (T)clone;
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.SetParent(parent, false);
-            }
-            return copy;
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = Instantiate(original);
-            Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null)
-            {
-                t.position = position;
-                t.rotation = rotation;
-            }
-            return copy;
-        }
-
         // Unity destroys at the end of the frame; the object stays usable until then.
         public static void Destroy(Object obj)
         {
@@ -114,24 +91,6 @@ namespace UnityEngine
             }
             obj.destroyPending = true;
             Runtime.destroyQueue.Add(obj);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0f)
-            {
-                Destroy(obj);
-                return;
-            }
-            Runtime.delayedDestroys.Add((obj, Time.time + t));
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj))
-            {
-                Runtime.DestroyNow(obj);
-            }
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -175,7 +134,6 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : null;
         }
 
-        public static T FindAnyObjectByType<T>() where T : Object => FindFirstObjectByType<T>();
     }
 
     public sealed class GameObject : Object
@@ -203,29 +161,17 @@ namespace UnityEngine
             Runtime.gameObjects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
-        }
-
         public Transform transform => rectTransform;
         public GameObject gameObject => this;
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => selfActive && !destroyed && (rectTransform.parentT == null || rectTransform.parentT.go.activeInHierarchy);
-        public bool isStatic { get; set; }
         public int layer { get; set; }
-        public Scene scene => SceneManager.GetByHandle(transform.root.gameObject.sceneHandle);
 
         public string tag
         {
             get { return objectTag; }
             set { objectTag = string.IsNullOrEmpty(value) ? "Untagged" : value; }
         }
-
-        public bool CompareTag(string t) => objectTag == t;
 
         public void SetActive(bool value)
         {
@@ -258,14 +204,6 @@ namespace UnityEngine
                     }
                 }
             }
-            if (componentType.IsDefined(typeof(DisallowMultipleComponent), true))
-            {
-                Component existing = GetComponentNoAnswer(componentType);
-                if (existing != null)
-                {
-                    return existing;
-                }
-            }
             if (componentType.IsAbstract || !typeof(Component).IsAssignableFrom(componentType))
             {
                 Debug.LogError("AddComponent: cannot add " + componentType.Name);
@@ -278,10 +216,32 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 Runtime.behaviours.Add(mb);
-                StandIns.FillSerializedFields(mb, standInDepth + 1);
-                if (activeInHierarchy && !mb.destroyed)
+                // Stand-ins made while filling fields wake after their owner, as if loaded with the scene.
+                bool outer = Runtime.deferredWakes == null;
+                if (outer)
                 {
-                    Runtime.Wake(mb);
+                    Runtime.deferredWakes = new List<MonoBehaviour>();
+                }
+                else
+                {
+                    Runtime.deferredWakes.Add(mb);
+                }
+                StandIns.FillSerializedFields(mb, standInDepth + 1);
+                if (outer)
+                {
+                    List<MonoBehaviour> deferred = Runtime.deferredWakes;
+                    Runtime.deferredWakes = null;
+                    if (activeInHierarchy && !mb.destroyed)
+                    {
+                        Runtime.Wake(mb);
+                    }
+                    foreach (MonoBehaviour d in deferred)
+                    {
+                        if (!d.destroyed && d.go.activeInHierarchy)
+                        {
+                            Runtime.Wake(d);
+                        }
+                    }
                 }
             }
             return c;
@@ -325,27 +285,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in comps)
-            {
-                if (c.GetType().Name == type)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
-
-        public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         internal void Collect<T>(List<T> into, bool includeInactive)
         {
@@ -379,13 +319,6 @@ namespace UnityEngine
             return (T)(object)AnswerStandIn(typeof(T));
         }
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            List<Component> all = new List<Component>();
-            Collect(all, includeInactive || !activeInHierarchy);
-            return all.FirstOrDefault(type.IsInstanceOfType) ?? AnswerStandIn(type);
-        }
-
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -414,30 +347,6 @@ namespace UnityEngine
                 }
             }
             return default;
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> all = new List<T>();
-            for (Transform t = rectTransform; t != null; t = t.parentT)
-            {
-                if (includeInactive || t.go.activeInHierarchy)
-                {
-                    all.AddRange(t.go.comps.Where(c => !c.destroyed).OfType<T>());
-                }
-            }
-            return all.ToArray();
-        }
-
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (Component c in comps.ToArray())
-            {
-                if (c is MonoBehaviour mb)
-                {
-                    Runtime.Send(mb, methodName, value);
-                }
-            }
         }
 
         // Active objects only; a '/' in the name is a path from a root object.
@@ -488,12 +397,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Runtime.gameObjects.Where(go => go.objectTag == tag && !go.destroyed && go.activeInHierarchy).ToArray();
-        }
     }
 
     public class Component : Object
@@ -536,10 +439,7 @@ namespace UnityEngine
         {
         }
 
-        public bool CompareTag(string t) => go.CompareTag(t);
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
         public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
@@ -547,8 +447,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public T GetComponentInParent<T>(bool includeInactive) => go.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => go.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -601,12 +499,6 @@ namespace UnityEngine
             return co;
         }
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            MethodInfo m = Runtime.FindMessage(GetType(), methodName, 0);
-            return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null && routine.owner == this)
@@ -628,39 +520,14 @@ namespace UnityEngine
 
         public void StopAllCoroutines() => Runtime.StopCoroutinesOf(this);
 
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Runtime.Send(this, methodName, null);
-        }
-
         public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-
-        public static ScriptableObject CreateInstance(Type type)
-        {
-            ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
-            so.name = "";
-            return so;
-        }
     }
 
-    public enum Space
-    {
-        World,
-        Self,
-    }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
@@ -675,7 +542,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -692,13 +558,10 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
+            set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
         }
 
         public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 forward => rotation * Vector3.forward;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -712,9 +575,6 @@ namespace UnityEngine
             Vector3 v = Quaternion.Inverse(lr) * (inParent - lp);
             return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
         }
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         private static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
@@ -775,12 +635,6 @@ namespace UnityEngine
             {
                 Runtime.ActiveChanged(go, nowActive);
             }
-        }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
         }
 
         public Transform GetChild(int index) => children[index];
@@ -847,39 +701,8 @@ namespace UnityEngine
         }
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray())
-            {
-                c.SetParent(null, true);
-            }
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                lr = lr * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self)
-        {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
+        public void Rotate(float xAngle, float yAngle, float zAngle) => lr = lr * Quaternion.Euler(xAngle, yAngle, zAngle);
     }
 
     public sealed class RectTransform : Transform
@@ -900,40 +723,7 @@ namespace UnityEngine
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get { return localPosition; }
-            set { localPosition = value; }
-        }
-
-        public Vector2 offsetMin
-        {
-            get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set
-            {
-                Vector2 d = value - offsetMin;
-                sizeDelta -= d;
-                anchoredPosition += Vector2.Scale(d, Vector2.one - pivot);
-            }
-        }
-
-        public Vector2 offsetMax
-        {
-            get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-            set
-            {
-                Vector2 d = value - offsetMax;
-                sizeDelta += d;
-                anchoredPosition += Vector2.Scale(d, pivot);
-            }
-        }
-
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
 
         // Bottom-left, top-left, top-right, bottom-right, in world space.
         public void GetWorldCorners(Vector3[] fourCornersArray)
@@ -949,20 +739,6 @@ namespace UnityEngine
             fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
         }
 
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin);
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical,
-        }
     }
 
     public static class RectTransformUtility
@@ -974,20 +750,8 @@ namespace UnityEngine
             return true;
         }
 
-        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
-        {
-            worldPoint = cam != null ? cam.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 0f)) : (Vector3)screenPoint;
-            worldPoint.z = rect.position.z;
-            return true;
-        }
-
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : (Vector2)worldPoint;
 
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam = null)
-        {
-            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out Vector2 local);
-            return rect.rect.Contains(local);
-        }
     }
 
     public class YieldInstruction
@@ -1005,10 +769,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
@@ -1078,35 +838,10 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         private volatile bool done;
-        private Action<AsyncOperation> completedHandlers;
 
         public bool isDone => done;
-        public float progress => done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
 
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (done)
-                {
-                    value(this);
-                }
-                else
-                {
-                    completedHandlers += value;
-                }
-            }
-            remove { completedHandlers -= value; }
-        }
-
-        // Marks the operation done; handlers run on the frame loop's thread.
-        internal void Complete()
-        {
-            done = true;
-            Runtime.mainThreadActions.Enqueue(() => completedHandlers?.Invoke(this));
-        }
+        internal void Complete() => done = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -1116,7 +851,6 @@ namespace UnityEngine
             NextFrame,
             Seconds,
             FixedUpdate,
-            EndOfFrame,
             Operation,
             OtherCoroutine,
         }
@@ -1200,9 +934,6 @@ namespace UnityEngine
                     case WaitForFixedUpdate:
                         kind = WaitKind.FixedUpdate;
                         return;
-                    case WaitForEndOfFrame:
-                        kind = WaitKind.EndOfFrame;
-                        return;
                     case AsyncOperation op:
                         kind = WaitKind.Operation;
                         operation = op;
@@ -1238,7 +969,6 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.BeginFrame(deltaTime);
-            Runtime.RunMainThreadActions();
             Input.BeginFrame();
             Runtime.RunStarts();
 
@@ -1265,8 +995,6 @@ namespace UnityEngine
             Runtime.CallAll("Update");
             Runtime.RunCoroutines(null);
             Runtime.CallAll("LateUpdate");
-            Runtime.RunCoroutines(Coroutine.WaitKind.EndOfFrame);
-            Runtime.RunDelayedDestroys();
             Runtime.FlushDestroys();
             SceneManager.ProcessPendingLoad();
         }
@@ -1287,10 +1015,7 @@ namespace UnityEngine
             Runtime.pendingStart.Clear();
             Runtime.coroutines.Clear();
             Runtime.destroyQueue.Clear();
-            Runtime.delayedDestroys.Clear();
-            while (Runtime.mainThreadActions.TryDequeue(out _))
-            {
-            }
+            Runtime.deferredWakes = null;
             Physics2D.ResetState();
             Camera.ResetState();
             UnityEngine.EventSystems.EventSystem.current = null;
@@ -1310,8 +1035,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> pendingStart = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<(Object obj, float time)> delayedDestroys = new List<(Object, float)>();
-        internal static readonly System.Collections.Concurrent.ConcurrentQueue<Action> mainThreadActions = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+        internal static List<MonoBehaviour> deferredWakes;
 
         private static readonly Dictionary<(Type, string, int), MethodInfo> messageCache = new Dictionary<(Type, string, int), MethodInfo>();
 
@@ -1544,33 +1268,6 @@ namespace UnityEngine
                 }
             }
             coroutines.RemoveAll(c => c.done);
-        }
-
-        internal static void RunMainThreadActions()
-        {
-            while (mainThreadActions.TryDequeue(out Action a))
-            {
-                try
-                {
-                    a();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-        }
-
-        internal static void RunDelayedDestroys()
-        {
-            foreach (var d in delayedDestroys.ToArray())
-            {
-                if (Time.time >= d.time)
-                {
-                    delayedDestroys.Remove(d);
-                    Object.Destroy(d.obj);
-                }
-            }
         }
 
         internal static void FlushDestroys()

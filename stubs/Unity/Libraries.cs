@@ -1,7 +1,6 @@
 // Stand-ins for the client libraries the game uses: DOTween, LeanTween, the Joystick Pack,
 // PixelPerfectCamera and RESTClient (each part below says what it stands in for).
 using System;
-using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -17,7 +16,6 @@ namespace DG.Tweening
 // Stand-in for LeanTween: every tween reaches its end value at once; the returned descriptor is inert.
 public class LTDescr
 {
-    public GameObject gameObject { get; internal set; }
 }
 
 public static class LeanTween
@@ -25,13 +23,13 @@ public static class LeanTween
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
         gameObject.transform.localScale = to;
-        return new LTDescr { gameObject = gameObject };
+        return new LTDescr();
     }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
         gameObject.transform.localPosition = to;
-        return new LTDescr { gameObject = gameObject };
+        return new LTDescr();
     }
 
     public static void cancel(GameObject gameObject)
@@ -64,7 +62,7 @@ public class Joystick : MonoBehaviour
 
 public class VariableJoystick : Joystick
 {
-    public JoystickType joystickType { get; private set; } = JoystickType.Fixed;
+    private JoystickType joystickType = JoystickType.Fixed;
 
     public void SetMode(JoystickType type) => joystickType = type;
 }
@@ -97,10 +95,7 @@ namespace RESTClient
         bool IsError { get; }
         long StatusCode { get; }
         string ErrorMessage { get; }
-        string Url { get; }
         string Content { get; }
-        T Data { get; }
-        Dictionary<string, string> Headers { get; }
     }
 
     public sealed class RestResult<T> : IRestResponse<T>
@@ -108,13 +103,10 @@ namespace RESTClient
         public bool IsError { get; internal set; }
         public long StatusCode { get; internal set; }
         public string ErrorMessage { get; internal set; }
-        public string Url { get; internal set; }
         public string Content { get; internal set; }
-        public T Data { get; internal set; }
-        public Dictionary<string, string> Headers { get; internal set; }
     }
 
-    public class RestRequest : IDisposable
+    public class RestRequest
     {
         public RestRequest(string url, Method method)
         {
@@ -141,14 +133,9 @@ namespace RESTClient
                 IsError = failed,
                 StatusCode = r.responseCode,
                 ErrorMessage = failed ? r.error ?? "Request not finished" : null,
-                Url = r.url,
                 Content = r.downloadHandler?.text,
-                Data = r.downloadHandler?.text,
-                Headers = r.GetResponseHeaders(),
             };
             callback?.Invoke(result);
         }
-
-        public void Dispose() => Request?.Dispose();
     }
 }

@@ -21,49 +21,16 @@ namespace UnityEngine
         Impulse = 1,
     }
 
-    [Flags]
-    public enum RigidbodyConstraints2D
-    {
-        None = 0,
-        FreezePositionX = 1,
-        FreezePositionY = 2,
-        FreezeRotation = 4,
-        FreezePosition = 3,
-        FreezeAll = 7,
-    }
-
+    // Dynamic bodies fall under gravity (-9.81 * gravityScale on y) and move by their velocity each fixed step.
     public sealed class Rigidbody2D : Component
     {
         private Vector2 pendingForce;
 
         public Vector2 linearVelocity { get; set; }
-        public Vector2 velocity { get => linearVelocity; set => linearVelocity = value; }
-        public float angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public float gravityScale { get; set; } = 1f;
-        public float linearDamping { get; set; }
-        public float drag { get => linearDamping; set => linearDamping = value; }
         public RigidbodyType2D bodyType { get; set; } = RigidbodyType2D.Dynamic;
         public bool simulated { get; set; } = true;
-        public RigidbodyConstraints2D constraints { get; set; }
-
-        public bool isKinematic
-        {
-            get { return bodyType == RigidbodyType2D.Kinematic; }
-            set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-        }
-
-        public bool freezeRotation
-        {
-            get { return (constraints & RigidbodyConstraints2D.FreezeRotation) != 0; }
-            set { constraints = value ? constraints | RigidbodyConstraints2D.FreezeRotation : constraints & ~RigidbodyConstraints2D.FreezeRotation; }
-        }
-
-        public Vector2 position
-        {
-            get { return transform.position; }
-            set { transform.position = new Vector3(value.x, value.y, transform.position.z); }
-        }
 
         public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
         {
@@ -76,8 +43,6 @@ namespace UnityEngine
                 pendingForce += force;
             }
         }
-
-        public void MovePosition(Vector2 p) => position = p;
 
         internal override void OnAttached() => Physics2D.bodies.Add(this);
         internal override void OnDetached() => Physics2D.bodies.Remove(this);
@@ -94,48 +59,22 @@ namespace UnityEngine
             Vector2 v = linearVelocity;
             if (bodyType == RigidbodyType2D.Dynamic)
             {
-                v += Physics2D.gravity * gravityScale * dt;
+                v += Physics2D.Gravity * gravityScale * dt;
                 v += pendingForce / Math.Max(mass, 1e-4f) * dt;
-                if (linearDamping > 0f)
-                {
-                    v *= 1f / (1f + dt * linearDamping);
-                }
             }
             pendingForce = Vector2.zero;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0)
-            {
-                v.x = 0f;
-            }
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0)
-            {
-                v.y = 0f;
-            }
             linearVelocity = v;
             transform.position += (Vector3)(v * dt);
         }
     }
 
-    public sealed class PhysicsMaterial2D : Object
-    {
-        public float bounciness { get; set; }
-        public float friction { get; set; } = 0.4f;
-    }
-
     public abstract class Collider2D : Behaviour
     {
-        private float ownBounciness;
-
         public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
-        public PhysicsMaterial2D sharedMaterial { get; set; }
+        public float bounciness { get; set; }
 
-        public float bounciness
-        {
-            get { return sharedMaterial != null ? sharedMaterial.bounciness : ownBounciness; }
-            set { ownBounciness = value; }
-        }
-
-        public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>(true);
+        internal Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>(true);
 
         internal Vector2 WorldCenter => transform.TransformPoint(offset);
         internal float ScaleX => Math.Abs(transform.lossyScale.x);
@@ -199,12 +138,6 @@ namespace UnityEngine
             set { pts = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
         }
 
-        public int pathCount => 1;
-
-        public Vector2[] GetPath(int index) => points;
-
-        public void SetPath(int index, Vector2[] path) => points = path;
-
         private Vector2[] WorldPoints() => pts.Select(p => (Vector2)transform.TransformPoint(p + offset)).ToArray();
 
         public override Bounds bounds
@@ -246,9 +179,7 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public float distance { get; set; }
-        public float fraction { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
@@ -256,8 +187,7 @@ namespace UnityEngine
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 4;
+        internal static readonly Vector2 Gravity = new Vector2(0f, -9.81f);
 
         internal static readonly List<Rigidbody2D> bodies = new List<Rigidbody2D>();
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
@@ -265,14 +195,12 @@ namespace UnityEngine
         private static Collider2D mouseOver;
         private static Collider2D mousePressed;
 
-        public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
-        public static bool queriesHitTriggers { get; set; } = true;
-
         private static bool InMask(Collider2D c, int layerMask) => (layerMask & (1 << c.gameObject.layer)) != 0;
 
+        // Trigger colliders answer queries too (Unity's default queriesHitTriggers).
         private static IEnumerable<Collider2D> Query(int layerMask)
         {
-            return colliders.ToArray().Where(c => c.Live && InMask(c, layerMask) && (queriesHitTriggers || !c.isTrigger));
+            return colliders.ToArray().Where(c => c.Live && InMask(c, layerMask));
         }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
@@ -283,11 +211,6 @@ namespace UnityEngine
         public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
             return OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
-        }
-
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
-        {
-            return Query(layerMask).FirstOrDefault(c => c.OverlapPoint(point));
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -306,7 +229,6 @@ namespace UnityEngine
             {
                 return default;
             }
-            best.fraction = float.IsInfinity(distance) ? 0f : best.distance / distance;
             return best;
         }
 
@@ -389,6 +311,7 @@ namespace UnityEngine
         // One fixed step: move bodies, push dynamic ones out of solid colliders, send trigger messages.
         internal static void Step(float dt)
         {
+            Collider2D[] all = colliders.ToArray();
             foreach (Rigidbody2D rb in bodies.ToArray())
             {
                 if (!rb.Live)
@@ -398,21 +321,21 @@ namespace UnityEngine
                 rb.Integrate(dt);
                 if (rb.bodyType == RigidbodyType2D.Dynamic)
                 {
-                    Resolve(rb);
+                    Resolve(rb, all);
                 }
             }
             UpdateTriggers();
         }
 
-        private static void Resolve(Rigidbody2D rb)
+        private static void Resolve(Rigidbody2D rb, Collider2D[] all)
         {
-            foreach (Collider2D own in colliders.ToArray())
+            foreach (Collider2D own in all)
             {
                 if (!own.Live || own.isTrigger || own.attachedRigidbody != rb)
                 {
                     continue;
                 }
-                foreach (Collider2D other in colliders.ToArray())
+                foreach (Collider2D other in all)
                 {
                     if (!other.Live || other.isTrigger || other.attachedRigidbody == rb)
                     {
@@ -574,15 +497,12 @@ namespace UnityEngine
             triggerPairs.Clear();
             mouseOver = null;
             mousePressed = null;
-            gravity = new Vector2(0f, -9.81f);
         }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public float distance { get; set; }
     }
 
     // No 3D colliders exist here, so 3D rays hit nothing.
@@ -591,11 +511,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
             hitInfo = default;
-            return false;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity)
-        {
             return false;
         }
     }

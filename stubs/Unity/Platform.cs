@@ -10,61 +10,46 @@ namespace UnityEngine
 {
     public static class Time
     {
+        private const float MaximumDeltaTime = 0.3333333f;
         private static float frameTime;
         private static float frameDelta;
-        private static float fixedTimeValue;
+        private static float fixedTime;
         private static bool inFixedStep;
 
-        public static float time => inFixedStep ? fixedTimeValue : frameTime;
+        // Inside FixedUpdate, time and deltaTime answer the fixed step's values, as in Unity.
+        public static float time => inFixedStep ? fixedTime : frameTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float fixedTime => fixedTimeValue;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get; private set; }
-        public static double timeAsDouble => time;
-        public static float timeSinceLevelLoad => frameTime - levelLoadTime;
         public static int frameCount { get; private set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static bool inFixedTimeStep => inFixedStep;
-
-        private static float levelLoadTime;
 
         internal static void BeginFrame(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
-            frameDelta = Math.Min(dt, maximumDeltaTime) * timeScale;
+            frameDelta = Math.Min(dt, MaximumDeltaTime) * timeScale;
             frameTime += frameDelta;
         }
 
         internal static void BeginFixedStep()
         {
-            fixedTimeValue += fixedDeltaTime;
+            fixedTime += fixedDeltaTime;
             inFixedStep = true;
         }
 
         internal static void EndFixedStep() => inFixedStep = false;
 
-        internal static void LevelLoaded() => levelLoadTime = frameTime;
-
         internal static void ResetState()
         {
             frameTime = 0f;
             frameDelta = 0f;
-            fixedTimeValue = 0f;
+            fixedTime = 0f;
             inFixedStep = false;
-            unscaledTime = 0f;
-            unscaledDeltaTime = 0f;
             realtimeSinceStartup = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
-            levelLoadTime = 0f;
         }
     }
 
@@ -74,14 +59,10 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         private static readonly List<(KeyCode key, bool pressed)> pending = new List<(KeyCode, bool)>();
-        private static string pendingText = "";
 
         // Host-settable, in screen pixels (origin bottom-left).
         public static Vector3 mousePosition { get; set; }
-        public static Vector2 mouseScrollDelta { get; set; }
-        public static string inputString { get; private set; } = "";
         public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
@@ -99,9 +80,6 @@ namespace UnityEngine
         // Stand-in only: mouse button 0 (left), 1 (right), 2 (middle).
         public static void SetMouseButton(int button, bool pressed) => pending.Add((KeyCode.Mouse0 + button, pressed));
 
-        // Stand-in only: characters typed since the last frame (Input.inputString).
-        public static void TypeText(string text) => pendingText += text;
-
         internal static void BeginFrame()
         {
             down.Clear();
@@ -118,8 +96,6 @@ namespace UnityEngine
                 }
             }
             pending.Clear();
-            inputString = pendingText;
-            pendingText = "";
         }
 
         internal static void ResetState()
@@ -128,8 +104,6 @@ namespace UnityEngine
             down.Clear();
             up.Clear();
             pending.Clear();
-            pendingText = "";
-            inputString = "";
             mousePosition = Vector3.zero;
         }
     }
@@ -144,55 +118,17 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-        public static float dpi => 96f;
+        // Settable by the host (stand-in only).
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-
-        public static bool fullScreen
-        {
-            get { return fullScreenMode != FullScreenMode.Windowed; }
-            set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
-
-        public static void SetResolution(int w, int h, bool fullscreen)
-        {
-            width = w;
-            height = h;
-            fullScreen = fullscreen;
-        }
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17,
     }
 
     public static class Application
     {
-        public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-        public static bool isMobilePlatform => false;
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static string version { get; set; } = "1.0";
-        public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string persistentDataPath => Directory.GetCurrentDirectory();
-        public static string dataPath => Directory.GetCurrentDirectory();
-
-        public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 
         public static void Quit() => EngineLoop.QuitRequested = true;
-
-        public static void Quit(int exitCode) => Quit();
     }
 
     // Kept in a JSON file: UNITY_PLAYERPREFS_PATH, else "playerprefs.json" in the current directory.
@@ -319,32 +255,9 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(LogType.Log, "", message);
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => Write(LogType.Warning, "Warning: ", message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Write(LogType.Error, "Error: ", message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Write(LogType.Exception, "Exception: ", exception);
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-
-        public static void Assert(bool condition, object message = null)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, "Assertion failed: ", message ?? "");
-            }
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f)
-        {
-        }
     }
 
     public enum TouchScreenKeyboardType
@@ -372,18 +285,12 @@ namespace UnityEngine
             LostFocus = 3,
         }
 
-        public static bool isSupported => false;
-        public static bool visible { get; private set; }
-        public static bool hideInput { get; set; }
-
         public string text { get; set; }
         public Status status { get; set; } = Status.Visible;
-        public bool active { get; set; } = true;
         public int characterLimit { get; set; }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "", int characterLimit = 0)
         {
-            visible = true;
             return new TouchScreenKeyboard { text = text ?? "", characterLimit = characterLimit };
         }
     }
@@ -464,14 +371,6 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public class MultilineAttribute : PropertyAttribute
-    {
-        public MultilineAttribute(int lines = 3)
-        {
-        }
-    }
-
     // Honoured: AddComponent adds the required components first.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
@@ -497,53 +396,5 @@ namespace UnityEngine
             m_Type1 = requiredComponent2;
             m_Type2 = requiredComponent3;
         }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteAlways : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute
-    {
-        public AddComponentMenu(string menuName)
-        {
-        }
-
-        public AddComponentMenu(string menuName, int order)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class CreateAssetMenuAttribute : Attribute
-    {
-        public string fileName { get; set; }
-        public string menuName { get; set; }
-        public int order { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute
-    {
-        public ContextMenu(string itemName)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute
-    {
     }
 }

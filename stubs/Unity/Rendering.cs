@@ -58,8 +58,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
 
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
@@ -69,7 +67,6 @@ namespace UnityEngine
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
 
         public override Bounds bounds
         {
@@ -94,13 +91,10 @@ namespace UnityEngine
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public int[] triangles { get; set; } = new int[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public Vector3[] normals { get; private set; } = new Vector3[0];
         public Bounds bounds { get; private set; }
 
         public void RecalculateNormals()
         {
-            normals = vertices.Select(v => Vector3.back).ToArray();
         }
 
         public void RecalculateBounds()
@@ -118,12 +112,6 @@ namespace UnityEngine
             bounds = b;
         }
 
-        public void Clear()
-        {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-            uv = new Vector2[0];
-        }
     }
 
     public sealed class MeshFilter : Component
@@ -135,15 +123,9 @@ namespace UnityEngine
             get { return current ??= new Mesh(); }
             set { current = value; }
         }
-
-        public Mesh sharedMesh
-        {
-            get { return current; }
-            set { current = value; }
-        }
     }
 
-    // Parameters kept in dictionaries; Play remembers the state name.
+    // Parameters kept in dictionaries; Play only remembers the state name.
     public sealed class Animator : Behaviour
     {
         private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
@@ -151,40 +133,29 @@ namespace UnityEngine
         private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
         private readonly HashSet<string> triggers = new HashSet<string>();
 
-        public float speed { get; set; } = 1f;
-        public string currentStateName { get; private set; } = "";
+        private string state = "";
 
-        public void Play(string stateName) => currentStateName = stateName;
-        public void Play(string stateName, int layer, float normalizedTime = float.NegativeInfinity) => currentStateName = stateName;
+        public float speed { get; set; } = 1f;
+
+        public void Play(string stateName) => state = stateName;
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
         public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
     }
 
     public sealed class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public bool isStopped => !isPlaying;
 
         public void Play() => isPlaying = true;
-        public void Play(bool withChildren) => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void Stop(bool withChildren) => isPlaying = false;
-        public void Pause() => isPlaying = false;
-
-        public void Clear()
-        {
-        }
     }
 
     public sealed class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     // Plays nothing: isPlaying follows Play/Stop.
@@ -192,15 +163,11 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = clip != null;
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
 
         public void PlayOneShot(AudioClip oneShot, float volumeScale = 1f)
         {
@@ -210,15 +177,6 @@ namespace UnityEngine
     public sealed class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
-
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4,
     }
 
     public sealed class Camera : Behaviour
@@ -227,16 +185,10 @@ namespace UnityEngine
 
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; } = true;
-        public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
-        public int cullingMask { get; set; } = -1;
-        public float depth { get; set; }
         public int pixelWidth => Screen.width;
         public int pixelHeight => Screen.height;
-        public float aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
+        private float Aspect => pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight;
 
         // The first enabled camera tagged "MainCamera", else the first enabled camera.
         public static Camera main
@@ -244,14 +196,12 @@ namespace UnityEngine
             get
             {
                 Camera[] live = all.Where(c => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy).ToArray();
-                return live.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? live.FirstOrDefault();
+                return live.FirstOrDefault(c => c.tag == "MainCamera") ?? live.FirstOrDefault();
             }
         }
 
         // Outside rendering there is no "current" camera in this stand-in; the main one answers.
         public static Camera current => main;
-
-        public static Camera[] allCameras => all.Where(c => !c.destroyed && c.enabled && c.gameObject.activeInHierarchy).ToArray();
 
         internal override void OnAttached() => all.Add(this);
         internal override void OnDetached() => all.Remove(this);
@@ -261,7 +211,7 @@ namespace UnityEngine
         {
             Vector3 p = transform.position;
             float halfH = orthographicSize;
-            float halfW = halfH * aspect;
+            float halfW = halfH * Aspect;
             return new Vector3(
                 p.x + (position.x / pixelWidth - 0.5f) * 2f * halfW,
                 p.y + (position.y / pixelHeight - 0.5f) * 2f * halfH,
@@ -272,38 +222,18 @@ namespace UnityEngine
         {
             Vector3 p = transform.position;
             float halfH = orthographicSize;
-            float halfW = halfH * aspect;
+            float halfW = halfH * Aspect;
             return new Vector3(
                 ((position.x - p.x) / (2f * halfW) + 0.5f) * pixelWidth,
                 ((position.y - p.y) / (2f * halfH) + 0.5f) * pixelHeight,
                 position.z - p.z);
         }
 
-        public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
-        public Vector3 ViewportToWorldPoint(Vector3 position) => ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
-
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 s = WorldToScreenPoint(position);
-            return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z);
-        }
-    }
-
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2,
     }
 
     public sealed class Canvas : Behaviour
     {
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public bool overrideSorting { get; set; }
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-        public Camera worldCamera { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public sealed class CanvasGroup : Component
@@ -311,6 +241,5 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
 }

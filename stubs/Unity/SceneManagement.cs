@@ -7,12 +7,6 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single = 0,
-        Additive = 1,
-    }
-
     public struct Scene : IEquatable<Scene>
     {
         internal int handle;
@@ -20,11 +14,6 @@ namespace UnityEngine.SceneManagement
         public string name => SceneManager.Info(handle)?.name;
         public int buildIndex => SceneManager.Info(handle)?.buildIndex ?? -1;
         public bool isLoaded => SceneManager.Info(handle)?.loaded ?? false;
-        public string path => name;
-        public int rootCount => GetRootGameObjects().Length;
-        public int handleValue => handle;
-
-        public bool IsValid() => SceneManager.Info(handle) != null;
 
         public GameObject[] GetRootGameObjects()
         {
@@ -53,21 +42,19 @@ namespace UnityEngine.SceneManagement
 
         private static readonly List<SceneInfo> loadedScenes = new List<SceneInfo>();
         private static readonly SceneInfo dontDestroyOnLoad = new SceneInfo { handle = DontDestroyOnLoadHandle, name = "DontDestroyOnLoad", buildIndex = -1, loaded = true };
+        private static readonly List<(SceneInfo scene, AsyncOperation op)> pendingUnloads = new List<(SceneInfo, AsyncOperation)>();
         private static SceneInfo active;
         private static int nextHandle = 1;
         private static (string name, int index)? pendingLoad;
-        private static readonly List<(SceneInfo scene, AsyncOperation op)> pendingUnloads = new List<(SceneInfo, AsyncOperation)>();
 
-        // Stand-in only: the scenes of the build, by build index; LoadScene(int) and LoadScene(string) map through it.
+        // Stand-in only: the scenes of the build, by build index; LoadScene(int) and LoadScene(string)
+        // map through it. The first one names the scene that is active at start (else "SampleScene").
         public static List<string> BuildScenes { get; } = new List<string>();
 
         // Stand-in only: called with (scene name, build index) at the end of the frame that asked for
-        // LoadScene, after the old scene's objects are destroyed and the new scene is the active one.
-        // The host builds the scene's objects in it.
+        // LoadScene, after the old scenes' objects are destroyed and the new scene is the active one.
+        // The host builds the scene's objects there.
         public static Action<string, int> SceneLoadRequested;
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         static SceneManager()
         {
@@ -78,77 +65,25 @@ namespace UnityEngine.SceneManagement
 
         internal static SceneInfo Info(int handle)
         {
-            if (handle == DontDestroyOnLoadHandle)
-            {
-                return dontDestroyOnLoad;
-            }
-            return loadedScenes.FirstOrDefault(s => s.handle == handle);
+            return handle == DontDestroyOnLoadHandle ? dontDestroyOnLoad : loadedScenes.FirstOrDefault(s => s.handle == handle);
         }
-
-        internal static Scene GetByHandle(int handle) => new Scene { handle = handle };
 
         public static int sceneCount => loadedScenes.Count;
-        public static int loadedSceneCount => loadedScenes.Count;
-        public static int sceneCountInBuildSettings => BuildScenes.Count;
 
         public static Scene GetActiveScene() => new Scene { handle = active.handle };
+
         public static Scene GetSceneAt(int index) => new Scene { handle = loadedScenes[index].handle };
 
-        public static Scene GetSceneByName(string name)
-        {
-            SceneInfo s = loadedScenes.FirstOrDefault(x => x.name == name);
-            return new Scene { handle = s?.handle ?? 0 };
-        }
+        public static void LoadScene(string sceneName) => pendingLoad = (sceneName, BuildScenes.IndexOf(sceneName));
 
-        public static bool SetActiveScene(Scene scene)
-        {
-            SceneInfo s = loadedScenes.FirstOrDefault(x => x.handle == scene.handle);
-            if (s == null)
-            {
-                return false;
-            }
-            active = s;
-            return true;
-        }
-
-        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => RequestLoad(sceneName, BuildScenes.IndexOf(sceneName), mode);
-
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
+        public static void LoadScene(int sceneBuildIndex)
         {
             string n = sceneBuildIndex >= 0 && sceneBuildIndex < BuildScenes.Count ? BuildScenes[sceneBuildIndex] : "Scene" + sceneBuildIndex;
-            RequestLoad(n, sceneBuildIndex, mode);
+            pendingLoad = (n, sceneBuildIndex);
         }
 
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(sceneName, mode);
-            return loadOperation;
-        }
-
-        private static AsyncOperation loadOperation = new AsyncOperation();
-
-        private static void RequestLoad(string n, int index, LoadSceneMode mode)
-        {
-            if (mode == LoadSceneMode.Additive)
-            {
-                SceneInfo s = new SceneInfo { handle = nextHandle++, name = n, buildIndex = index, loaded = true };
-                loadedScenes.Add(s);
-                SceneInfo previous = active;
-                active = s;
-                SceneLoadRequested?.Invoke(n, index);
-                active = previous;
-                sceneLoaded?.Invoke(new Scene { handle = s.handle }, mode);
-                return;
-            }
-            pendingLoad = (n, index);
-            loadOperation = new AsyncOperation();
-        }
-
-        // Destroys the scene's objects and drops it from the loaded scenes at the end of the frame.
+        // The scene's objects are destroyed and the scene dropped at the end of the frame. As in Unity,
+        // the last loaded scene cannot be unloaded (null is returned).
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {
             SceneInfo s = loadedScenes.FirstOrDefault(x => x.handle == scene.handle);
@@ -166,9 +101,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-
-        // Called by EngineLoop at the end of the frame.
+        // Called by EngineLoop at the end of the frame: pending unloads, then a pending single-mode load.
         internal static void ProcessPendingLoad()
         {
             foreach (var (scene, op) in pendingUnloads.ToArray())
@@ -183,7 +116,6 @@ namespace UnityEngine.SceneManagement
                 {
                     active = loadedScenes.FirstOrDefault() ?? scene;
                 }
-                sceneUnloaded?.Invoke(new Scene { handle = scene.handle });
                 op.Complete();
             }
             pendingUnloads.Clear();
@@ -203,15 +135,11 @@ namespace UnityEngine.SceneManagement
             foreach (SceneInfo old in loadedScenes)
             {
                 old.loaded = false;
-                sceneUnloaded?.Invoke(new Scene { handle = old.handle });
             }
             loadedScenes.Clear();
             active = new SceneInfo { handle = nextHandle++, name = n, buildIndex = index, loaded = true };
             loadedScenes.Add(active);
-            Time.LevelLoaded();
             SceneLoadRequested?.Invoke(n, index);
-            loadOperation.Complete();
-            sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
         }
 
         internal static void ResetState()

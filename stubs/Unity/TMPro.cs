@@ -4,7 +4,6 @@ using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -21,22 +20,8 @@ namespace TMPro
         }
 
         public float fontSize { get; set; } = 36f;
-        public bool richText { get; set; } = true;
 
         public void SetText(string sourceText) => text = sourceText;
-
-        public float preferredWidth
-        {
-            get
-            {
-                float widest = 0f;
-                foreach (string line in tags.Replace(value, "").Split('\n'))
-                {
-                    widest = Math.Max(widest, line.Length * fontSize * 0.5f);
-                }
-                return widest;
-            }
-        }
 
         // Lines (wrapped at the rect's width) times 1.2 font sizes.
         public float preferredHeight
@@ -69,22 +54,8 @@ namespace TMPro
     }
 
     // Setting text fires onValueChanged when it changes and shows it in textComponent.
-    public class TMP_InputField : Selectable, ISelectHandler, IDeselectHandler
+    public class TMP_InputField : Selectable
     {
-        public enum ContentType
-        {
-            Standard = 0,
-            Autocorrected = 1,
-            IntegerNumber = 2,
-            DecimalNumber = 3,
-            Alphanumeric = 4,
-            Name = 5,
-            EmailAddress = 6,
-            Password = 7,
-            Pin = 8,
-            Custom = 9,
-        }
-
         [Serializable]
         public class OnChangeEvent : UnityEvent<string>
         {
@@ -111,11 +82,8 @@ namespace TMPro
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
         public SelectionEvent onSelect { get; set; } = new SelectionEvent();
-        public SelectionEvent onDeselect { get; set; } = new SelectionEvent();
         public TMP_InputValidator inputValidator { get; set; }
-        public ContentType contentType { get; set; }
         public int characterLimit { get; set; }
-        public bool readOnly { get; set; }
         public bool isFocused => focused;
 
         // On a stand-in object these parts are made on first use, as a prefab would have them.
@@ -166,8 +134,6 @@ namespace TMPro
             }
         }
 
-        public void SetTextWithoutNotify(string input) => value = input ?? "";
-
         public int caretPosition
         {
             get { return caret; }
@@ -176,34 +142,11 @@ namespace TMPro
 
         public void ActivateInputField() => focused = true;
 
-        public void DeactivateInputField(bool clearSelection = false)
-        {
-            if (focused)
-            {
-                focused = false;
-                onEndEdit.Invoke(value);
-            }
-        }
-
         public override void Select()
         {
             base.Select();
             focused = true;
-        }
-
-        public void MoveTextEnd(bool shift) => caret = value.Length;
-        public void MoveTextStart(bool shift) => caret = 0;
-
-        public void OnSelect(BaseEventData eventData)
-        {
-            focused = true;
             onSelect.Invoke(value);
-        }
-
-        public void OnDeselect(BaseEventData eventData)
-        {
-            DeactivateInputField();
-            onDeselect.Invoke(value);
         }
     }
 }

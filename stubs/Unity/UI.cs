@@ -12,12 +12,9 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0>(T0 arg0);
 
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-
     [Serializable]
     public abstract class UnityEventBase
     {
-        public virtual int GetPersistentEventCount() => 0;
     }
 
     // Listeners run in the order they were added; an exception goes to the caller of Invoke.
@@ -57,23 +54,6 @@ namespace UnityEngine.Events
         }
     }
 
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        private readonly List<UnityAction<T0, T1>> listeners = new List<UnityAction<T0, T1>>();
-
-        public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (UnityAction<T0, T1> a in listeners.ToArray())
-            {
-                a(arg0, arg1);
-            }
-        }
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -107,11 +87,6 @@ namespace UnityEngine.EventSystems
         void OnPointerUp(PointerEventData eventData);
     }
 
-    public interface IPointerClickHandler : IEventSystemHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
-
     public interface IBeginDragHandler : IEventSystemHandler
     {
         void OnBeginDrag(PointerEventData eventData);
@@ -127,16 +102,6 @@ namespace UnityEngine.EventSystems
         void OnEndDrag(PointerEventData eventData);
     }
 
-    public interface ISelectHandler : IEventSystemHandler
-    {
-        void OnSelect(BaseEventData eventData);
-    }
-
-    public interface IDeselectHandler : IEventSystemHandler
-    {
-        void OnDeselect(BaseEventData eventData);
-    }
-
     public class UIBehaviour : MonoBehaviour
     {
         public virtual bool IsActive() => isActiveAndEnabled;
@@ -146,52 +111,24 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-            currentInputModule = eventSystem;
         }
-
-        internal EventSystem currentInputModule { get; }
-        public GameObject selectedObject { get; set; }
-        public bool used { get; private set; }
-
-        public void Use() => used = true;
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject { get; set; }
-        public float distance { get; set; }
-        public Vector3 worldPosition { get; set; }
-        public Vector2 screenPosition { get; set; }
-        public bool isValid => gameObject != null;
     }
 
+    // Filled by whoever sends the pointer event (the host); nothing raycasts here.
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton
-        {
-            Left = 0,
-            Right = 1,
-            Middle = 2,
-        }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
 
         public Vector2 position { get; set; }
-        public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
-        public int pointerId { get; set; }
-        public int clickCount { get; set; }
         public Camera pressEventCamera { get; set; }
-        public Camera enterEventCamera { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject pointerPress { get; set; }
-        public bool dragging { get; set; }
     }
 
     // The scene's event system; the first one enabled becomes EventSystem.current.
@@ -200,8 +137,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; }
 
         public GameObject currentSelectedGameObject { get; private set; }
-        public GameObject firstSelectedGameObject { get; set; }
-        public bool alreadySelecting { get; private set; }
 
         // Stand-in only: what IsPointerOverGameObject answers (no UI raycasts here); the host sets it.
         public bool pointerOverUI { get; set; }
@@ -223,36 +158,10 @@ namespace UnityEngine.EventSystems
         }
 
         public bool IsPointerOverGameObject() => pointerOverUI;
-        public bool IsPointerOverGameObject(int pointerId) => pointerOverUI;
 
-        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
+        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
-        {
-            if (alreadySelecting || currentSelectedGameObject == selected)
-            {
-                return;
-            }
-            alreadySelecting = true;
-            pointer ??= new BaseEventData(this);
-            GameObject previous = currentSelectedGameObject;
-            currentSelectedGameObject = selected;
-            if (previous)
-            {
-                foreach (IDeselectHandler h in previous.GetComponents<IDeselectHandler>())
-                {
-                    h.OnDeselect(pointer);
-                }
-            }
-            if (selected)
-            {
-                foreach (ISelectHandler h in selected.GetComponents<ISelectHandler>())
-                {
-                    h.OnSelect(pointer);
-                }
-            }
-            alreadySelecting = false;
-        }
+        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
     }
 
     public enum EventTriggerType
@@ -277,7 +186,7 @@ namespace UnityEngine.EventSystems
     }
 
     // Pointer calls reaching this component run the callbacks of the matching entries.
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, ISelectHandler, IDeselectHandler
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -314,12 +223,9 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
         public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
         public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
         public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
         public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
         public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
-        public virtual void OnSelect(BaseEventData eventData) => Execute(EventTriggerType.Select, eventData);
-        public virtual void OnDeselect(BaseEventData eventData) => Execute(EventTriggerType.Deselect, eventData);
     }
 }
 
@@ -330,55 +236,22 @@ namespace UnityEngine.UI
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)transform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3,
-        }
-
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4,
-        }
-
         private float fill = 1f;
 
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get => sprite; set => sprite = value; }
-        public Type type { get; set; }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public int fillOrigin { get; set; }
-        public bool fillClockwise { get; set; } = true;
-        public bool preserveAspect { get; set; }
 
         public float fillAmount
         {
             get { return fill; }
             set { fill = Mathf.Clamp01(value); }
-        }
-
-        public void SetNativeSize()
-        {
-            if (sprite != null)
-            {
-                rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
-            }
         }
     }
 
@@ -393,31 +266,20 @@ namespace UnityEngine.UI
         }
 
         public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
-        public float preferredWidth => value.Length * fontSize * 0.5f;
-        public float preferredHeight => (value.Split('\n').Length) * fontSize * 1.15f;
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
-
-        public virtual bool IsInteractable() => interactable && isActiveAndEnabled;
 
         public virtual void Select()
         {
-            EventSystem es = EventSystem.current;
-            if (es != null && !es.alreadySelecting)
-            {
-                es.SetSelectedGameObject(gameObject);
-            }
+            EventSystem.current?.SetSelectedGameObject(gameObject);
         }
     }
 
-    // A pointer click (IPointerClickHandler, e.g. from the host) invokes onClick when interactable.
-    public class Button : Selectable, IPointerClickHandler
+    // Clicking is the host's: button.onClick.Invoke() when interactable.
+    public class Button : Selectable
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
@@ -425,17 +287,9 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                onClick.Invoke();
-            }
-        }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool>
@@ -458,20 +312,10 @@ namespace UnityEngine.UI
                 }
             }
         }
-
-        public void SetIsOnWithoutNotify(bool value) => on = value;
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
-            }
-        }
     }
 
     // Setting text fires onValueChanged when it changes; no typing or caret drawing.
-    public class InputField : Selectable, ISelectHandler, IDeselectHandler
+    public class InputField : Selectable
     {
         public enum ContentType
         {
@@ -487,13 +331,6 @@ namespace UnityEngine.UI
             Custom = 9,
         }
 
-        public enum LineType
-        {
-            SingleLine = 0,
-            MultiLineSubmit = 1,
-            MultiLineNewline = 2,
-        }
-
         [Serializable]
         public class OnChangeEvent : UnityEvent<string>
         {
@@ -507,31 +344,21 @@ namespace UnityEngine.UI
         private string value = "";
         private bool focused;
         private int caret;
+        private Graphic placeholderGraphic;
 
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
         public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
-        private Graphic placeholderGraphic;
-        private Text textComp;
+        public ContentType contentType { get; set; }
+        public int characterLimit { get; set; }
+        public bool isFocused => focused;
 
-        // On a stand-in object these parts are made on first use, as a prefab would have them.
+        // On a stand-in object the placeholder (a Text) is made on first use, as a prefab would have it.
         public Graphic placeholder
         {
             get { return placeholderGraphic ??= gameObject != null && gameObject.autoAnswer ? gameObject.StandInChild<Text>("Placeholder") : null; }
             set { placeholderGraphic = value; }
         }
-
-        public Text textComponent
-        {
-            get { return textComp ??= gameObject != null && gameObject.autoAnswer ? gameObject.StandInChild<Text>("Text") : null; }
-            set { textComp = value; }
-        }
-        public ContentType contentType { get; set; }
-        public LineType lineType { get; set; }
-        public int characterLimit { get; set; }
-        public bool readOnly { get; set; }
-        public bool isFocused => focused;
-        public bool multiLine => lineType != LineType.SingleLine;
 
         public string text
         {
@@ -549,15 +376,9 @@ namespace UnityEngine.UI
                 }
                 this.value = v;
                 caret = Math.Min(caret, v.Length);
-                if (textComponent != null)
-                {
-                    textComponent.text = v;
-                }
                 onValueChanged.Invoke(v);
             }
         }
-
-        public void SetTextWithoutNotify(string input) => value = input ?? "";
 
         public int caretPosition
         {
@@ -565,11 +386,9 @@ namespace UnityEngine.UI
             set { caret = Mathf.Clamp(value, 0, this.value.Length); }
         }
 
-        public int selectionAnchorPosition { get; set; }
-        public int selectionFocusPosition { get; set; }
-
         public void ActivateInputField() => focused = true;
 
+        // As in Unity, leaving a focused field sends onEndEdit.
         public void DeactivateInputField()
         {
             if (focused)
@@ -586,54 +405,24 @@ namespace UnityEngine.UI
         }
 
         public void MoveTextEnd(bool shift) => caret = value.Length;
-        public void MoveTextStart(bool shift) => caret = 0;
-
-        public void OnSelect(BaseEventData eventData) => focused = true;
-        public void OnDeselect(BaseEventData eventData) => DeactivateInputField();
     }
 
     public class ScrollRect : UIBehaviour
     {
-        [Serializable]
-        public class ScrollRectEvent : UnityEvent<Vector2>
-        {
-        }
-
-        private Vector2 normalized = new Vector2(0f, 1f);
-
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
-        public Vector2 velocity { get; set; }
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-
-        public Vector2 normalizedPosition
-        {
-            get { return normalized; }
-            set
-            {
-                if (normalized != value)
-                {
-                    normalized = new Vector2(Mathf.Clamp01(value.x), Mathf.Clamp01(value.y));
-                    onValueChanged.Invoke(normalized);
-                }
-            }
-        }
+        public Vector2 normalizedPosition { get; set; } = new Vector2(0f, 1f);
 
         public float verticalNormalizedPosition
         {
-            get { return normalized.y; }
-            set { normalizedPosition = new Vector2(normalized.x, value); }
+            get { return normalizedPosition.y; }
+            set { normalizedPosition = new Vector2(normalizedPosition.x, Mathf.Clamp01(value)); }
         }
 
         public float horizontalNormalizedPosition
         {
-            get { return normalized.x; }
-            set { normalizedPosition = new Vector2(value, normalized.y); }
+            get { return normalizedPosition.x; }
+            set { normalizedPosition = new Vector2(Mathf.Clamp01(value), normalizedPosition.y); }
         }
-
-        public void StopMovement() => velocity = Vector2.zero;
     }
 
     public class GridLayoutGroup : UIBehaviour
@@ -648,22 +437,5 @@ namespace UnityEngine.UI
         public Constraint constraint { get; set; }
         public int constraintCount { get; set; } = 2;
         public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
-        public Vector2 spacing { get; set; }
-    }
-}
-
-namespace UnityEngine
-{
-    public enum TextAnchor
-    {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
-        MiddleLeft = 3,
-        MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8,
     }
 }
