@@ -220,7 +220,7 @@ public class Host : IDisposable
 
     private static string StripTags(string text)
     {
-        return Regex.Replace(text ?? "", "<[^>]*>", "");
+        return Regex.Replace(text ?? "", "</?(color|b|i|u|s|link|size|sprite)(=[^>]*)?>", "");
     }
 
     public void Dispose()

@@ -110,4 +110,13 @@ public class ChatTests
         play.Do("say /commandsadmin");
         Assert.DoesNotContain("/allclothes", play.Seen);
     }
+
+    [Fact]
+    public void J83_AnExchangeWithOneselfIsRefused()
+    {
+        using Play play = new Play("player");
+        play.Do("say /exchange player");
+        Assert.Contains("You cannot exchange with yourself!", play.Seen);
+        Assert.False(play.Sent("CTSCommerce_SendExchangeOfferToPlayer"));
+    }
 }
