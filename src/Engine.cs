@@ -147,9 +147,16 @@ public class Engine : MonoBehaviour
         ClientWebSocket closingSocket = socket;
         socket = null;
         socketCancellation.Cancel();
-        if (closingSocket.State == WebSocketState.Open)
+        try
         {
-            closingSocket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(1000);
+            if (closingSocket.State == WebSocketState.Open)
+            {
+                closingSocket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(1000);
+            }
+        }
+        catch (AggregateException)
+        {
+            // the cancelled receive aborted the socket meanwhile
         }
         closingSocket.Dispose();
     }
