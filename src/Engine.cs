@@ -23,6 +23,10 @@ public class Engine : MonoBehaviour
     public static Engine Main;
     public static bool mustNotTryAutoLoginAnymore;
     public const string KICK_SCENE = "Kick";
+    public const string CRAFTABLE_ITEM_BOMB = "bomb";
+    public const string CRAFTABLE_ITEM_RECHARGE_ENERGY = "recharge_energy";
+    /// <summary>The kick's text, left for the kick scene's PanelKickMessage (null: the default notice).</summary>
+    public static string kickMessage;
 
     public string jwt;
     public bool isCursorHitEnabled;
@@ -41,10 +45,12 @@ public class Engine : MonoBehaviour
     private readonly Dictionary<string, Action<string>> handlers = new Dictionary<string, Action<string>>();
     private float realZoomPixelsPerUnit = 100;
     private float nextEnergyGainTime;
+    private float nextHPGainTime; // pushed HP_REGEN_COMBAT_LOCKOUT_SECONDS away by damage
 
     private void Awake()
     {
         Main = this;
+        kickMessage = null;
         account = new Account { Energy = 100, HP = CommonSettings.MAX_PLAYER_HP };
         if (timeAtGameStart < 0)
         {
@@ -57,6 +63,15 @@ public class Engine : MonoBehaviour
         On<STCSendRoomMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM));
         On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
+        On<STCSendPlayerHP>(SetMyHP);
+        On<STCAddXP>(message => CanvasInterface.Instance.AddXPAndRefreshLabels(message.XPTotal, message.XPAdded));
+        On<STCLevelUp>(LevelUp);
+        On<STCKickCommand>(Kick);
+        On<STCBuyAndPlaceCraftableItem>(BuyAndPlaceCraftableItem);
+        // The game's info, sent as the data classes themselves (as RaAccountLoadResult is): one map's players
+        // (on joining, and whenever a map's count changes; the online count is their sum), the next event's settings.
+        On<SkMapPlayersCounter>(SetMapPlayersCounter);
+        On<RaNextGameEventSettings>(settings => CanvasInterface.Instance.RefreshGameEventInfoContainer(settings));
     }
 
     private void Start()
@@ -81,6 +96,12 @@ public class Engine : MonoBehaviour
             nextEnergyGainTime = Time.time + CommonSettings.TIME_BETWEEN_EACH_ENERGY_GAIN_LOOP;
             account.AddEnergy(CommonSettings.AMOUNT_ENERGY_GAIN_PER_LOOP);
             CanvasInterface.Instance?.SetEnergyBar(account.Energy / 100f);
+        }
+        if (Time.time >= nextHPGainTime && account.HP < CommonSettings.MAX_PLAYER_HP && CharacterContainer.Mine)
+        {
+            nextHPGainTime = Time.time + CommonSettings.TIME_BETWEEN_EACH_HP_GAIN_LOOP;
+            bool isSitting = CharacterContainer.Mine.GetComponent<PlatformerCharacter2DCustom>().IsSitting;
+            AddMyHPFullFlow(CommonSettings.AMOUNT_HP_GAIN_PER_LOOP * (isSitting ? CommonSettings.HP_REGEN_SIT_SPEED_MULTIPLIER : 1));
         }
     }
 
@@ -274,6 +295,7 @@ public class Engine : MonoBehaviour
             CanvasInterface.Instance.Refresh();
             CanvasInterface.Instance.SetModeRole(account.role);
             CanvasInterface.Instance.panelTop.SetTechtron(account.techtron);
+            CanvasInterface.Instance.SetLifeBar(account.HP / CommonSettings.MAX_PLAYER_HP);
             CanvasLoading.Instance?.Hide();
         }
         RemoveCharacter(join.Username);
@@ -286,6 +308,65 @@ public class Engine : MonoBehaviour
         {
             CharacterContainer.Mine = character;
         }
+    }
+
+    /// <summary>The server's HP for the player; a drop is damage, which pauses the regeneration.</summary>
+    private void SetMyHP(STCSendPlayerHP message)
+    {
+        if (message.HP < account.HP)
+        {
+            nextHPGainTime = Time.time + CommonSettings.HP_REGEN_COMBAT_LOCKOUT_SECONDS;
+        }
+        AddMyHPFullFlow(message.HP - account.HP);
+    }
+
+    private void LevelUp(STCLevelUp message)
+    {
+        if (message.Playername == account.playername)
+        {
+            account.Level = message.Level;
+            account.XP = message.XP;
+            account.NextLevelXP = message.NextLevelXP;
+            account.PreviousLevelXP = message.PreviousLevelXP;
+            CanvasInterface.Instance.RefreshLevelExpInfos();
+        }
+        CanvasInterface.Instance.LevelUpFromSTCLevelUp(message);
+    }
+
+    private void Kick(STCKickCommand message)
+    {
+        kickMessage = message.Message;
+        DisconnectSocket();
+        SceneManager.LoadScene(KICK_SCENE);
+    }
+
+    /// <summary>The buyer pays; a bomb is placed for everyone in the room, a recharge refills the buyer's energy.</summary>
+    private void BuyAndPlaceCraftableItem(STCBuyAndPlaceCraftableItem message)
+    {
+        if (message.Playername == account.playername)
+        {
+            account.RemoveTechtron(message.PriceTechtron);
+            if (message.Type == CRAFTABLE_ITEM_RECHARGE_ENERGY)
+            {
+                AddMyEnergyFullFlow(100);
+            }
+        }
+        if (message.Type == CRAFTABLE_ITEM_BOMB)
+        {
+            GameObject bomb = Instantiate(RessourcesManager.Main.BombPrefab);
+            bomb.transform.position = new Vector3(message.Position.X, message.Position.Y, 0);
+            if (!bomb.GetComponent<CraftableItemPosableBomb>())
+            {
+                bomb.AddComponent<CraftableItemPosableBomb>();
+            }
+        }
+    }
+
+    private void SetMapPlayersCounter(SkMapPlayersCounter counter)
+    {
+        mapPlayersCounters.RemoveAll(known => known.MapName == counter.MapName);
+        mapPlayersCounters.Add(counter);
+        CanvasInterface.Instance.SetGameCounterTotalOnlinePlayers(mapPlayersCounters.Sum(known => known.counter));
     }
 
     private static void RemoveCharacter(string username)
@@ -325,10 +406,19 @@ public class Engine : MonoBehaviour
 
     public void BuyBombByTechtron()
     {
+        BuyCraftableItem(CRAFTABLE_ITEM_BOMB);
     }
 
     public void BuyRechargeEnergyByTechtron()
     {
+        BuyCraftableItem(CRAFTABLE_ITEM_RECHARGE_ENERGY);
+    }
+
+    /// <summary>Asks the server for the item at the player's place; its reply applies the purchase.</summary>
+    private void BuyCraftableItem(string type)
+    {
+        Vector3 position = CharacterContainer.Mine.transform.position;
+        SendClass(new CTSBuyAndPlaceCraftableItem { Type = type, Position = new SPosition { X = position.x, Y = position.y } });
     }
 
     /// <summary>A guest is shown the login panel instead of the action.</summary>

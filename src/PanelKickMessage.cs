@@ -15,7 +15,7 @@ public class PanelKickMessage : MonoBehaviour
     void Start()
     {
         
-        SetMessage();
+        SetMessage(Engine.kickMessage);
 
         if(goReloadGameButton)
         {

@@ -45,6 +45,7 @@ namespace Servers
                 client.Username = NewGuestName();
                 Note(client.Username + " connected as a guest");
                 JoinRoom(client, SpawnRoom, SpawnX, SpawnY);
+                SendGameInfo(client);
             }
             try
             {
@@ -156,6 +157,7 @@ namespace Servers
                 SendToClient(client, JoinRoomOf(other));
             }
             SendTo(others, JoinRoomOf(client));
+            SendMapPlayersCounter(room);
         }
 
         private void LeaveRoom(GameConnection client)
@@ -167,6 +169,7 @@ namespace Servers
             string room = client.Room;
             client.Room = null;
             SendTo(InRoom(room), new STCLeaveRoom { Username = client.Username });
+            SendMapPlayersCounter(room);
         }
 
         private void MoveToRoom(GameConnection client, string room, float x, float y, object notice)

@@ -143,7 +143,8 @@ namespace Servers
                 ["CTSCommerce_SendExchangeOfferDecision"] = new Rule
                 {
                     Fix = r => ExchangeDecision(r.Sender, (CTSCommerce_SendExchangeOfferDecision)r.Cts, r)
-                }
+                },
+                ["CTSBuyAndPlaceCraftableItem"] = new Rule { Fix = BuyCraftableItem }
             };
         }
 
@@ -289,6 +290,20 @@ namespace Servers
         private static GdbCharacterInventoryItem NewItem(GameConnection owner, int spriteId)
         {
             return new GdbCharacterInventoryItem { uuid = Guid.NewGuid().ToString(), playername = owner.Username, type = "resource", sprite_id = spriteId, quantity = 1 };
+        }
+
+        /// <summary>The price (the shop's labels: a bomb 50 techtron, an energy recharge 10) is taken from the account; refused when short.</summary>
+        private static void BuyCraftableItem(Relayed r)
+        {
+            STCBuyAndPlaceCraftableItem stc = (STCBuyAndPlaceCraftableItem)r.Stc;
+            stc.PriceTechtron = stc.Type == Engine.CRAFTABLE_ITEM_BOMB ? 50 : 10;
+            if (r.Sender.Account == null || r.Sender.Account.techtron < stc.PriceTechtron)
+            {
+                Note("CTSBuyAndPlaceCraftableItem: " + r.Sender.Username + " has not " + stc.PriceTechtron + " techtron, nothing sent");
+                r.Recipients = new List<GameConnection>();
+                return;
+            }
+            r.Sender.Account.techtron -= stc.PriceTechtron;
         }
 
         /// <summary>The decision names no one: it completes the pending offer between the sender and its partner.</summary>
