@@ -62,6 +62,17 @@ public static class GameScene
         {
             new GameObject(manager.Name).AddComponent(manager);
         }
+        // The clothes' sprites the scene's ClothesManager holds, per type (index 0 is "none").
+        ClothesManager.Main.clothesTypes = new[] { (EnumClothType.HAT, 6), (EnumClothType.HAIRCUP, 44), (EnumClothType.GLASSES, 9), (EnumClothType.CAPE, 6),
+            (EnumClothType.TSHIRT, 17), (EnumClothType.LEFT_GLOVE, 7), (EnumClothType.PANTS, 12), (EnumClothType.LEFT_SHOE, 8), (EnumClothType.TATTOO_FACE, 4) }
+            .Select(t => new ClothTypeSetting { ClothType = t.Item1, clothes = Enumerable.Range(0, t.Item2).Select(i => Sprite.Create(null, new Rect(0, 0, 32, 32), Vector2.zero)).ToList() }).ToList();
+        // A quest NPC of the map.
+        GameObject npc = new GameObject("Nova");
+        npc.transform.position = new Vector3(3, 0, 0);
+        npc.AddComponent<BoxCollider2D>().isTrigger = true;
+        CharacterContainer npcCharacter = npc.AddComponent<CharacterContainer>();
+        npcCharacter.username = "Nova";
+        npcCharacter.isNPC = true;
         new GameObject("Engine").AddComponent<Engine>();
         GameObject loading = new GameObject("CanvasLoading");
         loading.AddComponent<Canvas>();

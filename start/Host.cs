@@ -89,8 +89,7 @@ public class Host : IDisposable
                 Frame();
                 break;
             case "click":
-                Require(rest).GetComponentInChildren<Button>().onClick.Invoke();
-                Frame();
+                Click(Require(rest));
                 break;
             case "key":
                 PressAndRelease(Enum.Parse<KeyCode>(rest));
@@ -146,6 +145,23 @@ public class Host : IDisposable
     private GameObject Require(string path)
     {
         return Find(path) ?? throw new ArgumentException("No object " + path);
+    }
+
+    /// <summary>A button is pressed; an object of the world (no button) is clicked with the mouse where it stands.</summary>
+    private void Click(GameObject go)
+    {
+        Button button = go.GetComponentInChildren<Button>();
+        if (button != null)
+        {
+            button.onClick.Invoke();
+            Frame();
+            return;
+        }
+        Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+        Input.SetMouseButton(0, true);
+        Frame();
+        Input.SetMouseButton(0, false);
+        Frame();
     }
 
     private static void Type(GameObject go, string text)

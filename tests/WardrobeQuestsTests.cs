@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+// The wardrobe and the skin, the quests and their NPC, the achievements, the help book, notifications and review.
+public class WardrobeQuestsTests
+{
+    private static bool Has(string path) => Host.Find(path) != null;
+
+    private static string RPCText => PanelRPCMessage.Instance.goTextRPC.GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void J63_J64_APlayerOpensTheWardrobeAndBrowsesACategory()
+    {
+        using Play play = new Play("player");
+        PanelWardrobe wardrobe = UnityEngine.Object.FindFirstObjectByType<PanelWardrobe>();
+        play.Do("click Canvas/goButtonOpenWardrobe");
+        Assert.False(wardrobe.IsHidden());
+        Assert.Equal(Engine.Main.MAX_ZOOM_PIXELS_PER_UNIT, Engine.Main.GetGameAreaZoomPixelsPerUnit());
+        Assert.True(Has("goGridLayout/HAIRCUP_-1") && Has("goGridLayout/HAIRCUP_2") && !Has("goGridLayout/HAIRCUP_3"));
+
+        play.Do("click PanelWardrobe/goButtonTShirtCategory");
+        Assert.True(Has("goGridLayout/TSHIRT_-1") && Has("goGridLayout/TSHIRT_2") && !Has("goGridLayout/HAIRCUP_2"));
+        play.Do("click Canvas/goButtonOpenWardrobe");
+        Assert.True(wardrobe.IsHidden());
+    }
+
+    [Fact]
+    public void J64_J65_AllClothesForAnAdminAndGlovesWornInPairs()
+    {
+        using Play play = new Play("admin");
+        play.Do("say /allclothes");
+        Assert.True(Has("goGridLayout/HAIRCUP_43"));
+        Assert.Equal("Cloth ID: 10\nRequired Level for Chest: 2", Host.Find("goGridLayout/HAIRCUP_10").GetComponent<TooltipSourceHandler>().text);
+
+        play.Do("click PanelWardrobe/goButtonGlovesCategory", "click goGridLayout/LEFT_GLOVE_3");
+        Assert.Equal(3, Engine.GetAccount().SkinConfig.leftGloveId);
+        Assert.Equal(3, Engine.GetAccount().SkinConfig.rightGloveId);
+    }
+
+    [Fact]
+    public void J65_PuttingOnAndRemovingAClothTellsTheRoom()
+    {
+        using Play play = new Play("player");
+        using Other other = play.Join("player2");
+        play.Do("click Canvas/goButtonOpenWardrobe", "click PanelWardrobe/goButtonTShirtCategory", "click goGridLayout/TSHIRT_2");
+        Assert.Equal(2, Engine.GetAccount().SkinConfig.tshirtId);
+        Assert.Equal(2, (int)other.Wait("STCSendSkinConfigUpdate")["data"]["SkinConfig"]["tshirtId"]);
+
+        play.Do("click goGridLayout/TSHIRT_-1");
+        Assert.Equal(-1, Engine.GetAccount().SkinConfig.tshirtId);
+        other.Wait(m => (string)m["type"] == "STCSendSkinConfigUpdate" && (int)m["data"]["SkinConfig"]["tshirtId"] == -1);
+    }
+
+    [Fact]
+    public void J65_TheLegacyButtonsStepThroughTheOwnedClothesAndWrap()
+    {
+        using Play play = new Play("player");
+        PanelWardrobe legacy = new GameObject("LegacyWardrobe").AddComponent<PanelWardrobe>();
+        legacy.goGridLayout = null;
+        play.Do("wait 0.05", "click LegacyWardrobe/goHaircupButtonRight");
+        Assert.Equal(1, Engine.GetAccount().SkinConfig.haircupId); // 2 is the last owned: the step wraps to 1
+        play.Do("click LegacyWardrobe/goHaircupButtonLeft");
+        Assert.Equal(2, Engine.GetAccount().SkinConfig.haircupId);
+        play.Do("click LegacyWardrobe/goPantButtonHide");
+        Assert.Equal(-1, Engine.GetAccount().SkinConfig.pantId);
+        Assert.Equal(3, play.Log.Count(line => line.StartsWith("Sent {\"type\":\"CTSSendSkinConfigUpdate\"")));
+    }
+
+    [Fact]
+    public void J66_ASkinColourIsChosenAndSent()
+    {
+        using Play play = new Play("player");
+        play.Do("click Canvas/goButtonOpenWardrobe", "click PanelWardrobe/goButtonSkinColorCategory");
+        Assert.False(Has("goGridLayout/SKIN_COLOR_-1"));
+        play.Do("click goGridLayout/SKIN_COLOR_#B28C65");
+        Assert.Equal("#B28C65", Engine.GetAccount().SkinConfig.skinColor);
+        Assert.Contains(play.Log, line => line.StartsWith("Sent {\"type\":\"CTSSendSkinConfigUpdate\"") && line.Contains("\"skinColor\":\"#B28C65\""));
+    }
+
+    [Fact]
+    public void J118_OwnedClothesComeWithTheLoginAndAnAdminHasTheKingsOnes()
+    {
+        using Play play = new Play("player");
+        Assert.Equal(new[] { "1", "2" }, Engine.GetAccount().Wardrobe.haircups);
+        Assert.Empty(Engine.GetAccount().Wardrobe.hats);
+
+        using Play admin = new Play("admin");
+        Assert.Contains("5", Engine.GetAccount().Wardrobe.hats);
+        Assert.Contains("12", Engine.GetAccount().Wardrobe.tshirts);
+    }
+}
