@@ -73,4 +73,6 @@ public class CharacterContainer : MonoBehaviour
     public void enableShadow(bool isGrounded)
     {
     }
+
+    private void OnMouseUpAsButton() { if (isNPC) PanelRPCMessage.Instance.ShowCurrentQuestsListNPC(username); }
 }

@@ -57,6 +57,15 @@ public class Engine : MonoBehaviour
         On<STCSendRoomMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM));
         On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
+        On<STCModuleQuests_UpdatePlayerQuestsProgress>(message => account.SetQuestsProgress(message.QuestsProgress));
+        On<STCModuleQuests_UpdatePlayerQuestFinished>(message =>
+        {
+            account.SetQuestsProgress(message.QuestsProgress);
+            CanvasInterface.Instance.AddXPAndRefreshLabels(message.xpTotal, message.xpAdded);
+        });
+        On<STCAchievementsLoadAll>(message => PanelAchievements.Instance.LoadAll(message));
+        On<STCAchievementsClaimAchievement>(message => PanelAchievements.Instance.Claimed(message));
+        On<STCAchievementsReadyToClaimAchievement>(message => PanelAchievements.Instance.ReadyToClaim(message));
     }
 
     private void Start()

@@ -199,6 +199,9 @@ public class SkMapPlayersCounter
 [Serializable]
 public class DataItemQuestsProgress
 {
+    public RaQuests quest;
+    public int questStepId;
+    public bool isNew; // no progress yet
 }
 
 [Serializable]

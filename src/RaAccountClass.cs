@@ -46,6 +46,8 @@ public class RaQuests
 {
 	public string quest_global_key;
 	public string uuid;
+	public JObject settings; // rewards: level_xp_gain, xp_percentage, items [{item_key_id, quantity}]
+	public JArray steps; // step_id, npc_name, message, options [{message, consequence {next_step_id | finish_quest}}], objective_step_id
 }
 
 [System.Serializable]

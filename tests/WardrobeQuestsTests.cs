@@ -92,4 +92,85 @@ public class WardrobeQuestsTests
         Assert.Contains("5", Engine.GetAccount().Wardrobe.hats);
         Assert.Contains("12", Engine.GetAccount().Wardrobe.tshirts);
     }
+
+    [Fact]
+    public void J72_TheQuestListShowsTheNewQuests()
+    {
+        using Play play = new Play("player");
+        play.Do("click Canvas/goButtonOpenQuests", "show PanelQuests");
+        Assert.False(PanelQuests.Instance.IsHidden());
+        Assert.Contains("welcome_to_the_village (New): talk to Nova", play.Seen);
+        Assert.Contains("a_letter_for_kiro (New): talk to Nova", play.Seen);
+    }
+
+    [Fact]
+    public void J73_J74_J117_J75_TalkToTheNPCTakeAStepAndFinishTheQuest()
+    {
+        using Play play = new Play("player");
+        play.Do("click Nova");
+        Assert.Contains("<link=\"OpenQuest__welcome_to_the_village\">", RPCText);
+
+        PanelRPCMessage.Instance.OnClickLink(0, "OpenQuest__welcome_to_the_village");
+        Assert.Contains("Hello <b>player</b>! I am Nova.", RPCText);
+        Assert.Contains("<link=\"consequence_next_step_id__2\">Of course!</link>", RPCText);
+
+        PanelRPCMessage.Instance.OnClickLink(0, "consequence_next_step_id__2");
+        Assert.Contains("<link=\"FinishQuest__welcome_to_the_village\">", RPCText);
+        Assert.True(play.Until(() => Engine.GetAccount().GetQuestsProgress().Exists(q => q.quest_step_id == 2)));
+        play.Do("click Canvas/goButtonOpenQuests", "show PanelQuests");
+        Assert.Contains("welcome_to_the_village (In progress): talk to Nova", play.Seen);
+
+        PanelRPCMessage.Instance.OnClickLink(0, "FinishQuest__welcome_to_the_village");
+        Assert.True(play.Until(() => Engine.GetAccount().XP == 290));
+        Assert.Equal(GdbCharacterQuest.STATUS_FINISHED, Engine.GetAccount().GetQuestsProgress().Single(q => q.quest_global_key == "welcome_to_the_village").status);
+        Assert.True(play.Until(() => play.Seen.Contains("You just received 50 XP") && play.Seen.Contains("Achievement unlocked: Helpful")));
+        Assert.DoesNotContain(QuestsManager.GetOnlyNewAvailableOrPendingQuests(), q => q.quest.quest_global_key == "welcome_to_the_village");
+    }
+
+    [Fact]
+    public void J73_AQuestSendsThePlayerToAnotherNPCWhoSpeaksItsObjective()
+    {
+        using Play play = new Play("player");
+        Assert.Empty(QuestsManager.GetNPCDiscussionCurrentQuestList("Kiro"));
+        PanelRPCMessage.Instance.ShowCurrentQuestsListNPC("Nova");
+        PanelRPCMessage.Instance.OnClickLink(0, "OpenQuest__a_letter_for_kiro");
+        PanelRPCMessage.Instance.OnClickLink(0, "consequence_next_step_id__2");
+        Assert.True(play.Until(() => QuestsManager.GetNPCDiscussionCurrentQuestList("Kiro").Count == 1));
+
+        PanelRPCMessage.Instance.ShowCurrentQuestsListNPC("Kiro");
+        PanelRPCMessage.Instance.OnClickLink(0, "OpenQuest__a_letter_for_kiro");
+        Assert.Contains("A letter from Nova! Thank you, <b>player</b>.", RPCText);
+        Assert.Contains("FinishQuest__a_letter_for_kiro", RPCText);
+    }
+
+    [Fact]
+    public void J117_ProgressSentByTheServerReplacesTheOldOne()
+    {
+        using Play play = new Play("player");
+        play.Host.Servers.HandleConsoleLine("@player STCModuleQuests_UpdatePlayerQuestsProgress {\"QuestsProgress\":[{\"quest_global_key\":\"a_letter_for_kiro\",\"quest_step_id\":9999,\"status\":\"FINISHED\"}]}");
+        Assert.True(play.Until(() => QuestsManager.GetOnlyNewAvailableOrPendingQuests().Count == 1));
+        Assert.Equal("welcome_to_the_village", QuestsManager.GetNPCDiscussionCurrentQuestList("Nova").Single().quest_global_key);
+    }
+
+    [Fact]
+    public void J75_AnUnlockedAchievementIsClaimedOnce()
+    {
+        using Play play = new Play("player");
+        play.Do("click Canvas/goButtonOpenAchievements");
+        Assert.True(play.Until(() => Has("PanelAchievements/goGridLayout/quests_completed_TARGET_1")));
+        play.Do("show PanelAchievements");
+        Assert.Contains("Helpful: 1 quests completed (0/1)", play.Seen);
+        Assert.Contains("Apprentice: Level 2 reached (2/2) Claim!", play.Seen);
+
+        int stones = Engine.GetAccount().ItemsInventory.Where(i => i.sprite_id == (int)EnumRessourcesSpriteId.STONE).Sum(i => i.quantity);
+        play.Do("click PanelAchievements/goGridLayout/level_reached_TARGET_2");
+        Assert.True(play.Until(() => play.Seen.Contains("Achievement claimed: Apprentice")));
+        Assert.Equal(stones + 3, Engine.GetAccount().ItemsInventory.Where(i => i.sprite_id == (int)EnumRessourcesSpriteId.STONE).Sum(i => i.quantity));
+        play.Do("show PanelAchievements");
+        Assert.Contains("Apprentice: Level 2 reached (2/2) Claimed", play.Seen);
+
+        Engine.Main.SendClass(new CTSAchievementsClaimAchievement { playername = "player", achievement_uuid = "level_reached_TARGET_2" });
+        Assert.True(play.Until(() => play.Seen.Contains("This achievement cannot be claimed.")));
+        Assert.Equal(stones + 3, Engine.GetAccount().ItemsInventory.Where(i => i.sprite_id == (int)EnumRessourcesSpriteId.STONE).Sum(i => i.quantity));
+    }
 }

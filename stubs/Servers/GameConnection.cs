@@ -36,6 +36,8 @@ namespace Servers
         public SkSkinConfig SkinConfig = new SkSkinConfig();
         public List<STCApplyEffect> Effects = new List<STCApplyEffect>();
         public STCCommerce_SendExchangeOfferToPlayer PendingOffer;
+        public List<GdbCharacterQuest> Quests = new List<GdbCharacterQuest>();
+        public Dictionary<string, string> ClaimedAchievements = new Dictionary<string, string>(); // uuid -> when
 
         public bool IsStaff
         {

@@ -120,6 +120,12 @@ namespace Servers
                     case "CTSTeleportP2PCommand":
                         TeleportP2P(client, data.ToObject<CTSTeleportP2PCommand>());
                         break;
+                    case "CTSModuleQuests_UpdatePlayerQuestProgress": // these two are answered by an STC of another name
+                        QuestProgress(client, data.ToObject<CTSModuleQuests_UpdatePlayerQuestProgress>());
+                        break;
+                    case "CTSAchievementsRequestLoadAll":
+                        SendToClient(client, LoadAchievements(client));
+                        break;
                     default:
                         Relay(client, type, data);
                         break;
@@ -245,6 +251,8 @@ namespace Servers
             client.ColorEventTeam = null;
             client.Effects = new List<STCApplyEffect>();
             client.PendingOffer = null;
+            client.Quests = account.character_quests ??= new List<GdbCharacterQuest>();
+            client.ClaimedAchievements = account.claimed_achievements ??= new Dictionary<string, string>();
             Note(client.Username + " logged in, role " + client.Role);
 
             SendToClient(client, account.ToLoadResult(SpawnRoom, SpawnX, SpawnY));

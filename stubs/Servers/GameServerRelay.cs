@@ -102,7 +102,7 @@ namespace Servers
                         }
                     }
                 },
-                ["CTSAchievementsClaimAchievement"] = new Rule { Fix = r => ((STCAchievementsClaimAchievement)r.Stc).success = true },
+                ["CTSAchievementsClaimAchievement"] = new Rule { Route = Route.Self, Fix = r => ClaimAchievement(r.Sender, (STCAchievementsClaimAchievement)r.Stc) },
                 ["CTSCharacterPickUpResource"] = new Rule
                 {
                     Fix = r =>
@@ -268,22 +268,6 @@ namespace Servers
             string team = stc.TeamColor ?? "";
             teamPoints[team] = (teamPoints.TryGetValue(team, out int total) ? total : 0) + stc.AddedPoints;
             stc.TotalPoints = teamPoints[team];
-        }
-
-        private static void QuestFinished(GameConnection sender, CTSModuleQuests_UpdatePlayerQuestFinished cts, STCModuleQuests_UpdatePlayerQuestFinished stc)
-        {
-            stc.QuestsProgress = new List<GdbCharacterQuest>
-            {
-                new GdbCharacterQuest
-                {
-                    uuid = Guid.NewGuid().ToString(),
-                    playername = sender.Username,
-                    quest_uuid = cts.questUuid,
-                    quest_step_id = cts.questStepId,
-                    quest_global_key = cts.questGlobalKey,
-                    status = GdbCharacterQuest.STATUS_FINISHED
-                }
-            };
         }
 
         private static GdbCharacterInventoryItem NewItem(GameConnection owner, int spriteId)

@@ -29,7 +29,8 @@ namespace Servers
         public SkSkinConfig skin_config;
         public JObject wardrobe;
         public List<GdbCharacterInventoryItem> inventory;
-        public JArray character_quests;
+        public List<GdbCharacterQuest> character_quests;
+        public Dictionary<string, string> claimed_achievements;
 
         public EnumUserRole Role
         {
@@ -69,7 +70,7 @@ namespace Servers
                     level = level.ToString(inv),
                     next_level_xp = next_level_xp.ToString(inv),
                     previous_level_xp = previous_level_xp.ToString(inv),
-                    character_quests = (JArray)(character_quests ?? new JArray()).DeepClone()
+                    character_quests = JArray.FromObject(character_quests ?? new List<GdbCharacterQuest>())
                 }
             };
         }
