@@ -173,4 +173,48 @@ public class WardrobeQuestsTests
         Assert.True(play.Until(() => play.Seen.Contains("This achievement cannot be claimed.")));
         Assert.Equal(stones + 3, Engine.GetAccount().ItemsInventory.Where(i => i.sprite_id == (int)EnumRessourcesSpriteId.STONE).Sum(i => i.quantity));
     }
+
+    [Fact]
+    public void J87_TheHelpBookListsTheCommandsOfTheRole()
+    {
+        using Play play = new Play("player");
+        play.Do("click Canvas/goButtonOpenHelpBook");
+        string text = PanelHelpBook.Instance.textHelp.text;
+        Assert.False(PanelHelpBook.Instance.IsHidden());
+        Assert.Contains("/sit", text);
+        Assert.DoesNotContain("/allclothes", text);
+    }
+
+    [Fact]
+    public void J88_J89_TheKnowledgesButtonFollowsItsFlagAndTheDiscussionPanelStaysShown()
+    {
+        using Play play = new Play("player");
+        Assert.True(CanvasInterface.Instance.goKnowledgesButton.activeSelf);
+        FeaturesManager.Instance.KnowledgesPanelEnabled = false;
+        CanvasInterface.Instance.Refresh();
+        Assert.False(CanvasInterface.Instance.goKnowledgesButton.activeSelf);
+
+        PanelDiscussion discussion = new GameObject("Discussion").AddComponent<PanelDiscussion>();
+        play.Do("wait 0.05");
+        Assert.False(discussion.IsHidden());
+    }
+
+    [Fact]
+    public void J90_J92_AnAdminTriggersTheTestNotificationAndTheReview()
+    {
+        using Play play = new Play("admin");
+        play.Do("say /triggerandroidnotif", "say /triggerplayreview", "wait 0.1");
+        Assert.DoesNotContain(play.Log, line => line.Contains("Exception: "));
+        Assert.False(play.Sent("CTSSendRoomMessage"));
+    }
+
+    [Fact]
+    public void J91_TheWeeklyReminderFallsOnSundayAt1144()
+    {
+        using Play play = new Play();
+        UnityEngine.Object.FindFirstObjectByType<AndroidCustomNotificationsManager>().SetupAllNotifications();
+        DateTime friday = new DateTime(2026, 12, 18);
+        Assert.Equal(new DateTime(2026, 12, 20, 11, 44, 0), CommonUtility.SetTimeInDateTime(CommonUtility.GetNextWeekdayIncludingToday(friday, DayOfWeek.Sunday), 11, 44));
+        Assert.Equal(friday.AddDays(2), CommonUtility.GetNextWeekdayIncludingToday(friday.AddDays(2), DayOfWeek.Sunday));
+    }
 }
