@@ -72,6 +72,15 @@ public class Engine : MonoBehaviour
         // (on joining, and whenever a map's count changes; the online count is their sum), the next event's settings.
         On<SkMapPlayersCounter>(SetMapPlayersCounter);
         On<RaNextGameEventSettings>(settings => CanvasInterface.Instance.RefreshGameEventInfoContainer(settings));
+        On<STCModuleQuests_UpdatePlayerQuestsProgress>(message => account.SetQuestsProgress(message.QuestsProgress));
+        On<STCModuleQuests_UpdatePlayerQuestFinished>(message =>
+        {
+            account.SetQuestsProgress(message.QuestsProgress);
+            CanvasInterface.Instance.AddXPAndRefreshLabels(message.xpTotal, message.xpAdded);
+        });
+        On<STCAchievementsLoadAll>(message => PanelAchievements.Instance.LoadAll(message));
+        On<STCAchievementsClaimAchievement>(message => PanelAchievements.Instance.Claimed(message));
+        On<STCAchievementsReadyToClaimAchievement>(message => PanelAchievements.Instance.ReadyToClaim(message));
     }
 
     private void Start()
