@@ -57,6 +57,9 @@ public class Engine : MonoBehaviour
         On<STCSendRoomMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM));
         On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
+        On<STCCharacterWonItem>(AddWonItem);
+        // A use was applied on this side already: only the panel that shows it is redrawn.
+        On<STCManualUseInventoryItem>(message => RefreshIfMine(message.playername, CanvasInterface.Instance.RefreshInventory));
     }
 
     private void Start()
@@ -291,6 +294,23 @@ public class Engine : MonoBehaviour
     }
 
     // -------------------------------------------------- ACCOUNT FLOWS --------------------------------------------------
+
+    private void AddWonItem(STCCharacterWonItem won)
+    {
+        GdbCharacterInventoryItem item = won.inventoryItemWon;
+        if (won.playername == account.playername)
+        {
+            account.AddInventoryResourceItemFrontendOnly(new[] { new SkChestGain { Type = item.type, Value = item.sprite_id + "", Quantity = item.quantity, Metadata = item.metadata } });
+        }
+    }
+
+    private void RefreshIfMine(string playername, Action refresh)
+    {
+        if (playername == account.playername)
+        {
+            refresh();
+        }
+    }
 
     /// <summary>Spends the energy and shows it; false, with nothing spent, when there is not enough.</summary>
     public bool RemoveMyEnergyFullFlow(float amount)

@@ -62,6 +62,7 @@ public static class GameScene
         {
             new GameObject(manager.Name).AddComponent(manager);
         }
+        new GameObject("InventoryItemsManager").AddComponent<InventoryItemsManager>();
         new GameObject("Engine").AddComponent<Engine>();
         GameObject loading = new GameObject("CanvasLoading");
         loading.AddComponent<Canvas>();

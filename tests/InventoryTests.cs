@@ -1,0 +1,82 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The inventory, its preview, use and discard; the crafting table; the merchant; the exchange between players;
+// the shortcut keys and the tooltip.
+public class InventoryTests
+{
+    private static int Quantity(int spriteId) => CommonUtilityInventory.GetTotalItemQuantity(Engine.GetAccount().ItemsInventory, "resource", spriteId);
+
+    private static string Text(GameObject go) => go.GetComponent<TextMeshProUGUI>().text;
+
+    [Fact]
+    public void J47_TheInventoryShowsTheAccountsItemsAndMoney()
+    {
+        using Play play = new Play("player");
+        play.Do("click goButtonOpenInventory", "show panelInventory");
+        Assert.False(PanelInventory.Instance.IsHidden());
+        Assert.Equal(Engine.GetAccount().ItemsInventory.Count, PanelInventory.Instance.goGridLayout.transform.childCount);
+        Assert.Contains("goMoneyText: 250", play.Seen);
+        Assert.Equal("4", Text(Host.Find("panelInventory/Heal Potion").GetComponent<UIInventoryItem>().goTextQuantity));
+    }
+
+    [Fact]
+    public void J47_AWonItemJoinsTheInventory()
+    {
+        using Play play = new Play("player");
+        play.Do("click goButtonOpenInventory", "server @player STCCharacterWonItem {\"playername\":\"player\",\"inventoryItemWon\":{\"type\":\"resource\",\"sprite_id\":3,\"quantity\":2}}");
+        Assert.True(play.Until(() => Host.Find("panelInventory/Stone")));
+        Assert.Equal(2, Quantity(3));
+    }
+
+    [Fact]
+    public void J48_ACellOpensItsItemsPreview()
+    {
+        using Play play = new Play("player");
+        play.Do("click goButtonOpenInventory", "click panelInventory/Heal Potion");
+        InventoryItemPreviewPanel preview = InventoryItemPreviewPanel.Instance;
+        Assert.True(preview.IsVisible());
+        Assert.Equal("Heal Potion", Text(preview.goItemName));
+        Assert.Equal("4x 12", Text(preview.goItemValuePerUnitText));
+        Assert.True(preview.goUseButton.activeSelf);
+        play.Do("click panelInventory/Wood");
+        Assert.False(preview.goUseButton.activeSelf);
+    }
+
+    [Fact]
+    public void J49_UsingAHealPotionHealsAndSpendsOne()
+    {
+        using Play play = new Play("player");
+        Engine.GetAccount().HP = 20;
+        play.Do("click goButtonOpenInventory", "click panelInventory/Heal Potion", "click InventoryItemPreviewPanel/goUseButton");
+        Assert.Equal(CommonSettings.MAX_PLAYER_HP, Engine.GetAccount().HP);
+        Assert.Equal(3, Quantity(24));
+        Assert.False(InventoryItemPreviewPanel.Instance.IsVisible());
+        Assert.True(play.Sent("CTSManualUseInventoryItem"));
+        Assert.Equal("3", Text(Host.Find("panelInventory/Heal Potion").GetComponent<UIInventoryItem>().goTextQuantity));
+    }
+
+    [Fact]
+    public void J50_DiscardingTakesTheTypedQuantityCappedAtTheStackAndRefusesZero()
+    {
+        using Play play = new Play("player");
+        play.Do("click goButtonOpenInventory", "click panelInventory/Wood", "click InventoryItemPreviewPanel/goDeleteButton");
+        GameObject confirm = QuantityItemSelectionPanel.Instance.goConfirmButton;
+        play.Do("type QuantityItemSelectionPanel/goQuantityInputField 0");
+        Assert.False(confirm.activeSelf);
+        play.Do("type QuantityItemSelectionPanel/goQuantityInputField 30");
+        Assert.Equal("10", QuantityItemSelectionPanel.Instance.goQuantityInputField.GetComponent<InputField>().text);
+        play.Do("type QuantityItemSelectionPanel/goQuantityInputField 2");
+        Assert.True(confirm.activeSelf);
+        play.Do("click QuantityItemSelectionPanel/goConfirmButton");
+        Assert.Equal(8, Quantity(15));
+        Assert.True(play.Sent("CTSManualRemoveInventoryItem"));
+        Assert.Equal("8", Text(InventoryItemPreviewPanel.Instance.goMainContainer.GetComponentInChildren<UIInventoryItem>().goTextQuantity));
+    }
+
+}
