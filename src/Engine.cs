@@ -58,6 +58,7 @@ public class Engine : MonoBehaviour
         On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
         On<STCCharacterWonItem>(AddWonItem);
+        On<STCCrafting_SuccessfullyCraftedItem>(AddCraftedItem);
         // A use was applied on this side already: only the panel that shows it is redrawn.
         On<STCManualUseInventoryItem>(message => RefreshIfMine(message.playername, CanvasInterface.Instance.RefreshInventory));
     }
@@ -304,6 +305,16 @@ public class Engine : MonoBehaviour
         }
     }
 
+    /// <summary>The crafting table took the ingredients; the result and the price of an instant craft come with the answer.</summary>
+    private void AddCraftedItem(STCCrafting_SuccessfullyCraftedItem crafted)
+    {
+        if (crafted.playername == account.playername)
+        {
+            account.AddInventoryResourceItemFrontendOnly(new[] { crafted.resultItem });
+            account.RemoveMoneyFrontendOnly(crafted.moneyPaidForCraft);
+        }
+    }
+
     private void RefreshIfMine(string playername, Action refresh)
     {
         if (playername == account.playername)
@@ -364,6 +375,7 @@ public class Engine : MonoBehaviour
         UIMapElementActionButton actionButton = UIMapElementActionButton.FindOrCreate(target, isNear);
         if (isNear)
         {
+            actionButton.name = target.name + "Action";
             actionButton.SetActionAndShow(onAction, anchor, icon);
         }
         else if (actionButton)

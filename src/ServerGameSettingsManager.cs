@@ -32,7 +32,7 @@ public static class ServerGameSettingsManager
             {
                 recipeId = setting.SpriteId.ToString(),
                 recipeName = setting.Name,
-                rarity = (RecipeRarity)Math.Clamp(setting.level - 1, 0, (int)RecipeRarity.Legendary),
+                rarity = (RecipeRarity)(setting.Rarity - 1),
                 ingredients = setting.recipeString.Split('+').Select(part =>
                 {
                     string[] quantityAndSprite = part.Trim().Split("x@");

@@ -77,6 +77,10 @@ public static class GameScene
             go.transform.SetParent(canvas.transform);
             go.AddComponent(panel);
         }
+        // The map's crafting table, beside the spawn (0, 0).
+        GameObject craftTable = new GameObject("CraftTable");
+        craftTable.transform.position = new Vector3(0.3f, 0, 0);
+        craftTable.AddComponent<InteractiveCraftTable>().craftingTableType = CraftingTableType.AlchemyTable;
         // A scene's references: the canvas's panel objects are the panels themselves.
         canvasInterface.goPanelLogin = canvasInterface.panelLogin.gameObject;
         canvasInterface.goPanelButtonsGuest = canvasInterface.panelButtonsGuest.gameObject;

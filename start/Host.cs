@@ -133,7 +133,8 @@ public class Host : IDisposable
             Transform found = start;
             for (int i = 1; i < names.Length && found != null; i++)
             {
-                found = found.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == names[i] && t != found);
+                Transform parent = found; // the nearest of the same name, e.g. a panel's own button before its cells'
+                found = found.GetComponentsInChildren<Transform>(true).Where(t => t.name == names[i] && t != parent).OrderBy(Depth).FirstOrDefault();
             }
             if (found != null)
             {
@@ -141,6 +142,11 @@ public class Host : IDisposable
             }
         }
         return null;
+    }
+
+    private static int Depth(Transform t)
+    {
+        return t.parent == null ? 0 : 1 + Depth(t.parent);
     }
 
     private GameObject Require(string path)

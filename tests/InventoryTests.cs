@@ -79,4 +79,47 @@ public class InventoryTests
         Assert.Equal("8", Text(InventoryItemPreviewPanel.Instance.goMainContainer.GetComponentInChildren<UIInventoryItem>().goTextQuantity));
     }
 
+    [Fact]
+    public void J51_TheCraftingTableOpensFromItsActionButtonWithItsRecipes()
+    {
+        using Play play = new Play("player");
+        play.Do("click CraftTableAction");
+        Assert.False(PanelCraftingTable.Instance.IsHidden());
+        Assert.Equal(new[] { "Transparency Potion", "Size Up Potion", "Size down Potion" },
+            PanelCraftingTable.Instance.goRecipesContainer.GetComponentsInChildren<UICraftingRecipeItem>().Select(row => row.GetRecipe().recipeName));
+    }
+
+    [Fact]
+    public void J52_ThreeHitsInTheGreenCraftTheRecipe_WithoutIngredientsItIsRefused()
+    {
+        using Play play = new Play("player");
+        PanelCraftingTable table = PanelCraftingTable.Instance;
+        play.Do("click CraftTableAction", "click UICraftingRecipeItem(Clone)");
+        RectTransform cursor = table.goMiniGameCursor.GetComponent<RectTransform>();
+        RectTransform green = table.goMiniGameGreenZone.GetComponent<RectTransform>();
+        for (int hit = 0; hit < 3; hit++)
+        {
+            Assert.True(play.Until(() => cursor.anchoredPosition.x >= green.anchoredPosition.x && cursor.anchoredPosition.x <= green.anchoredPosition.x + green.sizeDelta.x));
+            play.Do("click PanelCraftingTable/goButtonCraft");
+        }
+        Assert.Equal("Success", Text(table.goMiniGameResultText));
+        Assert.True(play.Until(() => Quantity(29) == 1));
+        Assert.Equal(2, Quantity(24));
+        Assert.Equal(250, Engine.GetAccount().money);
+
+        table.goRecipesContainer.transform.GetChild(1).GetComponent<UICraftingRecipeItem>().goButtonCraft.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Missing required ingredients!", Text(table.goMiniGameResultText));
+    }
+
+    [Fact]
+    public void J53_PayingCraftsAtOnceForTheRecipesPrice()
+    {
+        using Play play = new Play("player");
+        play.Do("click CraftTableAction", "click UICraftingRecipeItem(Clone)", "click PanelCraftingTable/goButtonPayForCraft");
+        Assert.Equal("Success", Text(PanelCraftingTable.Instance.goMiniGameResultText));
+        Assert.True(play.Until(() => Quantity(29) == 1));
+        Assert.Equal(249, Engine.GetAccount().money);
+        Assert.Equal(2, Quantity(33));
+    }
+
 }

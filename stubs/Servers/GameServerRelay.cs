@@ -125,6 +125,9 @@ namespace Servers
                     {
                         STCCrafting_SuccessfullyCraftedItem stc = (STCCrafting_SuccessfullyCraftedItem)r.Stc;
                         stc.resultItem = new SkChestGain { Type = "resource", Value = stc.resultItemSpriteId.ToString(), Quantity = 1 };
+                        // An instant craft costs the recipe's price.
+                        stc.moneyPaidForCraft = ((CTSCrafting_SuccessfullyCraftedItem)r.Cts).hasPaidForCraft
+                            ? Enum.GetValues<CraftingTableType>().SelectMany(ServerGameSettingsManager.GetServerRecipes).First(recipe => recipe.recipeName == stc.recipeName).priceForInstantCraft : 0;
                     }
                 },
                 ["CTSCharacterPlaceStickyDecoration"] = new Rule
