@@ -12,6 +12,21 @@ public class CharacterContainer : MonoBehaviour
     public string username;
     public bool isNPC;
 
+    /// <summary>A merchant NPC (one with items for sale) opens its shop from the action button near it.</summary>
+    private void Update()
+    {
+        if (isNPC && CommonSettings.GetNPCMerchantItemsForSale(username).Count > 0)
+        {
+            Engine.DisplayActionButtonIfNearby(gameObject, transform, 1f, true, TryOpenMerchant);
+        }
+    }
+
+    private bool TryOpenMerchant()
+    {
+        PanelMerchant.Main.OpenShowAndSetup(gameObject, CommonSettings.GetNPCMerchantItemsForSale(username));
+        return true;
+    }
+
     public static CharacterContainer Find(string playername)
     {
         return FindObjectsByType<CharacterContainer>().FirstOrDefault(character => character.username == playername);

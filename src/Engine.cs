@@ -59,7 +59,9 @@ public class Engine : MonoBehaviour
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
         On<STCCharacterWonItem>(AddWonItem);
         On<STCCrafting_SuccessfullyCraftedItem>(AddCraftedItem);
-        // A use was applied on this side already: only the panel that shows it is redrawn.
+        // Trades and uses were applied on this side already: only the panels that show them are redrawn.
+        On<STCCommerce_BuyItemFromNPC>(message => RefreshIfMine(message.playername, PanelMerchant.Main.Refresh));
+        On<STCCommerce_SellItemToNPC>(message => RefreshIfMine(message.playername, PanelMerchant.Main.Refresh));
         On<STCManualUseInventoryItem>(message => RefreshIfMine(message.playername, CanvasInterface.Instance.RefreshInventory));
     }
 

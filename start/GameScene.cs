@@ -77,10 +77,14 @@ public static class GameScene
             go.transform.SetParent(canvas.transform);
             go.AddComponent(panel);
         }
-        // The map's crafting table, beside the spawn (0, 0).
+        // The map's crafting table and merchant NPC, on either side of the spawn (0, 0).
         GameObject craftTable = new GameObject("CraftTable");
         craftTable.transform.position = new Vector3(0.3f, 0, 0);
         craftTable.AddComponent<InteractiveCraftTable>().craftingTableType = CraftingTableType.AlchemyTable;
+        CharacterContainer merchant = new GameObject("Kiro").AddComponent<CharacterContainer>();
+        merchant.transform.position = new Vector3(-0.5f, 0, 0);
+        merchant.username = "Kiro";
+        merchant.isNPC = true;
         // A scene's references: the canvas's panel objects are the panels themselves.
         canvasInterface.goPanelLogin = canvasInterface.panelLogin.gameObject;
         canvasInterface.goPanelButtonsGuest = canvasInterface.panelButtonsGuest.gameObject;

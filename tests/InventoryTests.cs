@@ -122,4 +122,44 @@ public class InventoryTests
         Assert.Equal(2, Quantity(33));
     }
 
+    [Fact]
+    public void J60_TheMerchantOpensFromItsActionButtonWithItsStockAndTheInventory()
+    {
+        using Play play = new Play("player");
+        play.Do("click KiroAction");
+        PanelMerchant merchant = PanelMerchant.Main;
+        Assert.False(merchant.IsHidden());
+        Assert.Equal("250", Text(merchant.goMoneyText));
+        Assert.Equal(new[] { "Stone" }, merchant.goItemsCellsContainerToBuy.GetComponentsInChildren<UIInventoryItem>().Select(cell => cell.name));
+        Assert.Equal(Engine.GetAccount().ItemsInventory.Count, merchant.goItemsCellsContainerToSell.transform.childCount);
+    }
+
+    [Fact]
+    public void J61_BuyingTakesThePrice_WithoutEnoughMoneyItAlerts()
+    {
+        using Play play = new Play("player");
+        play.Do("click KiroAction", "click goItemsCellsContainerToBuy/Stone");
+        Assert.Equal(247, Engine.GetAccount().money);
+        Assert.Equal(1, Quantity(3));
+        Assert.True(PanelMerchant.Main.IsHidden());
+        Assert.True(play.Sent("CTSCommerce_BuyItemFromNPC"));
+
+        Engine.GetAccount().money = 2;
+        play.Do("click KiroAction", "click goItemsCellsContainerToBuy/Stone");
+        Assert.Contains("[alert] Not enough money!", play.Seen);
+        Assert.Equal(2, Engine.GetAccount().money);
+        Assert.Equal(1, Quantity(3));
+    }
+
+    [Fact]
+    public void J62_SellingGivesATenthOfTheValueAndTheMerchantShowsIt()
+    {
+        using Play play = new Play("player");
+        play.Do("click KiroAction", "click goItemsCellsContainerToSell/Heal Potion");
+        Assert.Equal(251, Engine.GetAccount().money);
+        Assert.Equal(3, Quantity(24));
+        Assert.True(play.Until(() => Text(PanelMerchant.Main.goMoneyText) == "251"));
+        Assert.Equal("3", Text(Host.Find("goItemsCellsContainerToSell/Heal Potion").GetComponent<UIInventoryItem>().goTextQuantity));
+    }
+
 }
