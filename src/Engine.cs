@@ -63,6 +63,8 @@ public class Engine : MonoBehaviour
         On<STCCommerce_BuyItemFromNPC>(message => RefreshIfMine(message.playername, PanelMerchant.Main.Refresh));
         On<STCCommerce_SellItemToNPC>(message => RefreshIfMine(message.playername, PanelMerchant.Main.Refresh));
         On<STCManualUseInventoryItem>(message => RefreshIfMine(message.playername, CanvasInterface.Instance.RefreshInventory));
+        On<STCCommerce_SendExchangeOfferToPlayer>(offer => PanelExchangePlayers.Instance.ShowWithReceiveExchangeOffer(offer));
+        On<STCCommerce_SendExchangeOfferDecision>(decision => PanelExchangePlayers.Instance.ShowDecision(decision));
     }
 
     private void Start()

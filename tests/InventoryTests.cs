@@ -162,4 +162,30 @@ public class InventoryTests
         Assert.Equal("3", Text(Host.Find("goItemsCellsContainerToSell/Heal Potion").GetComponent<UIInventoryItem>().goTextQuantity));
     }
 
+    [Fact]
+    public void J83_AnExchangeOfferReachesTheOtherPlayer()
+    {
+        using Play play = new Play("player");
+        using Other other = play.Join("player2");
+        play.Do("say /exchange player2");
+        Assert.False(PanelExchangePlayers.Instance.IsHidden());
+        Assert.False(PanelInventory.Instance.IsHidden());
+        Assert.Equal("player", (string)other.Wait("STCCommerce_SendExchangeOfferToPlayer")["data"]["playerNameSenderOffer"]);
+    }
+
+    [Fact]
+    public void J84_AnOfferFromAnotherPlayerIsShownAndItsAcceptanceToBoth()
+    {
+        using Play play = new Play("player");
+        using Other other = play.Join("player2");
+        other.Send(new CTSCommerce_SendExchangeOfferToPlayer { playerNameDestOffer = "player" });
+        PanelExchangePlayers panel = PanelExchangePlayers.Instance;
+        Assert.True(play.Until(() => !panel.IsHidden()));
+        Assert.Contains("Exchange between player2 (0 money) and player (0 money)", Text(panel.goTextOffer));
+        play.Do("click PanelExchangePlayers/goButtonAccept");
+        Assert.True(play.Until(() => play.Seen.Contains("The exchange between player2 and player is accepted!")));
+        Assert.True(panel.IsHidden());
+        Assert.True((bool)other.Wait("STCCommerce_SendExchangeOfferDecision")["data"]["isOfferAccepted"]);
+    }
+
 }
