@@ -89,6 +89,7 @@ public class Host : IDisposable
                 Frame();
                 break;
             case "click":
+                EventSystem.current?.SetSelectedGameObject(null); // a pointer down on a button takes the focus from a field
                 Require(rest).GetComponentInChildren<Button>().onClick.Invoke();
                 Frame();
                 break;

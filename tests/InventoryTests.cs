@@ -188,4 +188,46 @@ public class InventoryTests
         Assert.True((bool)other.Wait("STCCommerce_SendExchangeOfferDecision")["data"]["isOfferAccepted"]);
     }
 
+    [Fact]
+    public void J99_KeyRClicksTheRechargeButtonOnceItShows()
+    {
+        using Play play = new Play("player");
+        int clicks = 0;
+        CanvasInterface.Instance.goButtonRechargeEnergyTechtron.GetComponentInChildren<Button>().onClick.AddListener(() => clicks++);
+        play.Do("key R");
+        Assert.Equal(0, clicks);
+        Engine.GetAccount().techtron = 10;
+        Engine.Main.RemoveMyEnergyFullFlow(70);
+        play.Do("key R");
+        Assert.Equal(1, clicks);
+    }
+
+    [Fact]
+    public void J100_J101_AShortcutKeyClicksItsButtonUnlessAFieldIsBeingTyped()
+    {
+        using Play play = new Play("player");
+        GameObject go = new GameObject("ShortcutSource");
+        go.AddComponent<TooltipSourceHandler>().keyCodeShortcut = KeyCode.I;
+        int clicks = 0;
+        go.AddComponent<Button>().onClick.AddListener(() => clicks++);
+        play.Do("type Canvas/goInputMessage hello", "key I");
+        Assert.Equal(0, clicks);
+        Engine.Main.FocusGameView();
+        play.Do("key I");
+        Assert.Equal(1, clicks);
+    }
+
+    [Fact]
+    public void J102_HoveringShowsTheTooltipAndLeavingHidesIt()
+    {
+        using Play play = new Play("player");
+        TooltipSourceHandler source = new GameObject("TooltipSource").AddComponent<TooltipSourceHandler>();
+        source.text = "Recharge the energy";
+        PointerEventData pointer = new PointerEventData(EventSystem.current);
+        source.OnPointerEnter(pointer);
+        Assert.False(PanelTooltip.Instance.IsHidden());
+        Assert.Equal("Recharge the energy", Text(PanelTooltip.Instance.goText));
+        source.OnPointerExit(pointer);
+        Assert.True(PanelTooltip.Instance.IsHidden());
+    }
 }
