@@ -81,6 +81,14 @@ public class Engine : MonoBehaviour
         On<STCAchievementsLoadAll>(message => PanelAchievements.Instance.LoadAll(message));
         On<STCAchievementsClaimAchievement>(message => PanelAchievements.Instance.Claimed(message));
         On<STCAchievementsReadyToClaimAchievement>(message => PanelAchievements.Instance.ReadyToClaim(message));
+        On<STCCharacterWonItem>(AddWonItem);
+        On<STCCrafting_SuccessfullyCraftedItem>(AddCraftedItem);
+        // Trades and uses were applied on this side already: only the panels that show them are redrawn.
+        On<STCCommerce_BuyItemFromNPC>(message => RefreshIfMine(message.playername, PanelMerchant.Main.Refresh));
+        On<STCCommerce_SellItemToNPC>(message => RefreshIfMine(message.playername, PanelMerchant.Main.Refresh));
+        On<STCManualUseInventoryItem>(message => RefreshIfMine(message.playername, CanvasInterface.Instance.RefreshInventory));
+        On<STCCommerce_SendExchangeOfferToPlayer>(offer => PanelExchangePlayers.Instance.ShowWithReceiveExchangeOffer(offer));
+        On<STCCommerce_SendExchangeOfferDecision>(decision => PanelExchangePlayers.Instance.ShowDecision(decision));
     }
 
     private void Start()
@@ -389,6 +397,33 @@ public class Engine : MonoBehaviour
 
     // -------------------------------------------------- ACCOUNT FLOWS --------------------------------------------------
 
+    private void AddWonItem(STCCharacterWonItem won)
+    {
+        GdbCharacterInventoryItem item = won.inventoryItemWon;
+        if (won.playername == account.playername)
+        {
+            account.AddInventoryResourceItemFrontendOnly(new[] { new SkChestGain { Type = item.type, Value = item.sprite_id + "", Quantity = item.quantity, Metadata = item.metadata } });
+        }
+    }
+
+    /// <summary>The crafting table took the ingredients; the result and the price of an instant craft come with the answer.</summary>
+    private void AddCraftedItem(STCCrafting_SuccessfullyCraftedItem crafted)
+    {
+        if (crafted.playername == account.playername)
+        {
+            account.AddInventoryResourceItemFrontendOnly(new[] { crafted.resultItem });
+            account.RemoveMoneyFrontendOnly(crafted.moneyPaidForCraft);
+        }
+    }
+
+    private void RefreshIfMine(string playername, Action refresh)
+    {
+        if (playername == account.playername)
+        {
+            refresh();
+        }
+    }
+
     /// <summary>Spends the energy and shows it; false, with nothing spent, when there is not enough.</summary>
     public bool RemoveMyEnergyFullFlow(float amount)
     {
@@ -450,6 +485,7 @@ public class Engine : MonoBehaviour
         UIMapElementActionButton actionButton = UIMapElementActionButton.FindOrCreate(target, isNear);
         if (isNear)
         {
+            actionButton.name = target.name + "Action";
             actionButton.SetActionAndShow(onAction, anchor, icon);
         }
         else if (actionButton)

@@ -132,7 +132,8 @@ public class Host : IDisposable
             Transform found = start;
             for (int i = 1; i < names.Length && found != null; i++)
             {
-                found = found.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == names[i] && t != found);
+                Transform parent = found; // the nearest of the same name, e.g. a panel's own button before its cells'
+                found = found.GetComponentsInChildren<Transform>(true).Where(t => t.name == names[i] && t != parent).OrderBy(Depth).FirstOrDefault();
             }
             if (found != null)
             {
@@ -140,6 +141,11 @@ public class Host : IDisposable
             }
         }
         return null;
+    }
+
+    private static int Depth(Transform t)
+    {
+        return t.parent == null ? 0 : 1 + Depth(t.parent);
     }
 
     private GameObject Require(string path)
@@ -150,6 +156,7 @@ public class Host : IDisposable
     /// <summary>A button is pressed; an object of the world (no button) is clicked with the mouse where it stands.</summary>
     private void Click(GameObject go)
     {
+        EventSystem.current?.SetSelectedGameObject(null); // a pointer down takes the focus from a field
         Button button = go.GetComponentInChildren<Button>();
         if (button != null)
         {
