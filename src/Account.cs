@@ -29,7 +29,7 @@ public class Account
     public bool IsPVPMode;
     public EnumPremiumType PremiumType;
 
-    public SkInventoryStack[] StacksInventory;
+    public SkInventoryStack[] StacksInventory = new SkInventoryStack[0];
     public SkWardrobe Wardrobe;
 
     private List<GdbCharacterQuest> QuestsProgress;

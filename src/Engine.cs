@@ -18,7 +18,7 @@ using UnityEngine.SceneManagement;
 /// hand-over of each server message to the code that acts on it (on the main thread, each frame).
 /// A message travels as {"type": its class name, "data": its JSON}.
 /// </summary>
-public class Engine : MonoBehaviour
+public partial class Engine : MonoBehaviour
 {
     public static Engine Main;
     public static bool mustNotTryAutoLoginAnymore;
@@ -57,6 +57,7 @@ public class Engine : MonoBehaviour
         On<STCSendRoomMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM));
         On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
+        OnMapObjects();
     }
 
     private void Start()
@@ -251,6 +252,7 @@ public class Engine : MonoBehaviour
         bool isMine = account.playername == null || join.Username == account.playername;
         if (isMine)
         {
+            ClearRoomObjects();
             account.playername = join.Username;
             account.role = (EnumUserRole)join.Role;
             account.money = join.Money;

@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[RequireComponent(typeof(Animator))]
 public class InteractivePublicChest : MonoBehaviour
 {
     public string StringId;

@@ -195,6 +195,7 @@ public class InventoryItemPreviewPanel : MonoBehaviour
                     break;
 				case EnumInventoryItemUsableFor.Teleportation:
 					PanelWorldMap.Instance.Show();
+					PanelWorldMap.Instance.Refresh();
 					break;
 				case EnumInventoryItemUsableFor.ChristmasDecoration:
 					// Check if there's at least one collider for the sticky decoration to stick to

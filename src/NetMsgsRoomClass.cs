@@ -716,8 +716,47 @@ public class STCModuleQuests_UpdatePlayerQuestsProgress
 [Serializable] public class STCPetAttackAction
 {
 	// FROM SERVER TO CLIENT
+	public int DbID; // the pet that attacks
 	public string TargetPlayername;
 	public int TargetPetDbId;
+}
+
+[Serializable] public class STCSendPetGotHit
+{
+	// FROM SERVER TO CLIENT GROUP
+	public int DbID;
+	public string From;
+	public Single CurrentHP; // confirmed by the server, 0 when the pet is gone
+}
+
+[Serializable] public class STCRoomServerPrefabPlayerInteract
+{
+	// FROM SERVER TO CLIENT GROUP
+	public string GOSID;
+	public string roomName;
+	public string playername;
+	public SkChestGain[] Gains;
+}
+
+[Serializable] public class STCSendInfoRoom_RoomServerPrefab
+{
+	// FROM SERVER TO CLIENT
+	public string GOSID;
+	public SkRoomServerPrefabTypeId PrefabTypeId;
+	public Single PosX;
+	public Single PosY;
+}
+
+[Serializable] public class STCSendInfoRoom_InteractiveDecors
+{
+	// FROM SERVER TO CLIENT: the room's planted plots, the others are empty
+	public STCDecors_PlantSeedOnInteractiveDecor[] InteractiveDecors;
+}
+
+[Serializable] public class STCSendInfoRoom_PublicChest
+{
+	// FROM SERVER TO CLIENT
+	public Boolean IsAvailable;
 }
 
 [Serializable] public class STCSendRoomMessage

@@ -42,6 +42,12 @@ public class PanelPetManager : PanelBase
             // refreshes.
             UtilsUnity.DeleteAllChildren(goContainerFoodItems);
         }
+        // Capture: the pet follows the player from now on.
+        goCaptureButton.GetComponentInChildren<Button>().onClick.AddListener(() =>
+        {
+            currentPet.SetOwner(CharacterContainer.Mine);
+            Hide();
+        });
     }
     
     public void ShowWithPet(PetContainer pet)
@@ -211,6 +217,10 @@ public class PanelPetManager : PanelBase
         if(friendlyPercentage >= 100)
         {
             goCaptureButton?.SetActive(true);
+        }
+        else
+        {
+            goCaptureButton?.SetActive(false);
         }
     }
     

@@ -214,6 +214,7 @@ public class PetContainer : MonoBehaviour
     void Start()
     {
         goPanelPetInfo.SetActive(false);               
+        gameObject.AddComponent<BoxCollider2D>().isTrigger = true; // for the balls and the pointer
 
         transform.localScale = new Vector2(0.5f, 0.5f);
         LeanTween.scale(gameObject, new Vector2(1f, 1f), TIME_BEFORE_FULL_SIZE_WHEN_APPEARS);
@@ -724,6 +725,7 @@ public class PetContainer : MonoBehaviour
 
     void OnMouseUpAsButton()
     {
+        HandleClickPetManager();
     }
 
     void TogglePanelPetManager()
@@ -1090,7 +1092,13 @@ public class PetContainer : MonoBehaviour
     /// <returns>True si le panneau s'est ouvert, False s'il s'est fermé</returns>
     private bool OnClickPetManager()
     {
-        return false;
+        if (!PanelPetManager.Instance.IsHidden())
+        {
+            PanelPetManager.Instance.Hide();
+            return false;
+        }
+        PanelPetManager.Instance.ShowWithPet(this);
+        return true;
     }
 
     private bool HandleClickPetManager()
@@ -1112,6 +1120,7 @@ public class PetContainer : MonoBehaviour
     internal void ApplyFeedServer(STCFeedPet sData)
     {
         petData.FriendlyPercentage = sData.friendlyPercentage;
+        petData.FavFoodItems = sData.favFoodItems;
         foodItems = new List<GdbCharacterInventoryItem>(sData.favFoodItems);
         PanelPetManager.Instance?.Refresh();
     }

@@ -81,5 +81,42 @@ public static class GameScene
         canvasInterface.goPanelButtonsGuest = canvasInterface.panelButtonsGuest.gameObject;
         canvasInterface.goPanelTop = canvasInterface.panelTop.gameObject;
         canvasInterface.goPanelWardrobe = Object.FindFirstObjectByType<PanelWardrobe>().gameObject;
+        BuildMapObjects();
+    }
+
+    /// <summary>
+    /// One of each object a map holds, near the spawn (0,0) but apart: a plot, a natural resource (Iron Rock), the
+    /// public chest, an ornament area and a jail zone (around the jail point of /jail, the release point above it).
+    /// The wild pets and the gifts come from the server.
+    /// </summary>
+    private static void BuildMapObjects()
+    {
+        PlantsManager.Main.plants = CommonPlantsSeedsSettings.SeedsList.Select(seed => new PlantSpritesSetting
+        {
+            ResourcesSpriteId = seed,
+            Steps = Enumerable.Range(0, 4).Select(step => new PlantStepSetting()).ToList()
+        }).ToList();
+        GameObject plot = MapObject("PlayerPlant", -1.5f, 0f);
+        plot.AddComponent<PlayerPlant>().GetComponent<InteractiveDecorSID>().IDSID = "PLOT_0";
+        plot.AddComponent<BoxCollider2D>().isTrigger = true;
+        MapObject("NaturalResource", 1.5f, 0f).AddComponent<InteractiveNaturalResource>().resourceGainSpriteId = (EnumRessourcesSpriteId)56;
+        MapObject("PublicChest", 3f, 0f).AddComponent<InteractivePublicChest>();
+        GameObject ornamentArea = MapObject("OrnamentArea", -5f, 1f);
+        ornamentArea.AddComponent<PolygonColliderToMesh>();
+        ornamentArea.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-1.5f, -1f), new Vector2(1.5f, -1f), new Vector2(1.5f, 1f), new Vector2(-1.5f, 1f) };
+        ornamentArea.GetComponent<PolygonCollider2D>().isTrigger = true;
+        ornamentArea.AddComponent<StickyDecorationCollider>();
+        GameObject jail = MapObject("Jail", 7.106f, -1.214f);
+        jail.tag = "Jail";
+        BoxCollider2D jailCell = jail.AddComponent<BoxCollider2D>();
+        jailCell.size = new Vector2(2f, 1f);
+        jailCell.isTrigger = true;
+    }
+
+    private static GameObject MapObject(string name, float x, float y)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = new Vector3(x, y, 0);
+        return go;
     }
 }

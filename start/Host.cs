@@ -89,8 +89,7 @@ public class Host : IDisposable
                 Frame();
                 break;
             case "click":
-                Require(rest).GetComponentInChildren<Button>().onClick.Invoke();
-                Frame();
+                Click(Require(rest));
                 break;
             case "key":
                 PressAndRelease(Enum.Parse<KeyCode>(rest));
@@ -146,6 +145,26 @@ public class Host : IDisposable
     private GameObject Require(string path)
     {
         return Find(path) ?? throw new ArgumentException("No object " + path);
+    }
+
+    /// <summary>An object of the map (with a collider) is clicked with the mouse; a UI object is pressed and released.</summary>
+    private void Click(GameObject go)
+    {
+        if (go.GetComponents<Collider2D>().Length > 0)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+            Input.SetMouseButton(0, true);
+            Frame();
+            Input.SetMouseButton(0, false);
+            Frame();
+            return;
+        }
+        EventTrigger trigger = go.GetComponents<EventTrigger>().FirstOrDefault();
+        trigger?.OnPointerDown(new PointerEventData(EventSystem.current));
+        EventSystem.current?.SetSelectedGameObject(null); // the press takes the focus from a text field, as in Unity
+        go.GetComponentInChildren<Button>().onClick.Invoke();
+        trigger?.OnPointerUp(new PointerEventData(EventSystem.current));
+        Frame();
     }
 
     private static void Type(GameObject go, string text)

@@ -156,6 +156,7 @@ namespace Servers
                 SendToClient(client, JoinRoomOf(other));
             }
             SendTo(others, JoinRoomOf(client));
+            SendRoomObjects(client);
         }
 
         private void LeaveRoom(GameConnection client)

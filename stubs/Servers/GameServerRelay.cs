@@ -24,6 +24,7 @@ namespace Servers
         {
             public Route Route = Route.Room;
             public string TargetField;                   // the CTS field that names the target player
+            public string Reply;                         // the STC class, when its name is not the CTS one's
             public string[] Renames = new string[0];     // "CtsField>StcField" for names that differ
             public Action<Relayed> Fix;                  // last touches, and what the server keeps
         }
@@ -72,7 +73,12 @@ namespace Servers
                     Renames = new[] { "ToTeamColor>TeamColor" },
                     Fix = r => AddTeamPoints((STCAddPointsEvent)r.Stc)
                 },
-                ["CTSOpenChest"] = new Rule { Route = Route.Room }, // the client sends it without To
+                ["CTSOpenChest"] = new Rule { Route = Route.Room, Fix = OpenChest }, // the client sends it without To
+                ["CTSDecors_PlantSeedItemOnInteractiveDecor"] = new Rule { Reply = "STCDecors_PlantSeedOnInteractiveDecor", Fix = PlantSeed },
+                ["CTSDecors_TryHarvestInteractiveDecor"] = new Rule { Reply = "STCDecors_HarvestInteractiveDecor", Fix = HarvestPlot },
+                ["CTSSendPetGotHit"] = new Rule { Fix = PetGotHit },
+                ["CTSFeedPet"] = new Rule { Fix = FeedPet },
+                ["CTSRoomServerPrefabPlayerInteract"] = new Rule { Fix = TakeGift },
                 ["CTSScoreEvent"] = new Rule { Route = Route.Self },
                 ["CTSModuleQuests_UpdatePlayerQuestFinished"] = new Rule
                 {
@@ -117,6 +123,7 @@ namespace Servers
                             isFrontendHasFoundMessageDisplayed = true,
                             isFrontendHasWonMessageDisplayed = true
                         };
+                        stc.nextRespawnServerTimestamp = NextRespawnTimestamp(((CTSCharacterPickUpResource)r.Cts).resourceSpriteId);
                     }
                 },
                 ["CTSCrafting_SuccessfullyCraftedItem"] = new Rule
@@ -129,7 +136,11 @@ namespace Servers
                 },
                 ["CTSCharacterPlaceStickyDecoration"] = new Rule
                 {
-                    Fix = r => ((STCCharacterPlaceStickyDecoration)r.Stc).createdAt = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ")
+                    Fix = r =>
+                    {
+                        ((STCCharacterPlaceStickyDecoration)r.Stc).createdAt = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                        KeepStickyDecoration(r.Sender.Room, (STCCharacterPlaceStickyDecoration)r.Stc);
+                    }
                 },
                 ["CTSCommerce_SendExchangeOfferToPlayer"] = new Rule
                 {
@@ -150,7 +161,8 @@ namespace Servers
         /// <summary>CTSX -> STCX: copies the fields of the same name, fills sender and room, applies the rule.</summary>
         private void Relay(GameConnection sender, string type, JObject data)
         {
-            Type stcType = type != null && type.StartsWith("CTS") ? GameType("STC" + type.Substring(3)) : null;
+            rules.TryGetValue(type ?? "", out Rule rule);
+            Type stcType = type != null && type.StartsWith("CTS") ? GameType(rule?.Reply ?? "STC" + type.Substring(3)) : null;
             if (stcType == null)
             {
                 Note(type + " has no STC counterpart: nothing sent");
@@ -160,8 +172,7 @@ namespace Servers
             object cts = ctsType == null ? null : data.ToObject(ctsType);
             JObject source = cts == null ? data : JObject.FromObject(cts);
 
-            Rule rule;
-            if (!rules.TryGetValue(type, out rule))
+            if (rule == null)
             {
                 rule = new Rule();
                 string targetField = TargetFields.FirstOrDefault(f => source.Property(f) != null);
