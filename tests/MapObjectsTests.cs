@@ -177,7 +177,7 @@ public class MapObjectsTests
                 Assert.True(pet.IsTargetingPlayer("player"));
             }
         }
-        Assert.True(play.Until(() => !PetContainer.Find(1)));
+        Assert.True(play.Until(() => !PetContainer.Find(1) && !Find<UICanvasHPDamage>()));
     }
 
     [Fact]
