@@ -18,7 +18,7 @@ using UnityEngine.SceneManagement;
 /// hand-over of each server message to the code that acts on it (on the main thread, each frame).
 /// A message travels as {"type": its class name, "data": its JSON}.
 /// </summary>
-public class Engine : MonoBehaviour
+public partial class Engine : MonoBehaviour
 {
     public static Engine Main;
     public static bool mustNotTryAutoLoginAnymore;
@@ -89,6 +89,7 @@ public class Engine : MonoBehaviour
         On<STCManualUseInventoryItem>(message => RefreshIfMine(message.playername, CanvasInterface.Instance.RefreshInventory));
         On<STCCommerce_SendExchangeOfferToPlayer>(offer => PanelExchangePlayers.Instance.ShowWithReceiveExchangeOffer(offer));
         On<STCCommerce_SendExchangeOfferDecision>(decision => PanelExchangePlayers.Instance.ShowDecision(decision));
+        OnMapObjects();
     }
 
     private void Start()
@@ -296,6 +297,7 @@ public class Engine : MonoBehaviour
         bool isMine = account.playername == null || join.Username == account.playername;
         if (isMine)
         {
+            ClearRoomObjects();
             account.playername = join.Username;
             account.role = (EnumUserRole)join.Role;
             account.money = join.Money;

@@ -153,21 +153,23 @@ public class Host : IDisposable
         return Find(path) ?? throw new ArgumentException("No object " + path);
     }
 
-    /// <summary>A button is pressed; an object of the world (no button) is clicked with the mouse where it stands.</summary>
+    /// <summary>An object of the map (with a collider) is clicked with the mouse; a UI object is pressed and released.</summary>
     private void Click(GameObject go)
     {
-        EventSystem.current?.SetSelectedGameObject(null); // a pointer down takes the focus from a field
-        Button button = go.GetComponentInChildren<Button>();
-        if (button != null)
+        if (go.GetComponents<Collider2D>().Length > 0)
         {
-            button.onClick.Invoke();
+            Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
+            Input.SetMouseButton(0, true);
+            Frame();
+            Input.SetMouseButton(0, false);
             Frame();
             return;
         }
-        Input.mousePosition = Camera.main.WorldToScreenPoint(go.transform.position);
-        Input.SetMouseButton(0, true);
-        Frame();
-        Input.SetMouseButton(0, false);
+        EventTrigger trigger = go.GetComponents<EventTrigger>().FirstOrDefault();
+        trigger?.OnPointerDown(new PointerEventData(EventSystem.current));
+        EventSystem.current?.SetSelectedGameObject(null); // the press takes the focus from a text field, as in Unity
+        go.GetComponentInChildren<Button>().onClick.Invoke();
+        trigger?.OnPointerUp(new PointerEventData(EventSystem.current));
         Frame();
     }
 

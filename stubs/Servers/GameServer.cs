@@ -164,6 +164,7 @@ namespace Servers
             }
             SendTo(others, JoinRoomOf(client));
             SendMapPlayersCounter(room);
+            SendRoomObjects(client);
         }
 
         private void LeaveRoom(GameConnection client)
