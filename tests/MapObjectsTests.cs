@@ -10,7 +10,6 @@ using Object = UnityEngine.Object;
 // The player is placed by its position, as walking does; the game time runs with frames where no reply is awaited.
 public class MapObjectsTests
 {
-    private const string ActionButton = "click UIMapElementActionButton(Clone)";
 
     private static void Park(Play play, float x, float y)
     {
@@ -42,6 +41,8 @@ public class MapObjectsTests
 
     private static T Find<T>() where T : Object => Object.FindFirstObjectByType<T>();
 
+    private static string ActionButtonOf<T>() where T : Component => "click " + Find<T>().name + "Action";
+
     private static void SendToRoom(Play play, object data) => play.Host.Servers.Game.SendToRoom("Map_0_0", data);
 
     [Fact]
@@ -49,7 +50,7 @@ public class MapObjectsTests
     {
         using Play play = new Play("player");
         Park(play, 1.5f, 0f);
-        play.Do(ActionButton);
+        play.Do(ActionButtonOf<InteractiveNaturalResource>());
         Frames(play, 5);
         Assert.True(play.Until(() => Count(56) == 1));
         Assert.Contains("You won 1 x Iron Rock", play.Seen);
@@ -62,7 +63,7 @@ public class MapObjectsTests
     {
         using Play play = new Play("player");
         Park(play, 1.5f, 0f);
-        play.Do(ActionButton);
+        play.Do(ActionButtonOf<InteractiveNaturalResource>());
         Assert.True(play.Until(() => Logged(play, "Received {\"type\":\"STCCharacterStartHarvestingResource\"")));
         Park(play, 2.5f, 0f);
         Assert.True(play.Sent("CTSCharacterCancelHarvestingResource"));
@@ -96,12 +97,12 @@ public class MapObjectsTests
         PlayerPlant plot = Find<PlayerPlant>();
         Assert.Equal(1f, plot.GetGrowthProgress());
         Park(play, -1.5f, 0f);
-        play.Do(ActionButton);
+        play.Do(ActionButtonOf<PlayerPlant>());
         Assert.True(play.Until(() => Count(11) == 2));
         Assert.Contains("You won 2 x Green Leaf", play.Seen);
         Assert.Equal(0f, plot.GetGrowthProgress());
 
-        play.Do(ActionButton);
+        play.Do(ActionButtonOf<PlayerPlant>());
         Assert.False(PanelSeedSelection.Instance.IsHidden());
         play.Do("click goItemsCellsContainer/UIInventoryItem(Clone)");
         Assert.True(PanelSeedSelection.Instance.IsHidden());
@@ -117,7 +118,7 @@ public class MapObjectsTests
         SendToRoom(play, new STCSendInfoRoom_InteractiveDecors { InteractiveDecors = new STCDecors_PlantSeedOnInteractiveDecor[0] });
         Assert.True(play.Until(() => plot.GetGrowthProgress() == 0));
         Park(play, -1.5f, 0f);
-        play.Do(ActionButton);
+        play.Do(ActionButtonOf<PlayerPlant>());
         Assert.False(CanvasInterface.Instance.panelLogin.IsHidden());
         Assert.True(PanelSeedSelection.Instance.IsHidden());
         Assert.False(play.Sent("CTSDecors_PlantSeedItemOnInteractiveDecor"));
@@ -336,7 +337,7 @@ public class MapObjectsTests
         GameObject chest = Find<InteractivePublicChest>().gameObject;
         Park(play, 3f, 0f);
         Assert.True(play.Until(() => UIMapElementActionButton.FindOrCreate(chest)));
-        play.Do(ActionButton);
+        play.Do(ActionButtonOf<InteractivePublicChest>());
         Assert.True(play.Until(() => Count(3) == 2 && Count(15) == 13));
         Assert.Contains("You won 3 x Wood", play.Seen);
         play.Do("wait 0.1");
