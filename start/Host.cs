@@ -89,6 +89,7 @@ public class Host : IDisposable
                 Frame();
                 break;
             case "click":
+                EventSystem.current?.SetSelectedGameObject(Require(rest)); // as a click selects what it presses
                 Require(rest).GetComponentInChildren<Button>().onClick.Invoke();
                 Frame();
                 break;

@@ -157,7 +157,7 @@ public sealed class Other : IDisposable
                 }
             }
         }
-        catch (AggregateException)
+        catch (Exception e) when (e is AggregateException || e is ObjectDisposedException) // closed while receiving, or before
         {
         }
     }
