@@ -176,11 +176,12 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 
 			if (bucket != null)
 			{
-				Engine.GetAccount().RemoveInventoryItemFrontendOnly(EnumRessourcesSpriteId.BUCKET_EMPTY, bucket.quantity);
+				int quantity = bucket.quantity; // read before the removal, which may empty this entry
+				Engine.GetAccount().RemoveInventoryItemFrontendOnly(EnumRessourcesSpriteId.BUCKET_EMPTY, quantity);
 				Engine.GetAccount().AddInventoryResourceItemFrontendOnly(new SkChestGain[]
 				{
 					new SkChestGain()
-					{ Type = "resource", Value = ((int)EnumRessourcesSpriteId.BUCKET_FULL).ToString(), Quantity = bucket.quantity }
+					{ Type = "resource", Value = ((int)EnumRessourcesSpriteId.BUCKET_FULL).ToString(), Quantity = quantity }
 				});
 
 				AudioManager.Instance.PlaySfx(EnumSfx.WATER_SPLASH, loop, force);
