@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+[RequireComponent(typeof(Button))]
 public class ButtonTouchMainAction : MonoBehaviour
 {
     public static ButtonTouchMainAction Instance;

@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+[RequireComponent(typeof(Button), typeof(Text))]
 public class ButtonTouchNearestPlayer : MonoBehaviour
 {
     public static ButtonTouchNearestPlayer Instance;

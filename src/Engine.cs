@@ -54,9 +54,22 @@ public class Engine : MonoBehaviour
         On<RaAccountLoadResult>(LoadAccount);
         On<STCJoinRoom>(JoinRoom);
         On<STCLeaveRoom>(message => RemoveCharacter(message.Username));
-        On<STCSendRoomMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM));
+        On<STCSendRoomMessage>(message =>
+        {
+            CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.ROOM);
+            CharacterContainer.Find(message.From)?.ShowBubble(message.Message);
+        });
         On<STCSendGlobalMessage>(message => CanvasInterface.Instance.AddCanalMessage("<b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.GLOBAL));
         On<STCSendPrivateMessage>(message => CanvasInterface.Instance.AddCanalMessage("From <b>" + message.From + "</b>: " + message.Message, EnumCanalMessageType.PRIVATE_MESSAGE));
+        On<STCUpdatePosition>(message => CharacterContainer.Find(message.Username)?.UpdatePosition(message));
+        On<STCSendSequencePositions>(message => CharacterContainer.Find(message.Username)?.AddSequencePositions(message.Sequence));
+        On<STCThrowBall>(message => CharacterContainer.Find(message.Username)?.ThrowBall(message));
+        On<STCSendPlayerSmiley>(message => CharacterContainer.Find(message.From)?.ShowEmoji(message.IndexSmiley));
+        On<STCSetPosture>(message => CharacterContainer.Find(message.Playername)?.SetPosture(message.PostureId));
+        On<STCApplyEffect>(message => CharacterContainer.Find(message.To)?.ApplyEffect(message));
+        On<STCSendSkinConfigUpdate>(message => CharacterContainer.Find(message.Playername)?.UpdateSkinConfig(message.SkinConfig));
+        On<STCWritingRoomMessage>(message => CharacterContainer.Find(message.From)?.SetIsWriting(message.IsWriting));
+        On<STCBuyAndPlaceCraftableItem>(message => Instantiate(RessourcesManager.Main.BombPrefab).GetComponent<CraftableItemPosableBomb>().transform.position = new Vector3(message.Position.X, message.Position.Y, 0));
     }
 
     private void Start()
@@ -251,6 +264,11 @@ public class Engine : MonoBehaviour
         bool isMine = account.playername == null || join.Username == account.playername;
         if (isMine)
         {
+            // the login or a new room: the server sends everyone in the room again (the guest's character goes)
+            foreach (CharacterContainer previous in FindObjectsByType<CharacterContainer>().Where(previous => !previous.isNPC))
+            {
+                RemoveCharacter(previous.username);
+            }
             account.playername = join.Username;
             account.role = (EnumUserRole)join.Role;
             account.money = join.Money;
@@ -279,6 +297,8 @@ public class Engine : MonoBehaviour
         {
             CharacterContainer.Mine = character;
         }
+        character.Setup(join);
+        PanelPlayersList.Instance?.Refresh();
     }
 
     private static void RemoveCharacter(string username)
@@ -286,7 +306,9 @@ public class Engine : MonoBehaviour
         CharacterContainer character = CharacterContainer.Find(username);
         if (character)
         {
+            character.gameObject.SetActive(false); // gone from the room at once, destroyed at the frame's end
             Destroy(character.gameObject);
+            PanelPlayersList.Instance?.Refresh();
         }
     }
 

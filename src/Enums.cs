@@ -209,6 +209,7 @@ public class LayerManager
     {
         Default = 0,
         Passover = 8,
-        Spawner = 9
+        Spawner = 9,
+        Ground = 10 // the map's floor and sides
     }
 }

@@ -208,6 +208,13 @@ using Newtonsoft.Json.Linq;
 	public SequencePosition[] Sequence;
 }
 
+[Serializable] public class STCSendSequencePositions
+{
+	// FROM SERVER TO CLIENT GROUP
+	public string Username;
+	public SequencePosition[] Sequence;
+}
+
 [Serializable] public class STCAddXP
 {
 	// FROM SERVER TO CLIENT

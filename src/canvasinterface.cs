@@ -295,6 +295,7 @@ public class CanvasInterface : MonoBehaviour
 
     public void startJoysticksAnimation () 
     {
+        StartCoroutine(IEAnimationJoysticks());
     }
 
     IEnumerator IEAnimationJoysticks()

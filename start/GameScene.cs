@@ -18,6 +18,7 @@ public static class GameScene
     // The panels and managers that the code reaches through their Instance or Main, each on its own object.
     private static readonly Type[] CanvasPanels =
     {
+        typeof(ButtonTouchMainAction), typeof(ButtonTouchNearestPlayer),
         typeof(PanelUIGame), typeof(PanelMenu), typeof(PanelWardrobe), typeof(PanelWorldMap), typeof(PanelQuests),
         typeof(PanelTooltip), typeof(PanelCraftingTable), typeof(PanelMerchant), typeof(PanelPetManager), typeof(PanelRPCMessage),
         typeof(PanelSmileys), typeof(PanelPlayersList), typeof(PanelExchangePlayers), typeof(PanelGameSentenceAlert),
@@ -58,10 +59,22 @@ public static class GameScene
         camera.AddComponent<PixelPerfectCamera>();
         camera.AddComponent<Camera2DMaxAreaView>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
+        // The map's floor and sides, on the layer that the characters stand on.
+        GameObject ground = new GameObject("Ground");
+        ground.layer = (int)LayerManager.SpecialLayers.Ground;
+        float width = CommonSettings.MAP_X_SIZE_FLOAT, height = CommonSettings.MAP_Y_SIZE_FLOAT;
+        foreach (float[] box in new[] { new[] { 0, 0.5f - height / 2, width, 1 }, new[] { -0.5f - width / 2, 0, 1, height }, new[] { 0.5f + width / 2, 0, 1, height } })
+        {
+            BoxCollider2D side = ground.AddComponent<BoxCollider2D>();
+            side.offset = new Vector2(box[0], box[1]);
+            side.size = new Vector2(box[2], box[3]);
+        }
         foreach (Type manager in Managers)
         {
             new GameObject(manager.Name).AddComponent(manager);
         }
+        // The scene's emoji sprites: plain stand-ins, the art is not here.
+        RessourcesManager.Main.spritesEmojis.AddRange(Enumerable.Range(0, 8).Select(i => Sprite.Create(null, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f))));
         new GameObject("Engine").AddComponent<Engine>();
         GameObject loading = new GameObject("CanvasLoading");
         loading.AddComponent<Canvas>();

@@ -65,6 +65,9 @@ public class VariableJoystick : Joystick
     private JoystickType joystickType = JoystickType.Fixed;
 
     public void SetMode(JoystickType type) => joystickType = type;
+
+    // Stand-in only: the mode SetMode set.
+    public JoystickType Mode => joystickType;
 }
 
 // Stand-in for the pixel-perfect camera component (global namespace): holds its settings, renders nothing.
