@@ -89,7 +89,7 @@ public class Host : IDisposable
                 Frame();
                 break;
             case "click":
-                EventSystem.current?.SetSelectedGameObject(Require(rest)); // as a click selects what it presses
+                EventSystem.current?.SetSelectedGameObject(null); // a click takes the focus from the input fields
                 Require(rest).GetComponentInChildren<Button>().onClick.Invoke();
                 Frame();
                 break;
@@ -174,7 +174,8 @@ public class Host : IDisposable
     private void Show(GameObject go)
     {
         CanvasGroup group = go.GetComponent<CanvasGroup>();
-        screen.WriteLine("[" + go.name + "]" + (go.activeInHierarchy ? "" : " (inactive)") + (group != null && group.alpha == 0 ? " (hidden)" : ""));
+        screen.WriteLine("[" + go.name + "]" + (go.activeInHierarchy ? "" : " (inactive)") + (group != null && group.alpha == 0 ? " (hidden)" : "")
+            + (go.GetComponents<Collider2D>().Length > 0 ? " at " + go.transform.position : "")); // a body in the map: where it is
         foreach (Text text in go.GetComponentsInChildren<Text>(true))
         {
             screen.WriteLine("  " + text.name + ": " + text.text);
