@@ -36,6 +36,7 @@ public class CharacterContainer : MonoBehaviour
     private readonly Queue<Vector3> replayPositions = new Queue<Vector3>();
     private Vector3 lastSnapshot;
     private float nextSnapshotTime;
+    private bool isMoving;
 
     public static CharacterContainer Find(string playername)
     {
@@ -116,8 +117,14 @@ public class CharacterContainer : MonoBehaviour
             if (transform.position != lastSnapshot)
             {
                 AddSnapshotSequencePositionToQueue();
+                isMoving = true;
             }
-            if (sequence.Count >= SEQUENCE_LENGTH || transform.position == lastSnapshot)
+            else if (isMoving)
+            {
+                isMoving = false;
+                SendPosition(); // it stopped: its last moves, and where it rests
+            }
+            if (sequence.Count >= SEQUENCE_LENGTH)
             {
                 SendSequence();
             }

@@ -55,6 +55,9 @@ public class CharacterTests
         Assert.True(mine.position.x < 0);
         Assert.False(mine.GetComponent<PlatformerCharacter2DCustom>().IsFacingRight);
         Assert.Equal(-1, mine.Find("Skin").localScale.x);
+        Run(play, 0.2f);
+        using Other later = new Other(play.Host.Servers, null); // joins after the walk: finds Mine where it rests
+        Assert.Equal(mine.position.x, (float)later.Wait(m => (string)m["type"] == "STCJoinRoom" && (string)m["data"]["Username"] == Engine.GetAccount().playername)["data"]["X"], 2);
 
         float x = mine.position.x;
         play.Do("type Canvas/goInputMessage hello", "hold RightArrow");
