@@ -39,14 +39,6 @@ public class CharacterContainer : MonoBehaviour
     private bool isMoving;
 
     /// <summary>A merchant NPC (one with items for sale) opens its shop from the action button near it.</summary>
-    private void Update()
-    {
-        if (isNPC && CommonSettings.GetNPCMerchantItemsForSale(username).Count > 0)
-        {
-            Engine.DisplayActionButtonIfNearby(gameObject, transform, 1f, true, TryOpenMerchant);
-        }
-    }
-
     private bool TryOpenMerchant()
     {
         PanelMerchant.Main.OpenShowAndSetup(gameObject, CommonSettings.GetNPCMerchantItemsForSale(username));
@@ -121,6 +113,10 @@ public class CharacterContainer : MonoBehaviour
 
     private void Update()
     {
+        if (isNPC && CommonSettings.GetNPCMerchantItemsForSale(username).Count > 0)
+        {
+            Engine.DisplayActionButtonIfNearby(gameObject, transform, 1f, true, TryOpenMerchant);
+        }
         if (!IsMine())
         {
             Replay();
@@ -160,7 +156,11 @@ public class CharacterContainer : MonoBehaviour
     /// <summary>A click on a player's character opens its profile.</summary>
     private void OnMouseUpAsButton()
     {
-        if (!isNPC)
+        if (isNPC)
+        {
+            PanelRPCMessage.Instance.ShowCurrentQuestsListNPC(username);
+        }
+        else
         {
             CanvasInterface.Instance.panelCharacterProfil.ShowProfile(username);
         }
@@ -421,6 +421,4 @@ public class CharacterContainer : MonoBehaviour
             replayPositions.Dequeue();
         }
     }
-
-    private void OnMouseUpAsButton() { if (isNPC) PanelRPCMessage.Instance.ShowCurrentQuestsListNPC(username); }
 }

@@ -21,7 +21,7 @@ public partial class Engine
         On<STCSendInfoRoom_StickyDecoration>(m => StickyDecorationPrefab.CreateStickyDecoration(m.idsid, m.spriteId, m.x, m.y, m.createdBy, m.rotation, ParseDate(m.createdAt)));
         On<STCCharacterPlaceStickyDecoration>(m => StickyDecorationPrefab.CreateStickyDecoration(null, m.spriteId, m.x, m.y, m.username, m.rotation, ParseDate(m.createdAt)));
         On<STCCharacterRemoveStickyDecoration>(m => StickyDecorationPrefab.RemoveStickyDecoration(m.idsid));
-        On<STCSendInfoRoom_WildPets>(m => PetContainer.Instantiate(m).SetOwner(null)); // the server's pets are wild
+        On<STCSendInfoRoom_WildPets>(SetWildPet);
         On<STCPetAttackAction>(m => PetContainer.Find(m.DbID)?.ThrowBallAnim(m));
         On<STCSendPetGotHit>(PetGotHit);
         On<STCFeedPet>(m => PetContainer.Find(int.Parse(m.petId))?.ApplyFeedServer(m));
@@ -37,6 +37,17 @@ public partial class Engine
     /// The room's objects and players shown so far go, made inactive at once so that the new room's state finds
     /// none of them.
     /// </summary>
+    /// <summary>The server's pets are wild: they have no owner (the prefab's owner slot, if it holds one, goes).</summary>
+    private static void SetWildPet(STCSendInfoRoom_WildPets data)
+    {
+        PetContainer pet = PetContainer.Instantiate(data);
+        if (pet.owner)
+        {
+            Destroy(pet.owner.gameObject);
+        }
+        pet.SetOwner(null);
+    }
+
     private static void ClearRoomObjects()
     {
         Component[] shown = FindObjectsByType<PetContainer>().Where(pet => pet.IsWild()).Cast<Component>()

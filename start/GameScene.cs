@@ -32,6 +32,18 @@ public static class GameScene
         typeof(ClothesManager), typeof(AndroidCustomNotificationsManager), typeof(PlayInAppReview)
     };
 
+    /// <summary>An NPC of the map: it stands where it is placed, and players walk through it.</summary>
+    private static void Npc(string name, float x)
+    {
+        GameObject npc = new GameObject(name);
+        npc.transform.position = new Vector3(x, 0, 0);
+        npc.AddComponent<BoxCollider2D>().isTrigger = true;
+        CharacterContainer character = npc.AddComponent<CharacterContainer>();
+        character.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+        character.username = name;
+        character.isNPC = true;
+    }
+
     public static void Register()
     {
         SceneManager.BuildScenes.Clear();
@@ -78,13 +90,10 @@ public static class GameScene
             (EnumClothType.TSHIRT, 17), (EnumClothType.LEFT_GLOVE, 7), (EnumClothType.PANTS, 12), (EnumClothType.LEFT_SHOE, 8), (EnumClothType.TATTOO_FACE, 4) }
             .Select(t => new ClothTypeSetting { ClothType = t.Item1, clothes = Enumerable.Range(0, t.Item2).Select(i => Sprite.Create(null, new Rect(0, 0, 32, 32), Vector2.zero)).ToList() }).ToList();
         // A quest NPC of the map.
-        GameObject npc = new GameObject("Nova");
-        npc.transform.position = new Vector3(3, 0, 0);
-        npc.AddComponent<BoxCollider2D>().isTrigger = true;
-        CharacterContainer npcCharacter = npc.AddComponent<CharacterContainer>();
-        npcCharacter.username = "Nova";
-        npcCharacter.isNPC = true;
+        Npc("Nova", 3);
         new GameObject("InventoryItemsManager").AddComponent<InventoryItemsManager>();
+        // The character prefab holds nothing: CharacterContainer adds what a character carries.
+        RessourcesManager.Main.CharacterContainerPrefab = new GameObject("CharacterContainerPrefab");
         // The scene's emoji sprites: plain stand-ins, the art is not here.
         RessourcesManager.Main.spritesEmojis.AddRange(Enumerable.Range(0, 8).Select(i => Sprite.Create(null, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f))));
         new GameObject("Engine").AddComponent<Engine>();
@@ -105,10 +114,7 @@ public static class GameScene
         GameObject craftTable = new GameObject("CraftTable");
         craftTable.transform.position = new Vector3(0.3f, 0, 0);
         craftTable.AddComponent<InteractiveCraftTable>().craftingTableType = CraftingTableType.AlchemyTable;
-        CharacterContainer merchant = new GameObject("Kiro").AddComponent<CharacterContainer>();
-        merchant.transform.position = new Vector3(-0.5f, 0, 0);
-        merchant.username = "Kiro";
-        merchant.isNPC = true;
+        Npc("Kiro", -0.5f);
         // A scene's references: the canvas's panel objects are the panels themselves.
         canvasInterface.goPanelLogin = canvasInterface.panelLogin.gameObject;
         canvasInterface.goPanelButtonsGuest = canvasInterface.panelButtonsGuest.gameObject;

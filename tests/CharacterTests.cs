@@ -163,7 +163,7 @@ public class CharacterTests
     public void J36_APlacedBombPushesMineAway()
     {
         using Play play = new Play();
-        using Other other = play.Join();
+        using Other other = play.Join("admin");
         Transform mine = Landed(play);
         float x = mine.position.x;
         other.Send(new CTSBuyAndPlaceCraftableItem { Position = new SPosition { X = x + 1, Y = mine.position.y }, Type = "bomb" });
@@ -300,8 +300,7 @@ public class CharacterTests
         Assert.Single(Engine.GetAccount().Effects);
 
         CharacterContainer theirs = CharacterContainer.Find(other.Name);
-        Sprite hat = Sprite.Create(null, new Rect(0, 0, 1, 1), Vector2.zero);
-        ClothesManager.Main.clothesTypes.Add(new ClothTypeSetting { ClothType = EnumClothType.HAT, clothes = new List<Sprite> { null, hat } });
+        Sprite hat = ClothesManager.Main.getClothSpriteById(EnumClothType.HAT, 1);
         other.Send(new CTSSendSkinConfigUpdate { SkinConfig = new SkSkinConfig { hatId = 1, skinColor = "#FF0000" } });
         Assert.True(play.Until(() => BodyColor(theirs) == Color.red));
         Assert.Contains(theirs.GetComponentsInChildren<SpriteRenderer>(), part => part.sprite == hat);
@@ -325,10 +324,10 @@ public class CharacterTests
     {
         using Play play = new Play("player");
         Text list = PanelPlayersList.Instance.goPlayersListText.GetComponent<Text>();
-        Assert.Equal("player\n", list.text);
+        Assert.Equal(new[] { "Kiro", "Nova", "player" }, list.text.Split('\n', System.StringSplitOptions.RemoveEmptyEntries).OrderBy(name => name)); // the map's NPCs too
         Other other = play.Join("player2");
         Assert.Contains("player2", list.text);
         other.Dispose();
-        Assert.True(play.Until(() => list.text == "player\n"));
+        Assert.True(play.Until(() => !list.text.Contains("player2")));
     }
 }
