@@ -374,6 +374,6 @@ public class MapObjectsTests
         play.Do("click goMainButtonAdaptableSize");
         Assert.True(jail.IsHidden());
         Assert.True(play.Until(() => Engine.GetAccount().roomName == "Map_-2_0" && CharacterContainer.Mine));
-        Assert.Equal(new Vector3(7.106f, 0.714f, 0), CharacterContainer.Mine.transform.position);
+        Assert.Equal(7.106f, CharacterContainer.Mine.transform.position.x, 2); // then it falls to the floor
     }
 }
