@@ -24,6 +24,7 @@ public class CharacterContainer : MonoBehaviour
 
     public string username;
     public bool isNPC;
+    public string ColorEventTeam;
     public GameObject goShadow;
     public GameObject goWriting;
 
@@ -91,6 +92,7 @@ public class CharacterContainer : MonoBehaviour
     public void Setup(STCJoinRoom join)
     {
         username = join.Username;
+        ColorEventTeam = join.ColorEventTeam;
         lastSnapshot = transform.position;
         AddAbove(RessourcesManager.Main.UICharacterPlayername, -2 * HALF_HEIGHT).GetComponentInChildren<Text>().text = username;
         UpdateSide(join.IsRight);

@@ -102,6 +102,13 @@ public partial class Engine : MonoBehaviour
         On<STCApplyEffect>(message => CharacterContainer.Find(message.To)?.ApplyEffect(message));
         On<STCSendSkinConfigUpdate>(message => CharacterContainer.Find(message.Playername)?.UpdateSkinConfig(message.SkinConfig));
         On<STCWritingRoomMessage>(message => CharacterContainer.Find(message.From)?.SetIsWriting(message.IsWriting));
+        On<STCSendStaffMessage>(message => CanvasInterface.Instance.AddCanalMessage(string.Format(Translate.Get("[Staff] {0}: {1}"), message.From, message.Message), EnumCanalMessageType.SYSTEM));
+        On<STCSetPlayerTeam>(SetPlayerTeam);
+        On<STCStartEvent>(message => ShowEvent(message.Name, message.DurationMinutes * 60, DateTime.Now, "The event {0} starts!"));
+        On<STCEndEvent>(message => ShowEvent(message.Name, 0, DateTime.Now.AddSeconds(-1), "The event {0} is finished!"));
+        On<STCScoreEvent>(message => CanvasInterface.Instance.AddCanalMessage(string.Format(Translate.Get("Score of the event: {0}"), message.DataScore), EnumCanalMessageType.INFO_GAME));
+        On<STCAddPointsEvent>(message => CanvasInterface.Instance.AddCanalMessage(string.Format(Translate.Get("{0} points for the team {1} ({2} in all)"), message.AddedPoints, message.TeamColor, message.TotalPoints), EnumCanalMessageType.INFO_GAME));
+        On<STCMuteCommand>(message => CanvasInterface.Instance.AddCanalMessage(string.Format(Translate.Get("You are muted for {0} seconds by {1}"), message.TimeSeconds, message.From), EnumCanalMessageType.SYSTEM));
     }
 
     private void Start()
@@ -398,6 +405,28 @@ public partial class Engine : MonoBehaviour
                 bomb.AddComponent<CraftableItemPosableBomb>();
             }
         }
+    }
+
+    /// <summary>The account's and the character's team.</summary>
+    private void SetPlayerTeam(STCSetPlayerTeam message)
+    {
+        if (message.To == account.playername)
+        {
+            account.ColorEventTeam = message.ColorTeam;
+        }
+        CharacterContainer character = CharacterContainer.Find(message.To);
+        if (character)
+        {
+            character.ColorEventTeam = message.ColorTeam;
+        }
+        CanvasInterface.Instance.AddCanalMessage(string.Format(Translate.Get("{0} joins the team {1}"), message.To, message.ColorTeam), EnumCanalMessageType.INFO_GAME);
+    }
+
+    /// <summary>An event started or ended by the staff: a line in the chat log, and the event banner.</summary>
+    private void ShowEvent(string name, int durationSeconds, DateTime start, string line)
+    {
+        CanvasInterface.Instance.AddCanalMessage(string.Format(Translate.Get(line), name), EnumCanalMessageType.INFO_GAME);
+        CanvasInterface.Instance.RefreshGameEventInfoContainer(new RaNextGameEventSettings { startDateTimeStringISO8601 = start.ToString("o"), title_en = name, title_fr = name, durationSeconds = durationSeconds });
     }
 
     private void SetMapPlayersCounter(SkMapPlayersCounter counter)

@@ -567,6 +567,13 @@ public class STCModuleQuests_UpdatePlayerQuestsProgress
 	public string From;
 }
 
+[Serializable] public class STCStartEvent
+{
+	public string Name;
+	public int DurationMinutes;
+	public string From;
+}
+
 [Serializable] public class STCScoreEvent
 {
 	public string Name;

@@ -47,6 +47,7 @@ namespace Servers
 
         private readonly Dictionary<string, Rule> rules;
         private readonly Dictionary<string, int> teamPoints = new Dictionary<string, int>();
+        private string eventName; // the event the staff started last
 
         private Dictionary<string, Rule> CreateRules()
         {
@@ -79,7 +80,9 @@ namespace Servers
                 ["CTSSendPetGotHit"] = new Rule { Fix = PetGotHit },
                 ["CTSFeedPet"] = new Rule { Fix = FeedPet },
                 ["CTSRoomServerPrefabPlayerInteract"] = new Rule { Fix = TakeGift },
-                ["CTSScoreEvent"] = new Rule { Route = Route.Self },
+                ["CTSStartEvent"] = new Rule { Fix = r => eventName = ((STCStartEvent)r.Stc).Name },
+                ["CTSEndEvent"] = new Rule { Fix = r => ((STCEndEvent)r.Stc).Name ??= eventName },
+                ["CTSScoreEvent"] = new Rule { Route = Route.Self, Fix = r => ((STCScoreEvent)r.Stc).DataScore = JObject.FromObject(teamPoints).ToString(Newtonsoft.Json.Formatting.None) },
                 ["CTSModuleQuests_UpdatePlayerQuestFinished"] = new Rule
                 {
                     Route = Route.Self,
