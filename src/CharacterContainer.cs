@@ -268,7 +268,8 @@ public class CharacterContainer : MonoBehaviour
         switch (effect.EffectType)
         {
             case ApplyEffectType.SET_COLOR:
-                skinManager.ApplyGlobalTempColor(UtilsUnity.HexToColor(effect.stringValue));
+                ColorUtility.TryParseHtmlString(effect.stringValue, out Color color); // a colour name or code, as /color takes
+                skinManager.ApplyGlobalTempColor(color);
                 break;
             case ApplyEffectType.SET_SIZE:
                 skinManager.ApplyIndependantScaleClips(effect.floatValue);

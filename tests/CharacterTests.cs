@@ -330,4 +330,12 @@ public class CharacterTests
         other.Dispose();
         Assert.True(play.Until(() => !list.text.Contains("player2")));
     }
+
+    [Fact]
+    public void J26_AColourGivenByItsNameColoursTheCharacter()
+    {
+        using Play play = new Play("modo");
+        play.Do("say /color");
+        Assert.True(play.Until(() => BodyColor(CharacterContainer.Mine) == Color.red));
+    }
 }

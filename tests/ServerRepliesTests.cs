@@ -54,6 +54,6 @@ public class ServerRepliesTests
         using Play play = new Play();
         Dictionary<string, Action<string>> handlers = (Dictionary<string, Action<string>>)typeof(Engine).GetField("handlers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Engine.Main);
         IEnumerable<string> messages = typeof(Engine).Assembly.GetTypes().Where(type => type.Name.StartsWith("STC")).Select(type => type.Name);
-        Assert.Empty(messages.Where(message => !handlers.ContainsKey(message)));
+        Assert.DoesNotContain(messages, message => !handlers.ContainsKey(message));
     }
 }

@@ -273,6 +273,42 @@ namespace UnityEngine
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
+    // Unity's HTML colour parser: "#RGB", "#RRGGBB", "#RRGGBBAA" or a colour name.
+    public static class ColorUtility
+    {
+        private static readonly Dictionary<string, string> names = new Dictionary<string, string>
+        {
+            ["red"] = "#FF0000", ["cyan"] = "#00FFFF", ["blue"] = "#0000FF", ["darkblue"] = "#0000A0", ["lightblue"] = "#ADD8E6",
+            ["purple"] = "#800080", ["yellow"] = "#FFFF00", ["lime"] = "#00FF00", ["fuchsia"] = "#FF00FF", ["white"] = "#FFFFFF",
+            ["silver"] = "#C0C0C0", ["grey"] = "#808080", ["black"] = "#000000", ["orange"] = "#FFA500", ["brown"] = "#A52A2A",
+            ["maroon"] = "#800000", ["green"] = "#008000", ["olive"] = "#808000", ["navy"] = "#000080", ["teal"] = "#008080",
+            ["aqua"] = "#00FFFF", ["magenta"] = "#FF00FF"
+        };
+
+        public static bool TryParseHtmlString(string htmlString, out Color color)
+        {
+            color = new Color(1f, 1f, 1f, 1f);
+            string hex = names.TryGetValue(htmlString?.ToLowerInvariant() ?? "", out string named) ? named : htmlString;
+            if (hex == null || !hex.StartsWith("#") || !uint.TryParse(hex.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint value))
+            {
+                return false;
+            }
+            switch (hex.Length)
+            {
+                case 4:
+                    color = new Color((value >> 8 & 0xF) / 15f, (value >> 4 & 0xF) / 15f, (value & 0xF) / 15f, 1f);
+                    return true;
+                case 7:
+                    color = new Color((value >> 16 & 0xFF) / 255f, (value >> 8 & 0xFF) / 255f, (value & 0xFF) / 255f, 1f);
+                    return true;
+                case 9:
+                    color = new Color((value >> 24 & 0xFF) / 255f, (value >> 16 & 0xFF) / 255f, (value >> 8 & 0xFF) / 255f, (value & 0xFF) / 255f);
+                    return true;
+            }
+            return false;
+        }
+    }
+
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
