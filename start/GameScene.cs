@@ -145,11 +145,17 @@ public static class GameScene
         ornamentArea.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-1.5f, -1f), new Vector2(1.5f, -1f), new Vector2(1.5f, 1f), new Vector2(-1.5f, 1f) };
         ornamentArea.GetComponent<PolygonCollider2D>().isTrigger = true;
         ornamentArea.AddComponent<StickyDecorationCollider>();
-        GameObject jail = MapObject("Jail", 7.106f, -1.214f);
+        // The jail: a cell from the floor up to a ledge, where /jail puts a player (7.106, -1.214); the release
+        // point (7.106, 0.714) is on the ledge. The ground check finds it, so it is on the characters' ground layer.
+        GameObject jail = MapObject("Jail", 7.106f, -2.35f);
         jail.tag = "Jail";
+        jail.layer = (int)LayerManager.SpecialLayers.Ground;
         BoxCollider2D jailCell = jail.AddComponent<BoxCollider2D>();
-        jailCell.size = new Vector2(2f, 1f);
+        jailCell.size = new Vector2(2f, 4.1f);
         jailCell.isTrigger = true;
+        GameObject ledge = MapObject("JailLedge", 7.106f, -0.1f);
+        ledge.layer = (int)LayerManager.SpecialLayers.Ground;
+        ledge.AddComponent<BoxCollider2D>().size = new Vector2(2.4f, 0.4f);
     }
 
     private static GameObject MapObject(string name, float x, float y)

@@ -358,9 +358,10 @@ public class MapObjectsTests
     [Fact]
     public void J85_J86_TheJailCountsDownThenReleases()
     {
-        using Play play = new Play("player");
+        using Play play = new Play("modo");
         PanelSpecialMapInfo jail = CanvasInterface.Instance.panelSpecialMapInfo;
-        jail.DisplayJail(); // what the character does on entering the "Jail" zone
+        play.Do("say /jail modo");
+        Assert.True(play.Until(() => !jail.IsHidden()));
         play.Do("show panelSpecialMapInfo");
         Assert.Contains("you must wait here for 300 seconds", play.Seen);
         Assert.False(jail.goMainButtonAdaptableSize.activeSelf);
@@ -374,6 +375,8 @@ public class MapObjectsTests
         play.Do("click goMainButtonAdaptableSize");
         Assert.True(jail.IsHidden());
         Assert.True(play.Until(() => Engine.GetAccount().roomName == "Map_-2_0" && CharacterContainer.Mine));
-        Assert.Equal(7.106f, CharacterContainer.Mine.transform.position.x, 2); // then it falls to the floor
+        Assert.Equal(7.106f, CharacterContainer.Mine.transform.position.x, 2);
+        play.Do("wait 0.5");
+        Assert.True(jail.IsHidden()); // on the ledge, out of the cell
     }
 }
