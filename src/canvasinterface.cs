@@ -901,7 +901,7 @@ public class CanvasInterface : MonoBehaviour
         int minSizeCommandsStrictly = 3;
 
         ChatCommandSettings.SetCurrentUserCommand(message);
-        commandExecuted = ChatCommandSettings.TryExecuteAnyMatchingCommand(sentence, Engine.GetAccount().role) != null;
+        commandExecuted = ChatCommandSettings.TryExecuteAnyMatchingCommand(sentence, Engine.GetAccount().role) != null || commandExecuted;
 
         EnumUserRole currentRole = Engine.GetAccount().role;
         bool isAdmin = currentRole == EnumUserRole.ADMIN;

@@ -24,8 +24,8 @@ public class StaffCommandTests
     {
         using Play play = new Play("admin");
         using Other player = play.Join("player");
-        play.Do("say /addbot Bob");
-        Assert.Equal("/addbot Bob", (string)player.Wait("STCSendRoomMessage")["data"]["Message"]);
+        play.Do("say /addbot Bob", "say plain line");
+        Assert.Equal("plain line", (string)player.Wait("STCSendRoomMessage")["data"]["Message"]); // the command is not chat
         Assert.True(play.Sent("CTSAddBotRoom"));
         play.Do("say /delbot Bob");
         Assert.True(play.Sent("CTSRemoveBotRoom"));
