@@ -316,12 +316,8 @@ public partial class Engine : MonoBehaviour
         bool isMine = account.playername == null || join.Username == account.playername;
         if (isMine)
         {
+            // the login or a new room: the server sends everyone in the room again (the guest's character goes too)
             ClearRoomObjects();
-            // the login or a new room: the server sends everyone in the room again (the guest's character goes)
-            foreach (CharacterContainer previous in FindObjectsByType<CharacterContainer>().Where(previous => !previous.isNPC))
-            {
-                RemoveCharacter(previous.username);
-            }
             account.playername = join.Username;
             account.role = (EnumUserRole)join.Role;
             account.money = join.Money;

@@ -52,7 +52,7 @@ public partial class Engine
     {
         Component[] shown = FindObjectsByType<PetContainer>().Where(pet => pet.IsWild()).Cast<Component>()
             .Concat(FindObjectsByType<RoomServerPrefab>()).Concat(FindObjectsByType<StickyDecorationPrefab>())
-            .Concat(FindObjectsByType<CharacterContainer>().Where(c => c != CharacterContainer.Mine && !c.isNPC)).ToArray();
+            .Concat(FindObjectsByType<CharacterContainer>().Where(c => !c.isNPC)).ToArray();
         foreach (Component component in shown)
         {
             component.gameObject.SetActive(false);
