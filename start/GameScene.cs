@@ -14,6 +14,8 @@ public static class GameScene
 {
     public const string GAME = "Game";
     public const string RELOAD = "#Reload";
+    /// <summary>Where a character standing on the map's floor is (its centre): the floor's top is at -4.4.</summary>
+    public const float FLOOR = -4f;
 
     // The panels and managers that the code reaches through their Instance or Main, each on its own object.
     private static readonly Type[] CanvasPanels =
@@ -32,11 +34,11 @@ public static class GameScene
         typeof(ClothesManager), typeof(AndroidCustomNotificationsManager), typeof(PlayInAppReview)
     };
 
-    /// <summary>An NPC of the map: it stands where it is placed, and players walk through it.</summary>
+    /// <summary>An NPC of the map: it stands on the floor where it is placed, and players walk through it.</summary>
     private static void Npc(string name, float x)
     {
         GameObject npc = new GameObject(name);
-        npc.transform.position = new Vector3(x, 0, 0);
+        npc.transform.position = new Vector3(x, FLOOR, 0);
         npc.AddComponent<BoxCollider2D>().isTrigger = true;
         CharacterContainer character = npc.AddComponent<CharacterContainer>();
         character.GetComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
@@ -90,7 +92,7 @@ public static class GameScene
             (EnumClothType.TSHIRT, 17), (EnumClothType.LEFT_GLOVE, 7), (EnumClothType.PANTS, 12), (EnumClothType.LEFT_SHOE, 8), (EnumClothType.TATTOO_FACE, 4) }
             .Select(t => new ClothTypeSetting { ClothType = t.Item1, clothes = Enumerable.Range(0, t.Item2).Select(i => Sprite.Create(null, new Rect(0, 0, 32, 32), Vector2.zero)).ToList() }).ToList();
         // A quest NPC of the map.
-        Npc("Nova", 3);
+        Npc("Nova", 2.25f);
         new GameObject("InventoryItemsManager").AddComponent<InventoryItemsManager>();
         // The character prefab holds nothing: CharacterContainer adds what a character carries.
         RessourcesManager.Main.CharacterContainerPrefab = new GameObject("CharacterContainerPrefab");
@@ -111,10 +113,8 @@ public static class GameScene
             go.AddComponent(panel);
         }
         // The map's crafting table and merchant NPC, on either side of the spawn (0, 0).
-        GameObject craftTable = new GameObject("CraftTable");
-        craftTable.transform.position = new Vector3(0.3f, 0, 0);
-        craftTable.AddComponent<InteractiveCraftTable>().craftingTableType = CraftingTableType.AlchemyTable;
-        Npc("Kiro", -0.5f);
+        MapObject("CraftTable", 1.5f, FLOOR).AddComponent<InteractiveCraftTable>().craftingTableType = CraftingTableType.AlchemyTable;
+        Npc("Kiro", -1.5f);
         // A scene's references: the canvas's panel objects are the panels themselves.
         canvasInterface.goPanelLogin = canvasInterface.panelLogin.gameObject;
         canvasInterface.goPanelButtonsGuest = canvasInterface.panelButtonsGuest.gameObject;
@@ -124,9 +124,9 @@ public static class GameScene
     }
 
     /// <summary>
-    /// One of each object a map holds, near the spawn (0,0) but apart: a plot, a natural resource (Iron Rock), the
-    /// public chest, an ornament area and a jail zone (around the jail point of /jail, the release point above it).
-    /// The wild pets and the gifts come from the server.
+    /// One of each object a map holds, on the floor under the spawn (0,0) but apart: a plot, a natural resource (Iron Rock),
+    /// the public chest, a paint bucket, bouncy ground, water, a platform to drop through, an ornament area and a jail
+    /// zone (around the jail point of /jail, the release point above it). The wild pets and the gifts come from the server.
     /// </summary>
     private static void BuildMapObjects()
     {
@@ -135,11 +135,21 @@ public static class GameScene
             ResourcesSpriteId = seed,
             Steps = Enumerable.Range(0, 4).Select(step => new PlantStepSetting()).ToList()
         }).ToList();
-        GameObject plot = MapObject("PlayerPlant", -1.5f, 0f);
+        GameObject plot = MapObject("PlayerPlant", -3f, FLOOR);
         plot.AddComponent<PlayerPlant>().GetComponent<InteractiveDecorSID>().IDSID = "PLOT_0";
         plot.AddComponent<BoxCollider2D>().isTrigger = true;
-        MapObject("NaturalResource", 1.5f, 0f).AddComponent<InteractiveNaturalResource>().resourceGainSpriteId = (EnumRessourcesSpriteId)56;
-        MapObject("PublicChest", 3f, 0f).AddComponent<InteractivePublicChest>();
+        MapObject("NaturalResource", 3f, FLOOR).AddComponent<InteractiveNaturalResource>().resourceGainSpriteId = (EnumRessourcesSpriteId)56;
+        MapObject("PublicChest", 4.5f, FLOOR).AddComponent<InteractivePublicChest>();
+        // What a character's feet meet on the floor (its ground check): paint, a spring and water, on the ground layer.
+        GameObject bucket = FloorZone("PaintBucket", -8.8f, 0.6f);
+        bucket.tag = "PaintBucket";
+        bucket.AddComponent<BucketPrefab>().color = Color.red;
+        FloorZone("BouncyGround", 5.4f, 0.5f).GetComponent<BoxCollider2D>().bounciness = 2;
+        FloorZone("Water", -6f, 1f).tag = "Water";
+        // A platform above the floor that a jump passes up through and Down drops through (the Passover layer).
+        GameObject platform = MapObject("Platform", -7.5f, -2.8f);
+        platform.layer = (int)LayerManager.SpecialLayers.Passover;
+        platform.AddComponent<BoxCollider2D>().size = new Vector2(1.6f, 0.2f);
         GameObject ornamentArea = MapObject("OrnamentArea", -5f, 1f);
         ornamentArea.AddComponent<PolygonColliderToMesh>();
         ornamentArea.GetComponent<PolygonCollider2D>().points = new[] { new Vector2(-1.5f, -1f), new Vector2(1.5f, -1f), new Vector2(1.5f, 1f), new Vector2(-1.5f, 1f) };
@@ -156,6 +166,17 @@ public static class GameScene
         GameObject ledge = MapObject("JailLedge", 7.106f, -0.1f);
         ledge.layer = (int)LayerManager.SpecialLayers.Ground;
         ledge.AddComponent<BoxCollider2D>().size = new Vector2(2.4f, 0.4f);
+    }
+
+    /// <summary>A trigger zone on the floor's top, on the ground layer, where a character's ground check meets it.</summary>
+    private static GameObject FloorZone(string name, float x, float width)
+    {
+        GameObject zone = MapObject(name, x, -4.3f);
+        zone.layer = (int)LayerManager.SpecialLayers.Ground;
+        BoxCollider2D box = zone.AddComponent<BoxCollider2D>();
+        box.size = new Vector2(width, 0.2f);
+        box.isTrigger = true;
+        return zone;
     }
 
     private static GameObject MapObject(string name, float x, float y)

@@ -133,7 +133,7 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J35_WaterAndBouncyZonesActOnMine()
+    public void J35_TheMapsWaterAndBouncyGroundActOnMine()
     {
         using Play play = new Play("player");
         Transform mine = Landed(play);
@@ -141,22 +141,32 @@ public class CharacterTests
         // a second stack of empty buckets: the first one found is filled
         account.ItemsInventory.Add(new GdbCharacterInventoryItem { type = "resource", sprite_id = (int)EnumRessourcesSpriteId.BUCKET_EMPTY, quantity = 1 });
         account.Effects.Add(new STCApplyEffect { characterEffect = new CharacterEffect { EffectType = ApplyEffectType.SET_COLOR, stringValue = "#0000FF" } });
-        GameObject water = new GameObject("Water") { tag = "Water", layer = (int)LayerManager.SpecialLayers.Ground };
-        water.transform.position = mine.position + Vector3.down * 0.4f;
-        water.AddComponent<BoxCollider2D>().isTrigger = true;
-        Run(play, 0.05f);
+        play.WalkTo(-6f);
         Assert.True(play.Sent("CTSCharacterEnterWater"));
         Assert.Contains(account.ItemsInventory, item => item.sprite_id == (int)EnumRessourcesSpriteId.BUCKET_FULL);
         Assert.True(play.Until(() => account.Effects.Count == 0)); // the reset came back from the server
 
-        Object.Destroy(water);
-        GameObject spring = new GameObject("Spring") { layer = (int)LayerManager.SpecialLayers.Ground };
-        spring.transform.position = mine.position + Vector3.down * 0.4f;
-        BoxCollider2D springCollider = spring.AddComponent<BoxCollider2D>();
-        springCollider.isTrigger = true;
-        springCollider.bounciness = 2;
+        play.WalkTo(5.4f);
         Run(play, 0.2f);
         Assert.True(mine.position.y > -3);
+    }
+
+    [Fact]
+    public void J29_DownDropsMineThroughThePlatformThatAJumpPassed()
+    {
+        using Play play = new Play();
+        Transform mine = Landed(play);
+        play.WalkTo(-7.5f);
+        play.Do("hold UpArrow");
+        Run(play, 0.2f);
+        play.Do("release UpArrow");
+        Run(play, 3f);
+        Assert.Equal(-2.3f, mine.position.y, 2); // on the platform
+        play.Do("hold DownArrow");
+        Run(play, 0.1f);
+        play.Do("release DownArrow");
+        Run(play, 1f);
+        Assert.Equal(-4f, mine.position.y, 2);
     }
 
     [Fact]

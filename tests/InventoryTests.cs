@@ -83,6 +83,7 @@ public class InventoryTests
     public void J51_TheCraftingTableOpensFromItsActionButtonWithItsRecipes()
     {
         using Play play = new Play("player");
+        play.WalkTo(1.5f);
         play.Do("click CraftTableAction");
         Assert.False(PanelCraftingTable.Instance.IsHidden());
         Assert.Equal(new[] { "Transparency Potion", "Size Up Potion", "Size down Potion" },
@@ -94,6 +95,7 @@ public class InventoryTests
     {
         using Play play = new Play("player");
         PanelCraftingTable table = PanelCraftingTable.Instance;
+        play.WalkTo(1.5f);
         play.Do("click CraftTableAction", "click UICraftingRecipeItem(Clone)");
         RectTransform cursor = table.goMiniGameCursor.GetComponent<RectTransform>();
         RectTransform green = table.goMiniGameGreenZone.GetComponent<RectTransform>();
@@ -115,6 +117,7 @@ public class InventoryTests
     public void J53_PayingCraftsAtOnceForTheRecipesPrice()
     {
         using Play play = new Play("player");
+        play.WalkTo(1.5f);
         play.Do("click CraftTableAction", "click UICraftingRecipeItem(Clone)", "click PanelCraftingTable/goButtonPayForCraft");
         Assert.Equal("Success", Text(PanelCraftingTable.Instance.goMiniGameResultText));
         Assert.True(play.Until(() => Quantity(29) == 1));
@@ -126,6 +129,7 @@ public class InventoryTests
     public void J60_TheMerchantOpensFromItsActionButtonWithItsStockAndTheInventory()
     {
         using Play play = new Play("player");
+        play.WalkTo(-1.5f);
         play.Do("click KiroAction");
         PanelMerchant merchant = PanelMerchant.Main;
         Assert.False(merchant.IsHidden());
@@ -138,6 +142,7 @@ public class InventoryTests
     public void J61_BuyingTakesThePrice_WithoutEnoughMoneyItAlerts()
     {
         using Play play = new Play("player");
+        play.WalkTo(-1.5f);
         play.Do("click KiroAction", "click goItemsCellsContainerToBuy/Stone");
         Assert.Equal(247, Engine.GetAccount().money);
         Assert.Equal(1, Quantity(3));
@@ -155,6 +160,7 @@ public class InventoryTests
     public void J62_SellingGivesATenthOfTheValueAndTheMerchantShowsIt()
     {
         using Play play = new Play("player");
+        play.WalkTo(-1.5f);
         play.Do("click KiroAction", "click goItemsCellsContainerToSell/Heal Potion");
         Assert.Equal(251, Engine.GetAccount().money);
         Assert.Equal(3, Quantity(24));

@@ -7,7 +7,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The map's objects: resources, plots, wild pets, the world map, ornaments, the public chest, gifts and the jail.
-// The player is placed by its position, as walking does; the game time runs with frames where no reply is awaited.
+// The player walks to them (an ornament's placer is placed by its position); the game time runs with frames where no reply is awaited.
 public class MapObjectsTests
 {
 
@@ -49,7 +49,7 @@ public class MapObjectsTests
     public void J54_HarvestingAResourceBringsItsItem()
     {
         using Play play = new Play("player");
-        Park(play, 1.5f, 0f);
+        play.WalkTo(3f);
         play.Do(ActionButtonOf<InteractiveNaturalResource>());
         Frames(play, 5);
         Assert.True(play.Until(() => Count(56) == 1));
@@ -62,10 +62,10 @@ public class MapObjectsTests
     public void J55_WalkingAwayCancelsTheHarvest()
     {
         using Play play = new Play("player");
-        Park(play, 1.5f, 0f);
+        play.WalkTo(3f);
         play.Do(ActionButtonOf<InteractiveNaturalResource>());
         Assert.True(play.Until(() => Logged(play, "Received {\"type\":\"STCCharacterStartHarvestingResource\"")));
-        Park(play, 2.5f, 0f);
+        play.WalkTo(2f);
         Assert.True(play.Sent("CTSCharacterCancelHarvestingResource"));
         Frames(play, 6);
         Assert.False(play.Sent("CTSCharacterPickUpResource"));
@@ -81,7 +81,7 @@ public class MapObjectsTests
         string id = resource.GetPredictableMultiplayerUniqueId();
         other.Send(new CTSCharacterStartHarvestingResource { username = "player2", predictablePrefabId = id, resourceSpriteId = 56, toolSpriteId = -1 });
         Assert.True(play.Until(() => UIMapElementActionProgress.FindOrCreate(resource.gameObject)));
-        Park(play, 1.5f, 0f);
+        play.WalkTo(3f);
         Assert.False(UIMapElementActionButton.FindOrCreate(resource.gameObject));
         other.Send(new CTSCharacterPickUpResource { username = "player2", predictablePrefabId = id, resourceSpriteId = 56 });
         Assert.True(play.Until(() => !UIMapElementActionProgress.FindOrCreate(resource.gameObject)));
@@ -96,7 +96,7 @@ public class MapObjectsTests
         using Play play = new Play("player");
         PlayerPlant plot = Find<PlayerPlant>();
         Assert.Equal(1f, plot.GetGrowthProgress());
-        Park(play, -1.5f, 0f);
+        play.WalkTo(-3f);
         play.Do(ActionButtonOf<PlayerPlant>());
         Assert.True(play.Until(() => Count(11) == 2));
         Assert.Contains("You won 2 x Green Leaf", play.Seen);
@@ -117,7 +117,7 @@ public class MapObjectsTests
         PlayerPlant plot = Find<PlayerPlant>();
         SendToRoom(play, new STCSendInfoRoom_InteractiveDecors { InteractiveDecors = new STCDecors_PlantSeedOnInteractiveDecor[0] });
         Assert.True(play.Until(() => plot.GetGrowthProgress() == 0));
-        Park(play, -1.5f, 0f);
+        play.WalkTo(-3f);
         play.Do(ActionButtonOf<PlayerPlant>());
         Assert.False(CanvasInterface.Instance.panelLogin.IsHidden());
         Assert.True(PanelSeedSelection.Instance.IsHidden());
@@ -133,7 +133,7 @@ public class MapObjectsTests
         STCDecors_PlantSeedOnInteractiveDecor growing = new STCDecors_PlantSeedOnInteractiveDecor { Username = "player2", IDSID = "PLOT_0", RessourceSpriteId = EnumRessourcesSpriteId.SEED_ECALYPTUS, PlantedAt = plantedAt };
         SendToRoom(play, new STCSendInfoRoom_InteractiveDecors { InteractiveDecors = new[] { growing } });
         Assert.True(play.Until(() => plot.IsGrowing()));
-        Park(play, -1.5f, 0f);
+        play.WalkTo(-3f);
         play.Do("show goProgressBarText");
         Assert.Matches(@"goProgressBarText: (49|5\d)% • 1\ds", play.Seen);
         Assert.Equal(0.375f, plot.goSpritePlant.transform.localScale.x, 1);
@@ -335,7 +335,7 @@ public class MapObjectsTests
     {
         using Play play = new Play("player");
         GameObject chest = Find<InteractivePublicChest>().gameObject;
-        Park(play, 3f, 0f);
+        play.WalkTo(4.5f);
         Assert.True(play.Until(() => UIMapElementActionButton.FindOrCreate(chest)));
         play.Do(ActionButtonOf<InteractivePublicChest>());
         Assert.True(play.Until(() => Count(3) == 2 && Count(15) == 13));
@@ -350,7 +350,7 @@ public class MapObjectsTests
         using Play play = new Play("player");
         Assert.True(play.Until(() => Find<PrefabInteractiveGiftMap>()));
         Assert.Equal("GIFT_0", Find<PrefabInteractiveGiftMap>().GetGOSID());
-        Park(play, -3f, 0f);
+        play.WalkTo(-4.5f);
         play.Do("key E");
         Assert.True(play.Until(() => Count(96) == 1 && !Find<PrefabInteractiveGiftMap>()));
     }

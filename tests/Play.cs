@@ -63,6 +63,19 @@ public sealed class Play : IDisposable
         return condition();
     }
 
+    /// <summary>Walks Mine along the floor with the arrow keys, once it has landed, until it stands at x.</summary>
+    public void WalkTo(float x)
+    {
+        Assert.True(Until(() => CharacterContainer.Mine && Mathf.Abs(CharacterContainer.Mine.transform.position.y - GameScene.FLOOR) < 0.01f));
+        string key = x > CharacterContainer.Mine.transform.position.x ? "RightArrow" : "LeftArrow";
+        Do("hold " + key);
+        for (int frame = 0; frame < 600 && Mathf.Abs(CharacterContainer.Mine.transform.position.x - x) > 0.2f; frame++)
+        {
+            Host.Frame();
+        }
+        Do("release " + key);
+    }
+
     /// <summary>Another player on the same servers: a plain client of the wire protocol.</summary>
     public Other Join(string login = null)
     {

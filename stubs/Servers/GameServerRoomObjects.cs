@@ -37,7 +37,7 @@ namespace Servers
                         FavFoodItems = new[] { Food((int)EnumRessourcesSpriteId.RED_MUSHROOM) },
                         UsualFoodItems = new[] { Food((int)EnumRessourcesSpriteId.GREEN_LEAF) }
                     });
-                    objects.Gifts.Add(new STCSendInfoRoom_RoomServerPrefab { GOSID = "GIFT_0", PosX = -3f, PosY = 0f });
+                    objects.Gifts.Add(new STCSendInfoRoom_RoomServerPrefab { GOSID = "GIFT_0", PosX = -4.5f, PosY = -4f });
                     objects.Plots["PLOT_0"] = new STCDecors_PlantSeedOnInteractiveDecor
                     {
                         Username = "player2", IDSID = "PLOT_0", RessourceSpriteId = EnumRessourcesSpriteId.SEED_ECALYPTUS,

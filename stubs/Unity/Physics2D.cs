@@ -308,6 +308,8 @@ namespace UnityEngine
             return dx > 0f && dy > 0f;
         }
 
+        private const int PASSOVER_LAYER = 8;
+
         // One fixed step: move bodies, push dynamic ones out of solid colliders, send trigger messages.
         internal static void Step(float dt)
         {
@@ -340,6 +342,10 @@ namespace UnityEngine
                     if (!other.Live || other.isTrigger || other.attachedRigidbody == rb)
                     {
                         continue;
+                    }
+                    if (own.gameObject.layer == PASSOVER_LAYER && other.gameObject.layer == PASSOVER_LAYER)
+                    {
+                        continue; // the project's layer collision settings: the Passover layer does not collide with itself
                     }
                     Rigidbody2D otherBody = other.attachedRigidbody;
                     if (otherBody != null && !otherBody.simulated)
