@@ -120,7 +120,41 @@ public static class GameScene
         canvasInterface.goPanelButtonsGuest = canvasInterface.panelButtonsGuest.gameObject;
         canvasInterface.goPanelTop = canvasInterface.panelTop.gameObject;
         canvasInterface.goPanelWardrobe = Object.FindFirstObjectByType<PanelWardrobe>().gameObject;
+        GiveTheGameComponents(canvasInterface);
         BuildMapObjects();
+    }
+
+    /// <summary>
+    /// The game's own components that the scene's objects and the prefabs hold in Unity (the stand-in's blank objects
+    /// make the engine's only): the touch buttons, the item preview's cell, and each prefab's own, the prefabs kept
+    /// under an inactive holder, out of the scene as assets are.
+    /// </summary>
+    private static void GiveTheGameComponents(CanvasInterface canvasInterface)
+    {
+        foreach (GameObject button in new[] { canvasInterface.buttonMoveLeft, canvasInterface.buttonMoveRight, canvasInterface.buttonMoveUp })
+        {
+            button.AddComponent<UIButtonPress>();
+        }
+        GameObject previewCell = new GameObject("UIInventoryItem");
+        previewCell.transform.SetParent(InventoryItemPreviewPanel.Instance.goMainContainer.transform, false);
+        previewCell.AddComponent<UIInventoryItem>();
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        RessourcesManager r = RessourcesManager.Main;
+        foreach ((GameObject prefab, Type component) in new[] { (r.PetContainerPrefab, typeof(PetContainer)), (r.MagicBallPrefab, typeof(MagicBall)),
+            (r.GiftInteractiveMapItemPrefab, typeof(PrefabInteractiveGiftMap)), (r.StickyDecorationPrefab, typeof(StickyDecorationPrefab)),
+            (r.UIButtonClothItemInventory, typeof(UIButtonClothItemInventory)), (r.UIItemPanelQuests, typeof(UIItemPanelQuests)), (r.UICellWorldMap, typeof(UICellMap)),
+            (r.UIMapElementActionButton, typeof(UIMapElementActionButton)), (r.UIMapElementActionProgress, typeof(UIMapElementActionProgress)),
+            (r.UIInventoryItem, typeof(UIInventoryItem)), (r.UICraftingRecipeItem, typeof(UICraftingRecipeItem)), (r.UIStackPlantSeed, typeof(UIStackPlantSeed)),
+            (r.UICanvasHPDamage, typeof(UICanvasHPDamage)) })
+        {
+            prefab.transform.SetParent(prefabs.transform, false);
+            prefab.AddComponent(component);
+        }
+        r.UIButtonClothItemInventory.AddComponent<TooltipSourceHandler>();
+        GameObject petSkin = new GameObject("Skin");
+        petSkin.transform.SetParent(r.PetContainerPrefab.transform, false);
+        petSkin.AddComponent<SkinManager>();
     }
 
     /// <summary>

@@ -142,7 +142,8 @@ namespace UnityEngine
         internal RectTransform rectTransform;
         internal bool selfActive = true;
         internal int sceneHandle;
-        // Stand-in objects made for unassigned serialized fields answer GetComponent<T> by adding T.
+        // Stand-in objects made for unassigned serialized fields answer GetComponent<T> by adding T, for the
+        // engine's own components only (this assembly's): the game's own are there only where the scene put them.
         internal bool autoAnswer;
         internal int standInDepth;
         private string objectTag = "Untagged";
@@ -263,7 +264,7 @@ namespace UnityEngine
 
         internal Component AnswerStandIn(Type type)
         {
-            if (!autoAnswer || destroyed || !typeof(Component).IsAssignableFrom(type))
+            if (!autoAnswer || destroyed || !typeof(Component).IsAssignableFrom(type) || type.Assembly != typeof(Object).Assembly)
             {
                 return null;
             }
@@ -1457,8 +1458,7 @@ namespace UnityEngine
                     Type concrete = Runtime.Concrete(ft);
                     if (concrete != null)
                     {
-                        GameObject blank = MakeBlank(f.Name, owner, depth);
-                        f.SetValue(target, blank.GetComponent(concrete));
+                        f.SetValue(target, MakeBlank(f.Name, owner, depth).AddComponent(concrete));
                     }
                 }
             }
