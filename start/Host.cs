@@ -16,7 +16,8 @@ public class Host : IDisposable
 {
     public const float FRAME_SECONDS = 1f / 60f;
 
-    public const string HELP = "Commands: say <text> | type <object> <text> | click <object> | key <KeyCode> | hold <KeyCode> | release <KeyCode>"
+    public const string HELP = "Commands: say <text> | type <object> <text> | click <object> | key <KeyCode> | hold <KeyCode|object> | release <KeyCode|object>"
+        + " | hover <object> | drag <object> <x> <y> | joystick <object> <x> <y> <seconds> | keyboard <text> | link <object> <shown text>"
         + " | wait <seconds> | show <object> | server <STCName> {json} | server @<player> <STCName> {json} | help | quit"
         + "\n<object> is a name or a path such as panelLogin/goInputUsername.";
 
@@ -24,6 +25,7 @@ public class Host : IDisposable
     private readonly TextWriter screen;
     private string printedChatLog = "";
     private string printedAlert;
+    private GameObject hovered;
 
     /// <param name="host">the game server's address (a setting; 127.0.0.1 here)</param>
     /// <param name="startServers">start the stand-in servers in this process, unless their ports are taken</param>
@@ -95,15 +97,50 @@ public class Host : IDisposable
                 PressAndRelease(Enum.Parse<KeyCode>(rest));
                 break;
             case "hold":
-                Input.PressKey(Enum.Parse<KeyCode>(rest));
+            case "release":
+                // A key, or a UI object pressed and released as a finger does (pointer down, up).
+                bool hold = words[0] == "hold";
+                if (Enum.TryParse(rest, out KeyCode key))
+                {
+                    (hold ? (Action<KeyCode>)Input.PressKey : Input.ReleaseKey)(key);
+                }
+                else if (hold)
+                {
+                    Send<IPointerDownHandler>(Require(rest), Pointer(Require(rest)), (h, p) => h.OnPointerDown(p));
+                }
+                else
+                {
+                    Send<IPointerUpHandler>(Require(rest), Pointer(Require(rest)), (h, p) => h.OnPointerUp(p));
+                }
                 Frame();
                 break;
-            case "release":
-                Input.ReleaseKey(Enum.Parse<KeyCode>(rest));
+            case "hover":
+                Hover(Require(rest));
+                break;
+            case "drag":
+                string[] by = words[2].Split(' ');
+                Drag(Require(words[1]), new Vector2(Number(by[0]), Number(by[1])));
+                break;
+            case "joystick":
+                string[] move = words[2].Split(' ');
+                Joystick joystick = Require(words[1]).GetComponent<Joystick>();
+                joystick.SetInput(new Vector2(Number(move[0]), Number(move[1])));
+                RunSeconds(Number(move[2]));
+                joystick.SetInput(Vector2.zero);
                 Frame();
+                break;
+            case "keyboard":
+                TouchScreenKeyboard keyboard = TouchScreenKeyboard.Opened ?? throw new ArgumentException("No on-screen keyboard is open");
+                keyboard.text = rest;
+                keyboard.status = TouchScreenKeyboard.Status.Done;
+                TouchScreenKeyboard.Opened = null; // Done closes it
+                Frame();
+                break;
+            case "link":
+                ClickLink(Require(words[1]), words.Length > 2 ? words[2] : "");
                 break;
             case "wait":
-                RunSeconds(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture));
+                RunSeconds(Number(rest));
                 break;
             case "show":
                 Show(Require(rest));
@@ -170,6 +207,85 @@ public class Host : IDisposable
         EventSystem.current?.SetSelectedGameObject(null); // the press takes the focus from a text field, as in Unity
         go.GetComponentInChildren<Button>().onClick.Invoke();
         trigger?.OnPointerUp(new PointerEventData(EventSystem.current));
+        Frame();
+    }
+
+    private static float Number(string text)
+    {
+        return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>Where the object is on the screen: an object of a canvas is there already; one of the map, through the camera.</summary>
+    private static Vector2 ScreenPoint(GameObject go)
+    {
+        return go.GetComponentInParent<Canvas>() ? (Vector2)go.transform.position : (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
+    }
+
+    private static PointerEventData Pointer(GameObject go)
+    {
+        return new PointerEventData(EventSystem.current) { position = ScreenPoint(go), pointerCurrentRaycast = new RaycastResult { gameObject = go } };
+    }
+
+    /// <summary>A pointer event to the handlers of the nearest object, from this one up, that has one, as Unity's event system sends it.</summary>
+    private static void Send<T>(GameObject go, PointerEventData pointer, Action<T, PointerEventData> call) where T : IEventSystemHandler
+    {
+        T nearest = go.GetComponentInParent<T>();
+        foreach (T handler in nearest != null ? ((Component)(object)nearest).GetComponents<T>() : new T[0])
+        {
+            call(handler, pointer);
+        }
+    }
+
+    /// <summary>The pointer moves onto the object (exit from the last one, enter on this one), and the mouse with it.</summary>
+    private void Hover(GameObject go)
+    {
+        PointerEventData pointer = Pointer(go);
+        if (hovered)
+        {
+            Send<IPointerExitHandler>(hovered, pointer, (h, p) => h.OnPointerExit(p));
+        }
+        hovered = go;
+        Input.mousePosition = pointer.position;
+        Send<IPointerEnterHandler>(go, pointer, (h, p) => h.OnPointerEnter(p));
+        Frame();
+    }
+
+    /// <summary>A finger's drag by (x, y) on the screen in ten frames: down, begin drag, drag, end drag, up; the mouse follows it, held.</summary>
+    private void Drag(GameObject go, Vector2 by)
+    {
+        PointerEventData pointer = Pointer(go);
+        Vector2 from = pointer.position;
+        Input.mousePosition = from;
+        Input.SetMouseButton(0, true);
+        Send<IPointerDownHandler>(go, pointer, (h, p) => h.OnPointerDown(p));
+        Send<IBeginDragHandler>(go, pointer, (h, p) => h.OnBeginDrag(p));
+        Frame();
+        for (int step = 1; step <= 10; step++)
+        {
+            pointer.position = from + by * step / 10f;
+            Input.mousePosition = pointer.position;
+            Send<IDragHandler>(go, pointer, (h, p) => h.OnDrag(p));
+            Frame();
+        }
+        Send<IEndDragHandler>(go, pointer, (h, p) => h.OnEndDrag(p));
+        Send<IPointerUpHandler>(go, pointer, (h, p) => h.OnPointerUp(p));
+        Input.SetMouseButton(0, false);
+        Frame();
+    }
+
+    /// <summary>A click on the link of a text, found by its shown text, at the middle of its first character.</summary>
+    private void ClickLink(GameObject go, string shownText)
+    {
+        TMP_Text text = go.GetComponentInChildren<TMP_Text>();
+        TMP_LinkInfo link = text.textInfo.linkInfo.FirstOrDefault(l => l.GetLinkText() == shownText);
+        if (link.GetLinkText() != shownText)
+        {
+            throw new ArgumentException("No link " + shownText + " in " + go.name);
+        }
+        TMP_CharacterInfo first = text.textInfo.characterInfo[link.linkTextfirstCharacterIndex];
+        PointerEventData pointer = Pointer(text.gameObject);
+        pointer.position = text.transform.TransformPoint((first.bottomLeft + first.topRight) / 2);
+        Send<IPointerClickHandler>(text.gameObject, pointer, (h, p) => h.OnPointerClick(p));
         Frame();
     }
 

@@ -289,9 +289,12 @@ namespace UnityEngine
         public Status status { get; set; } = Status.Visible;
         public int characterLimit { get; set; }
 
+        // Stand-in only: the keyboard Open showed last, that the host types into (null once it is done).
+        public static TouchScreenKeyboard Opened { get; set; }
+
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "", int characterLimit = 0)
         {
-            return new TouchScreenKeyboard { text = text ?? "", characterLimit = characterLimit };
+            return Opened = new TouchScreenKeyboard { text = text ?? "", characterLimit = characterLimit };
         }
     }
 

@@ -1,6 +1,9 @@
 // Stand-in for TextMesh Pro (namespace TMPro): TMP_Text, TextMeshProUGUI, TextMeshPro, TMP_InputField and
-// the abstract TMP_InputValidator; text is held, not drawn; preferredHeight is a plain estimate.
+// the abstract TMP_InputValidator; text is held, not drawn; preferredHeight is a plain estimate, and so is the
+// layout of textInfo (each shown character a box of half a font size by 1.2, lines from the rect's top left),
+// in which TMP_TextUtilities finds the link under a point.
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.Events;
@@ -21,6 +24,43 @@ namespace TMPro
 
         public float fontSize { get; set; } = 36f;
 
+        // The shown characters (tags left out) and the links, laid out anew from the text.
+        public TMP_TextInfo textInfo
+        {
+            get
+            {
+                List<TMP_CharacterInfo> characters = new List<TMP_CharacterInfo>();
+                List<TMP_LinkInfo> links = new List<TMP_LinkInfo>();
+                Rect area = rectTransform.rect;
+                float x = area.xMin, top = area.yMax, w = fontSize * 0.5f, h = fontSize * 1.2f;
+                foreach (Match part in Regex.Matches(value, "<link=\"?([^\">]*)\"?>|</link>|<[^>]*>|\n|[^<\n]"))
+                {
+                    if (part.Groups[1].Success)
+                    {
+                        links.Add(new TMP_LinkInfo { id = part.Groups[1].Value, linkTextfirstCharacterIndex = characters.Count });
+                    }
+                    else if (part.Value == "</link>" && links.Count > 0)
+                    {
+                        TMP_LinkInfo link = links[links.Count - 1];
+                        link.linkTextLength = characters.Count - link.linkTextfirstCharacterIndex;
+                        link.linkText = string.Concat(characters.GetRange(link.linkTextfirstCharacterIndex, link.linkTextLength).ConvertAll(c => c.character));
+                        links[links.Count - 1] = link;
+                    }
+                    else if (part.Value == "\n")
+                    {
+                        x = area.xMin;
+                        top -= h;
+                    }
+                    else if (part.Value.Length == 1)
+                    {
+                        characters.Add(new TMP_CharacterInfo { character = part.Value[0], bottomLeft = new Vector3(x, top - h), topRight = new Vector3(x + w, top) });
+                        x += w;
+                    }
+                }
+                return new TMP_TextInfo { characterInfo = characters.ToArray(), linkInfo = links.ToArray(), linkCount = links.Count };
+            }
+        }
+
         public void SetText(string sourceText) => text = sourceText;
 
         // Lines (wrapped at the rect's width) times 1.2 font sizes.
@@ -37,6 +77,43 @@ namespace TMPro
                 }
                 return lines * fontSize * 1.2f;
             }
+        }
+    }
+
+    public struct TMP_CharacterInfo
+    {
+        public char character;
+        public Vector3 bottomLeft;
+        public Vector3 topRight;
+    }
+
+    public struct TMP_LinkInfo
+    {
+        internal string id;
+        internal string linkText;
+        public int linkTextfirstCharacterIndex;
+        public int linkTextLength;
+
+        public string GetLinkID() => id;
+        public string GetLinkText() => linkText;
+    }
+
+    public class TMP_TextInfo
+    {
+        public TMP_CharacterInfo[] characterInfo;
+        public TMP_LinkInfo[] linkInfo;
+        public int linkCount;
+    }
+
+    public static class TMP_TextUtilities
+    {
+        // The index in textInfo.linkInfo of the link whose characters hold the screen point, or -1.
+        public static int FindIntersectingLink(TMP_Text text, Vector3 position, Camera camera)
+        {
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(text.rectTransform, position, camera, out Vector2 p);
+            TMP_TextInfo info = text.textInfo;
+            int under = Array.FindIndex(info.characterInfo, c => p.x >= c.bottomLeft.x && p.x < c.topRight.x && p.y >= c.bottomLeft.y && p.y < c.topRight.y);
+            return Array.FindIndex(info.linkInfo, l => under >= l.linkTextfirstCharacterIndex && under < l.linkTextfirstCharacterIndex + l.linkTextLength);
         }
     }
 

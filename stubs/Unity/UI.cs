@@ -87,6 +87,11 @@ namespace UnityEngine.EventSystems
         void OnPointerUp(PointerEventData eventData);
     }
 
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
     public interface IBeginDragHandler : IEventSystemHandler
     {
         void OnBeginDrag(PointerEventData eventData);
