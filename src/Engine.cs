@@ -316,6 +316,10 @@ public partial class Engine : MonoBehaviour
         bool isMine = account.playername == null || join.Username == account.playername;
         if (isMine)
         {
+            if (!CharacterContainer.Mine)
+            {
+                CanvasInterface.Instance.startJoysticksAnimation(); // entering the game: the joysticks' hint
+            }
             // the login or a new room: the server sends everyone in the room again (the guest's character goes too)
             ClearRoomObjects();
             account.playername = join.Username;

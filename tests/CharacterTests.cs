@@ -261,10 +261,9 @@ public class CharacterTests
     }
 
     [Fact]
-    public void J98_TheJoysticksBlinkWhenTheirHintStarts()
+    public void J98_TheJoysticksBlinkWhenThePlayerEntersTheGame()
     {
         using Play play = new Play();
-        CanvasInterface.Instance.startJoysticksAnimation();
         Run(play, 1.1f);
         Assert.Equal(JoystickType.Floating, CanvasInterface.Instance.variableJoystick.Mode);
         Run(play, 0.5f);
