@@ -242,6 +242,13 @@ public class CanvasInterface : MonoBehaviour
             });
         }
 
+        if(goKnowledgesButton) {
+            goKnowledgesButton.GetComponentInChildren<Button>().onClick.AddListener(() =>
+            {
+                FindFirstObjectByType<PanelKnowledges>()?.Toggle();
+            });
+        }
+
         if(goButtonOpenAchievements) {
             goButtonOpenAchievements.GetComponentInChildren<Button>().onClick.AddListener(() =>
             {

@@ -5,6 +5,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 /// <summary>
 /// The scenes of the build, made as Unity would load them: the game (0) and the reload scene.
@@ -23,7 +24,7 @@ public static class GameScene
         typeof(PanelTooltip), typeof(PanelCraftingTable), typeof(PanelMerchant), typeof(PanelPetManager), typeof(PanelRPCMessage),
         typeof(PanelSmileys), typeof(PanelPlayersList), typeof(PanelExchangePlayers), typeof(PanelGameSentenceAlert),
         typeof(PanelHelpBook), typeof(PanelAchievements), typeof(InventoryItemPreviewPanel), typeof(QuantityItemSelectionPanel),
-        typeof(PanelSeedSelection), typeof(PanelRessourcesCraft)
+        typeof(PanelSeedSelection), typeof(PanelRessourcesCraft), typeof(PanelDiscussion), typeof(PanelKnowledges)
     };
 
     private static readonly Type[] Managers =
@@ -103,13 +104,27 @@ public static class GameScene
 
         GameObject canvas = new GameObject("Canvas");
         canvas.AddComponent<Canvas>();
+        canvas.SetActive(false); // its panels wake once they hold their close button and resize corner, as their prefabs do
         CanvasInterface canvasInterface = canvas.AddComponent<CanvasInterface>();
-        foreach (Type panel in CanvasPanels.Where(panel => !Object.FindObjectsByType<MonoBehaviour>().Any(panel.IsInstanceOfType)))
+        foreach (Type panel in CanvasPanels.Where(panel => !Object.FindObjectsByType<MonoBehaviour>().Concat(canvas.GetComponentsInChildren<MonoBehaviour>(true)).Any(panel.IsInstanceOfType)))
         {
             GameObject go = new GameObject(panel.Name);
             go.transform.SetParent(canvas.transform);
             go.AddComponent(panel);
         }
+        foreach (PanelBase panel in canvas.GetComponentsInChildren<PanelBase>(true))
+        {
+            GameObject close = new GameObject("ButtonClose");
+            close.transform.SetParent(panel.transform, false);
+            close.AddComponent<ButtonClose>();
+            close.AddComponent<Button>();
+            GameObject corner = new GameObject("ResizeAnchor");
+            corner.transform.SetParent(panel.transform, false);
+            Rect area = panel.GetComponent<RectTransform>().rect;
+            corner.transform.localPosition = new Vector3(area.xMax, area.yMin, 0); // bottom right
+            corner.AddComponent<ResizeAnchor>();
+        }
+        canvas.SetActive(true);
         // The map's crafting table and merchant NPC, on either side of the spawn (0, 0).
         GameObject craftTable = new GameObject("CraftTable");
         craftTable.transform.position = new Vector3(0.3f, 0, 0);
@@ -126,11 +141,22 @@ public static class GameScene
 
     /// <summary>
     /// The game's own components that the scene's objects and the prefabs hold in Unity (the stand-in's blank objects
-    /// make the engine's only): the touch buttons, the item preview's cell, and each prefab's own, the prefabs kept
+    /// make the engine's only): the touch buttons, the HUD's panel buttons' tooltip and shortcut key (keys that no other
+    /// control reads), the NPC dialogue's link clicks, the item preview's cell, and each prefab's own, the prefabs kept
     /// under an inactive holder, out of the scene as assets are.
     /// </summary>
     private static void GiveTheGameComponents(CanvasInterface canvasInterface)
     {
+        foreach ((GameObject button, string text, KeyCode key) in new[] { (canvasInterface.goButtonOpenInventory, "Inventory", KeyCode.I),
+            (canvasInterface.goButtonOpenWorldMap, "World map", KeyCode.M), (canvasInterface.goButtonOpenQuests, "Quests", KeyCode.J),
+            (canvasInterface.goButtonOpenHelpBook, "Help book", KeyCode.H), (canvasInterface.goButtonOpenAchievements, "Achievements", KeyCode.K),
+            (canvasInterface.goButtonOpenWardrobe, "Wardrobe", KeyCode.C) })
+        {
+            TooltipSourceHandler handler = button.AddComponent<TooltipSourceHandler>();
+            handler.text = text;
+            handler.keyCodeShortcut = key;
+        }
+        PanelRPCMessage.Instance.goTextRPC.AddComponent<TextLinkClick>();
         foreach (GameObject button in new[] { canvasInterface.buttonMoveLeft, canvasInterface.buttonMoveRight, canvasInterface.buttonMoveUp })
         {
             button.AddComponent<UIButtonPress>();

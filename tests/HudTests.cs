@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 // The HUD's labels and sound, the panels' show, close, drag and resize, the alert box.
@@ -44,53 +42,28 @@ public class HudTests
     public void J103_ACloseButtonHidesItsPanel()
     {
         using Play play = new Play();
-        GameObject go = new GameObject("PanelWithClose");
-        GameObject close = new GameObject("Close");
-        close.transform.SetParent(go.transform);
-        close.AddComponent<ButtonClose>();
-        close.AddComponent<Button>();
-        PanelBase panelBase = go.AddComponent<PanelBase>();
-        panelBase.Show();
-        play.Do("click PanelWithClose/Close");
-        Assert.True(panelBase.IsHidden());
+        CanvasInterface.Instance.panelLogin.Show();
+        play.Do("click panelLogin/ButtonClose");
+        Assert.True(CanvasInterface.Instance.panelLogin.IsHidden());
     }
 
     [Fact]
     public void J104_APanelIsDraggedByThePointer()
     {
         using Play play = new Play();
-        PanelBase panel = CanvasInterface.Instance.panelLogin;
-        Vector3 before = panel.transform.localPosition;
-        PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(100, 100), pointerCurrentRaycast = new RaycastResult { gameObject = panel.gameObject } };
-        panel.OnBeginDrag(data);
-        data.position = new Vector2(150, 120);
-        panel.OnDrag(data);
-        panel.OnEndDrag(data);
-        Assert.NotEqual(before, panel.transform.localPosition);
+        Vector3 before = CanvasInterface.Instance.panelLogin.transform.localPosition;
+        play.Do("drag panelLogin 50 20");
+        Assert.Equal(before + new Vector3(50, 20, 0), CanvasInterface.Instance.panelLogin.transform.localPosition);
     }
 
     [Fact]
     public void J105_ACornerResizesItsPanelButNotBelowItsFirstSize()
     {
         using Play play = new Play();
-        GameObject go = new GameObject("ResizablePanel");
-        go.transform.SetParent(CanvasInterface.Instance.transform);
-        go.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 150);
-        GameObject corner = new GameObject("Corner");
-        corner.transform.SetParent(go.transform);
-        ResizeAnchor anchor = corner.AddComponent<ResizeAnchor>();
-        anchor.corner = ResizeAnchor.ResizeCorner.BottomRight;
-        go.AddComponent<PanelBase>();
-
-        PointerEventData data = new PointerEventData(EventSystem.current) { position = new Vector2(100, -75) };
-        anchor.OnBeginDrag(data);
-        data.position = new Vector2(300, -300);
-        anchor.OnDrag(data);
-        Vector2 size = go.GetComponent<RectTransform>().sizeDelta;
-        Assert.True(size.x > 200 && size.y > 150);
-
-        data.position = new Vector2(0, 0);
-        anchor.OnDrag(data);
-        Assert.Equal(new Vector2(200, 150), go.GetComponent<RectTransform>().sizeDelta);
+        RectTransform panel = CanvasInterface.Instance.panelLogin.GetComponent<RectTransform>();
+        play.Do("drag panelLogin/ResizeAnchor 100 -100");
+        Assert.True(panel.sizeDelta.x > 100 && panel.sizeDelta.y > 100);
+        play.Do("drag panelLogin/ResizeAnchor -300 300");
+        Assert.Equal(new Vector2(100, 100), panel.sizeDelta);
     }
 }

@@ -2,7 +2,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -206,28 +205,29 @@ public class InventoryTests
     public void J100_J101_AShortcutKeyClicksItsButtonUnlessAFieldIsBeingTyped()
     {
         using Play play = new Play("player");
-        GameObject go = new GameObject("ShortcutSource");
-        go.AddComponent<TooltipSourceHandler>().keyCodeShortcut = KeyCode.I;
-        int clicks = 0;
-        go.AddComponent<Button>().onClick.AddListener(() => clicks++);
         play.Do("type Canvas/goInputMessage hello", "key I");
-        Assert.Equal(0, clicks);
+        Assert.True(PanelInventory.Instance.IsHidden());
         Engine.Main.FocusGameView();
         play.Do("key I");
-        Assert.Equal(1, clicks);
+        Assert.False(PanelInventory.Instance.IsHidden());
     }
 
     [Fact]
     public void J102_HoveringShowsTheTooltipAndLeavingHidesIt()
     {
         using Play play = new Play("player");
-        TooltipSourceHandler source = new GameObject("TooltipSource").AddComponent<TooltipSourceHandler>();
-        source.text = "Recharge the energy";
-        PointerEventData pointer = new PointerEventData(EventSystem.current);
-        source.OnPointerEnter(pointer);
+        play.Do("hover goButtonOpenQuests");
         Assert.False(PanelTooltip.Instance.IsHidden());
-        Assert.Equal("Recharge the energy", Text(PanelTooltip.Instance.goText));
-        source.OnPointerExit(pointer);
+        Assert.Equal("Quests", Text(PanelTooltip.Instance.goText));
+        play.Do("hover Nova");
         Assert.True(PanelTooltip.Instance.IsHidden());
+    }
+
+    [Fact]
+    public void J102_AnOpenInventorysSlotShowsItsTooltip()
+    {
+        using Play play = new Play("player");
+        play.Do("click goButtonOpenInventory", "wait 0.2", "hover panelInventory/Heal Potion");
+        Assert.Equal("<b>Heal Potion</b>\nQuantity: <b>4</b>", Text(PanelTooltip.Instance.goText));
     }
 }

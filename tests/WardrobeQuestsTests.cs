@@ -104,23 +104,23 @@ public class WardrobeQuestsTests
     }
 
     [Fact]
-    public void J73_J74_J117_J75_TalkToTheNPCTakeAStepAndFinishTheQuest()
+    public void J73_J74_J117_J75_TalkToTheNPCAndClickTheLinksOfAQuestItsStepAndItsFinish()
     {
         using Play play = new Play("player");
         play.Do("click Nova");
         Assert.Contains("<link=\"OpenQuest__welcome_to_the_village\">", RPCText);
 
-        PanelRPCMessage.Instance.OnClickLink(0, "OpenQuest__welcome_to_the_village");
+        play.Do("link goTextRPC welcome_to_the_village");
         Assert.Contains("Hello <b>player</b>! I am Nova.", RPCText);
         Assert.Contains("<link=\"consequence_next_step_id__2\">Of course!</link>", RPCText);
 
-        PanelRPCMessage.Instance.OnClickLink(0, "consequence_next_step_id__2");
+        play.Do("link goTextRPC Of course!");
         Assert.Contains("<link=\"FinishQuest__welcome_to_the_village\">", RPCText);
         Assert.True(play.Until(() => Engine.GetAccount().GetQuestsProgress().Exists(q => q.quest_step_id == 2)));
         play.Do("click Canvas/goButtonOpenQuests", "show PanelQuests");
         Assert.Contains("welcome_to_the_village (In progress): talk to Nova", play.Seen);
 
-        PanelRPCMessage.Instance.OnClickLink(0, "FinishQuest__welcome_to_the_village");
+        play.Do("link goTextRPC I am ready.");
         Assert.True(play.Until(() => Engine.GetAccount().XP == 290));
         Assert.Equal(GdbCharacterQuest.STATUS_FINISHED, Engine.GetAccount().GetQuestsProgress().Single(q => q.quest_global_key == "welcome_to_the_village").status);
         Assert.True(play.Until(() => play.Seen.Contains("You just received 50 XP") && play.Seen.Contains("Achievement unlocked: Helpful")));
@@ -194,9 +194,7 @@ public class WardrobeQuestsTests
         CanvasInterface.Instance.Refresh();
         Assert.False(CanvasInterface.Instance.goKnowledgesButton.activeSelf);
 
-        PanelDiscussion discussion = new GameObject("Discussion").AddComponent<PanelDiscussion>();
-        play.Do("wait 0.05");
-        Assert.False(discussion.IsHidden());
+        Assert.False(UnityEngine.Object.FindFirstObjectByType<PanelDiscussion>().IsHidden());
     }
 
     [Fact]
