@@ -335,6 +335,7 @@ public partial class Engine : MonoBehaviour
             CanvasInterface.Instance.SetModeRole(account.role);
             CanvasInterface.Instance.panelTop.SetTechtron(account.techtron);
             CanvasInterface.Instance.SetLifeBar(account.HP / CommonSettings.MAX_PLAYER_HP);
+            CanvasInterface.Instance.panelSpecialMapInfo.StopJail(); // the new character shows it again if it stands in the cell
             CanvasLoading.Instance?.Hide();
         }
         RemoveCharacter(join.Username);

@@ -379,4 +379,17 @@ public class MapObjectsTests
         play.Do("wait 0.5");
         Assert.True(jail.IsHidden()); // on the ledge, out of the cell
     }
+
+    [Fact]
+    public void J85_TheJailNoticeGoesWhenAModeratorFrees()
+    {
+        using Play play = new Play("modo");
+        PanelSpecialMapInfo jail = CanvasInterface.Instance.panelSpecialMapInfo;
+        play.Do("say /jail modo");
+        Assert.True(play.Until(() => !jail.IsHidden()));
+        play.Do("say /free modo");
+        Assert.True(play.Until(() => CharacterContainer.Mine && CharacterContainer.Mine.transform.position.y > 0 && jail.IsHidden()));
+        play.Do("wait 0.5");
+        Assert.True(jail.IsHidden());
+    }
 }
