@@ -58,6 +58,7 @@ public class PanelSpecialMapInfo : PanelBase
         {
             goMainButtonAdaptableSize.SetActive(true);
             goMainButtonAdaptableSize.GetComponentInChildren<Text>().text = Translate.Get("Release");
+            goMainButtonAdaptableSize.GetComponent<Button>().onClick.RemoveAllListeners(); // one request a click, however often jailed
             goMainButtonAdaptableSize.GetComponent<Button>().onClick.AddListener(() =>
             {
                 CanvasInterface.Instance.FreeSomeone(username);
