@@ -1106,6 +1106,7 @@ public class CanvasInterface : MonoBehaviour
                     playerNameSenderOffer = Engine.GetAccount().playername
                 });
                 PanelInventory.Instance.Show();
+                PanelInventory.Instance.Refresh();
                 commandExecuted = true;
                 break;
             case COMMAND_SLEEP:

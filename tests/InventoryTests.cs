@@ -170,6 +170,8 @@ public class InventoryTests
         play.Do("say /exchange player2");
         Assert.False(PanelExchangePlayers.Instance.IsHidden());
         Assert.False(PanelInventory.Instance.IsHidden());
+        Assert.Equal(Engine.GetAccount().ItemsInventory.Count, PanelInventory.Instance.goGridLayout.transform.childCount); // filled, not opened before
+        Assert.Equal("250", Text(PanelInventory.Instance.goMoneyText));
         Assert.Equal("player", (string)other.Wait("STCCommerce_SendExchangeOfferToPlayer")["data"]["playerNameSenderOffer"]);
     }
 
