@@ -12,8 +12,7 @@ public class MagicBall : MonoBehaviour
 
     void Start()
     {
-        gameObject.AddComponent<CircleCollider2D>().isTrigger = true;
-        gameObject.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
+
     }
 
     /// <summary>

@@ -94,6 +94,14 @@ public static class GameScene
         new GameObject("InventoryItemsManager").AddComponent<InventoryItemsManager>();
         // The character prefab holds nothing: CharacterContainer adds what a character carries.
         RessourcesManager.Main.CharacterContainerPrefab = new GameObject("CharacterContainerPrefab");
+        // The magic ball prefab: the ball, its trigger circle and its kinematic body; kept out of play (as an asset) under an inactive holder.
+        GameObject ball = RessourcesManager.Main.MagicBallPrefab = new GameObject("MagicBallPrefab");
+        GameObject prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
+        ball.transform.SetParent(prefabs.transform);
+        ball.AddComponent<MagicBall>();
+        ball.AddComponent<CircleCollider2D>().isTrigger = true;
+        ball.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         // The scene's emoji sprites: plain stand-ins, the art is not here.
         RessourcesManager.Main.spritesEmojis.AddRange(Enumerable.Range(0, 8).Select(i => Sprite.Create(null, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f))));
         new GameObject("Engine").AddComponent<Engine>();

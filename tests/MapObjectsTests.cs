@@ -182,6 +182,16 @@ public class MapObjectsTests
     }
 
     [Fact]
+    public void J67_OneThrownBallHitsOnce()
+    {
+        using Play play = new Play("player");
+        PetContainer pet = Pet(play);
+        Park(play, pet.transform.position.x, pet.transform.position.y);
+        play.Do("wait 0.1", "key Space", "wait 0.5"); // a throw waits 50 ms after the character is made
+        Assert.Equal(1, play.Log.Count(line => line.StartsWith("Sent {\"type\":\"CTSSendPetGotHit\"")));
+    }
+
+    [Fact]
     public void J68_HoveringAPetShowsItsLevelAndLife()
     {
         using Play play = new Play("player");
