@@ -204,6 +204,7 @@ public class UIInventoryItem : MonoBehaviour, IPointerEnterHandler, IEventSystem
         goTextQuantityNeeded.SetActive(false);
 
         goButtonAction.SetActive(true);
+        goButtonAction.GetComponent<Button>().onClick.RemoveAllListeners(); // a cell set up again acts once, for its new item
         goButtonAction.GetComponent<Button>().onClick.AddListener(() =>
         {
             funcButtonAction(gameObject);
@@ -213,6 +214,7 @@ public class UIInventoryItem : MonoBehaviour, IPointerEnterHandler, IEventSystem
         goButtonActionWithText.SetActive(true);
         goIconCoins.SetActive(true);
         goButtonActionWithText.GetComponentInChildren<TextMeshProUGUI>().text = textButtonAction;
+        goButtonActionWithText.GetComponent<Button>().onClick.RemoveAllListeners(); // a cell set up again acts once, for its new item
         goButtonActionWithText.GetComponent<Button>().onClick.AddListener(() =>
         {
             funcButtonAction(gameObject);

@@ -228,6 +228,17 @@ public class MapObjectsTests
     }
 
     [Fact]
+    public void J69_AFeedClickSendsOneFeedAfterThePanelRefreshes()
+    {
+        using Play play = new Play("player");
+        PetContainer pet = Pet(play);
+        play.Do("click " + pet.name, "click goButtonActionWithText");
+        Assert.True(play.Until(() => pet.petData.FriendlyPercentage == 100)); // the reply refreshes the panel
+        play.Do("click goButtonActionWithText");
+        Assert.Equal(2, play.Log.Count(line => line.StartsWith("Sent {\"type\":\"CTSFeedPet\"")));
+    }
+
+    [Fact]
     public void J115_AFeedResultShowsTheNewFavouriteFoods()
     {
         using Play play = new Play("player");
