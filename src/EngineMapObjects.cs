@@ -37,11 +37,12 @@ public partial class Engine
     /// The room's objects and players shown so far go, made inactive at once so that the new room's state finds
     /// none of them.
     /// </summary>
-    /// <summary>The server's pets are wild: they have no owner (the prefab's owner slot, if it holds one, goes).</summary>
+    /// <summary>The server's pets are wild: they have no owner (a newly made pet's prefab owner slot, if it holds one, goes).</summary>
     private static void SetWildPet(STCSendInfoRoom_WildPets data)
     {
+        bool isNew = !PetContainer.Find(data.IdDb);
         PetContainer pet = PetContainer.Instantiate(data);
-        if (pet.owner)
+        if (isNew && pet.owner)
         {
             Destroy(pet.owner.gameObject);
         }

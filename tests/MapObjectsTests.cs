@@ -239,6 +239,20 @@ public class MapObjectsTests
     }
 
     [Fact]
+    public void J71_ACapturedPetsInfoLeavesThePlayersCharacter()
+    {
+        using Play play = new Play("player");
+        PetContainer pet = Pet(play);
+        SendToRoom(play, new STCFeedPet { petId = "1", username = "player2", friendlyPercentage = 100, favFoodItems = pet.petData.FavFoodItems });
+        play.Do("click " + pet.name);
+        Assert.True(play.Until(() => PanelPetManager.Instance.goCaptureButton.activeSelf));
+        play.Do("click goCaptureButton");
+        SendToRoom(play, pet.petData); // as on re-entering the room
+        play.Do("wait 0.3");
+        Assert.True(CharacterContainer.Mine);
+    }
+
+    [Fact]
     public void J115_AFeedResultShowsTheNewFavouriteFoods()
     {
         using Play play = new Play("player");
