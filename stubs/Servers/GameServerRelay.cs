@@ -161,7 +161,10 @@ namespace Servers
                 {
                     Fix = r => ExchangeDecision(r.Sender, (CTSCommerce_SendExchangeOfferDecision)r.Cts, r)
                 },
-                ["CTSBuyAndPlaceCraftableItem"] = new Rule { Fix = BuyCraftableItem }
+                ["CTSBuyAndPlaceCraftableItem"] = new Rule { Fix = BuyCraftableItem },
+                // The merchant's trades move the player's money as they do in the game.
+                ["CTSCommerce_BuyItemFromNPC"] = new Rule { Fix = r => r.Sender.Money -= Price(((CTSCommerce_BuyItemFromNPC)r.Cts).gain, "BUY") },
+                ["CTSCommerce_SellItemToNPC"] = new Rule { Fix = r => r.Sender.Money += Price(((CTSCommerce_SellItemToNPC)r.Cts).gain, "SELL") }
             };
         }
 
@@ -292,6 +295,8 @@ namespace Servers
         {
             return new GdbCharacterInventoryItem { uuid = Guid.NewGuid().ToString(), playername = owner.Username, type = "resource", sprite_id = spriteId, quantity = 1 };
         }
+
+        private static int Price(SkChestGain gain, string mode) => CommonSettings.GetInventoryItemPrice(gain.Type, int.Parse(gain.Value), mode);
 
         /// <summary>The price (the shop's labels: a bomb 50 techtron, an energy recharge 10) is taken from the account; refused when short.</summary>
         private static void BuyCraftableItem(Relayed r)
