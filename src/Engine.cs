@@ -460,8 +460,8 @@ public partial class Engine : MonoBehaviour
     {
         if (crafted.playername == account.playername)
         {
+            account.RemoveMoneyFrontendOnly(crafted.moneyPaidForCraft); // first: NoMoneyException adds nothing
             account.AddInventoryResourceItemFrontendOnly(new[] { crafted.resultItem });
-            account.RemoveMoneyFrontendOnly(crafted.moneyPaidForCraft);
         }
     }
 

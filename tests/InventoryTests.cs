@@ -123,6 +123,18 @@ public class InventoryTests
     }
 
     [Fact]
+    public void J53_WithoutMoneyThePaidCraftIsRefused()
+    {
+        using Play play = new Play();
+        play.Host.Servers.Accounts.All.First(account => account.username == "player").money = 0;
+        play.Do("type panelLogin/goInputUsername player", "type panelLogin/goInputPassword player", "click panelLogin/goButtonLogin");
+        Assert.True(play.Until(() => Engine.GetAccount().playername == "player"));
+        play.Do("click CraftTableAction", "click UICraftingRecipeItem(Clone)", "click PanelCraftingTable/goButtonPayForCraft", "wait 0.5");
+        Assert.DoesNotContain(play.Log, line => line.StartsWith("Received {\"type\":\"STCCrafting_SuccessfullyCraftedItem\""));
+        Assert.Equal(0, Quantity(29));
+    }
+
+    [Fact]
     public void J60_TheMerchantOpensFromItsActionButtonWithItsStockAndTheInventory()
     {
         using Play play = new Play("player");

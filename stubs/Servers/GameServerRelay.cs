@@ -135,9 +135,16 @@ namespace Servers
                     {
                         STCCrafting_SuccessfullyCraftedItem stc = (STCCrafting_SuccessfullyCraftedItem)r.Stc;
                         stc.resultItem = new SkChestGain { Type = "resource", Value = stc.resultItemSpriteId.ToString(), Quantity = 1 };
-                        // An instant craft costs the recipe's price.
+                        // An instant craft costs the recipe's price, taken from the player's money; refused when short.
                         stc.moneyPaidForCraft = ((CTSCrafting_SuccessfullyCraftedItem)r.Cts).hasPaidForCraft
                             ? Enum.GetValues<CraftingTableType>().SelectMany(ServerGameSettingsManager.GetServerRecipes).First(recipe => recipe.recipeName == stc.recipeName).priceForInstantCraft : 0;
+                        if (r.Sender.Money < stc.moneyPaidForCraft)
+                        {
+                            Note("CTSCrafting_SuccessfullyCraftedItem: " + r.Sender.Username + " has not " + stc.moneyPaidForCraft + " money, nothing sent");
+                            r.Recipients = new List<GameConnection>();
+                            return;
+                        }
+                        r.Sender.Money -= stc.moneyPaidForCraft;
                     }
                 },
                 ["CTSCharacterPlaceStickyDecoration"] = new Rule
