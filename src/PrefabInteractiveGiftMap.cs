@@ -73,6 +73,15 @@ public class PrefabInteractiveGiftMap : RoomServerPrefab
     {
     }
 
+    void OnDestroy()
+    {
+        // The touch button hides when the gift it points at goes.
+        if (ButtonTouchMainAction.Instance && ButtonTouchMainAction.Instance.onTouchFunction == (System.Func<bool>)TryOpenGift)
+        {
+            ButtonTouchMainAction.Instance.Hide();
+        }
+    }
+
 
     IEnumerator IEStartCheckingIsGrounded()
     {
