@@ -19,6 +19,7 @@ public class AndroidCustomNotificationsManager : MonoBehaviour
         // The instance is only assigned in Start, so GetInstance returns null until this object
         // has started.
         _Instance = this;
+        SetupAllNotifications(); // once, as the game starts
     }
 
     private static AndroidCustomNotificationsManager GetInstance()
