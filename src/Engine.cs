@@ -339,6 +339,7 @@ public partial class Engine : MonoBehaviour
             CanvasInterface.Instance.SetModeRole(account.role);
             CanvasInterface.Instance.panelTop.SetTechtron(account.techtron);
             CanvasInterface.Instance.SetLifeBar(account.HP / CommonSettings.MAX_PLAYER_HP);
+            CanvasInterface.Instance.panelSpecialMapInfo.StopJail(); // the new character shows it again if it stands in the cell
             CanvasLoading.Instance?.Hide();
         }
         RemoveCharacter(join.Username);
@@ -463,8 +464,8 @@ public partial class Engine : MonoBehaviour
     {
         if (crafted.playername == account.playername)
         {
+            account.RemoveMoneyFrontendOnly(crafted.moneyPaidForCraft); // first: NoMoneyException adds nothing
             account.AddInventoryResourceItemFrontendOnly(new[] { crafted.resultItem });
-            account.RemoveMoneyFrontendOnly(crafted.moneyPaidForCraft);
         }
     }
 

@@ -178,6 +178,9 @@ public static class GameScene
             prefab.AddComponent(component);
         }
         r.UIButtonClothItemInventory.AddComponent<TooltipSourceHandler>();
+        // the magic ball's trigger circle and kinematic body
+        r.MagicBallPrefab.AddComponent<CircleCollider2D>().isTrigger = true;
+        r.MagicBallPrefab.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         GameObject petSkin = new GameObject("Skin");
         petSkin.transform.SetParent(r.PetContainerPrefab.transform, false);
         petSkin.AddComponent<SkinManager>();

@@ -182,6 +182,16 @@ public class MapObjectsTests
     }
 
     [Fact]
+    public void J67_OneThrownBallHitsOnce()
+    {
+        using Play play = new Play("player");
+        PetContainer pet = Pet(play);
+        Park(play, pet.transform.position.x, pet.transform.position.y);
+        play.Do("wait 0.1", "key Space", "wait 0.5"); // a throw waits 50 ms after the character is made
+        Assert.Equal(1, play.Log.Count(line => line.StartsWith("Sent {\"type\":\"CTSSendPetGotHit\"")));
+    }
+
+    [Fact]
     public void J68_HoveringAPetShowsItsLevelAndLife()
     {
         using Play play = new Play("player");
@@ -215,6 +225,31 @@ public class MapObjectsTests
         play.Do("click goCaptureButton");
         Assert.True(manager.IsHidden());
         Assert.False(pet.IsWild());
+    }
+
+    [Fact]
+    public void J69_AFeedClickSendsOneFeedAfterThePanelRefreshes()
+    {
+        using Play play = new Play("player");
+        PetContainer pet = Pet(play);
+        play.Do("click " + pet.name, "click goButtonActionWithText");
+        Assert.True(play.Until(() => pet.petData.FriendlyPercentage == 100)); // the reply refreshes the panel
+        play.Do("click goButtonActionWithText");
+        Assert.Equal(2, play.Log.Count(line => line.StartsWith("Sent {\"type\":\"CTSFeedPet\"")));
+    }
+
+    [Fact]
+    public void J71_ACapturedPetsInfoLeavesThePlayersCharacter()
+    {
+        using Play play = new Play("player");
+        PetContainer pet = Pet(play);
+        SendToRoom(play, new STCFeedPet { petId = "1", username = "player2", friendlyPercentage = 100, favFoodItems = pet.petData.FavFoodItems });
+        play.Do("click " + pet.name);
+        Assert.True(play.Until(() => PanelPetManager.Instance.goCaptureButton.activeSelf));
+        play.Do("click goCaptureButton");
+        SendToRoom(play, pet.petData); // as on re-entering the room
+        play.Do("wait 0.3");
+        Assert.True(CharacterContainer.Mine);
     }
 
     [Fact]
@@ -378,5 +413,18 @@ public class MapObjectsTests
         Assert.Equal(7.106f, CharacterContainer.Mine.transform.position.x, 2);
         play.Do("wait 0.5");
         Assert.True(jail.IsHidden()); // on the ledge, out of the cell
+    }
+
+    [Fact]
+    public void J85_TheJailNoticeGoesWhenAModeratorFrees()
+    {
+        using Play play = new Play("modo");
+        PanelSpecialMapInfo jail = CanvasInterface.Instance.panelSpecialMapInfo;
+        play.Do("say /jail modo");
+        Assert.True(play.Until(() => !jail.IsHidden()));
+        play.Do("say /free modo");
+        Assert.True(play.Until(() => CharacterContainer.Mine && CharacterContainer.Mine.transform.position.y > 0 && jail.IsHidden()));
+        play.Do("wait 0.5");
+        Assert.True(jail.IsHidden());
     }
 }

@@ -135,9 +135,16 @@ namespace Servers
                     {
                         STCCrafting_SuccessfullyCraftedItem stc = (STCCrafting_SuccessfullyCraftedItem)r.Stc;
                         stc.resultItem = new SkChestGain { Type = "resource", Value = stc.resultItemSpriteId.ToString(), Quantity = 1 };
-                        // An instant craft costs the recipe's price.
+                        // An instant craft costs the recipe's price, taken from the player's money; refused when short.
                         stc.moneyPaidForCraft = ((CTSCrafting_SuccessfullyCraftedItem)r.Cts).hasPaidForCraft
                             ? Enum.GetValues<CraftingTableType>().SelectMany(ServerGameSettingsManager.GetServerRecipes).First(recipe => recipe.recipeName == stc.recipeName).priceForInstantCraft : 0;
+                        if (r.Sender.Money < stc.moneyPaidForCraft)
+                        {
+                            Note("CTSCrafting_SuccessfullyCraftedItem: " + r.Sender.Username + " has not " + stc.moneyPaidForCraft + " money, nothing sent");
+                            r.Recipients = new List<GameConnection>();
+                            return;
+                        }
+                        r.Sender.Money -= stc.moneyPaidForCraft;
                     }
                 },
                 ["CTSCharacterPlaceStickyDecoration"] = new Rule
@@ -161,7 +168,10 @@ namespace Servers
                 {
                     Fix = r => ExchangeDecision(r.Sender, (CTSCommerce_SendExchangeOfferDecision)r.Cts, r)
                 },
-                ["CTSBuyAndPlaceCraftableItem"] = new Rule { Fix = BuyCraftableItem }
+                ["CTSBuyAndPlaceCraftableItem"] = new Rule { Fix = BuyCraftableItem },
+                // The merchant's trades move the player's money as they do in the game.
+                ["CTSCommerce_BuyItemFromNPC"] = new Rule { Fix = r => r.Sender.Money -= Price(((CTSCommerce_BuyItemFromNPC)r.Cts).gain, "BUY") },
+                ["CTSCommerce_SellItemToNPC"] = new Rule { Fix = r => r.Sender.Money += Price(((CTSCommerce_SellItemToNPC)r.Cts).gain, "SELL") }
             };
         }
 
@@ -292,6 +302,8 @@ namespace Servers
         {
             return new GdbCharacterInventoryItem { uuid = Guid.NewGuid().ToString(), playername = owner.Username, type = "resource", sprite_id = spriteId, quantity = 1 };
         }
+
+        private static int Price(SkChestGain gain, string mode) => CommonSettings.GetInventoryItemPrice(gain.Type, int.Parse(gain.Value), mode);
 
         /// <summary>The price (the shop's labels: a bomb 50 techtron, an energy recharge 10) is taken from the account; refused when short.</summary>
         private static void BuyCraftableItem(Relayed r)
