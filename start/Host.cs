@@ -106,11 +106,13 @@ public class Host : IDisposable
                 }
                 else if (hold)
                 {
-                    Send<IPointerDownHandler>(Require(rest), Pointer(Require(rest)), (h, p) => h.OnPointerDown(p));
+                    GameObject pressed = Require(rest);
+                    Send<IPointerDownHandler>(pressed, Pointer(pressed), (h, p) => h.OnPointerDown(p));
                 }
                 else
                 {
-                    Send<IPointerUpHandler>(Require(rest), Pointer(Require(rest)), (h, p) => h.OnPointerUp(p));
+                    GameObject lifted = Require(rest);
+                    Send<IPointerUpHandler>(lifted, Pointer(lifted), (h, p) => h.OnPointerUp(p));
                 }
                 Frame();
                 break;
