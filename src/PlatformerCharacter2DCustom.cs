@@ -99,6 +99,9 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 		IsHittingRight = false;
 		IsSwimming = false;
 		IsInJail = false;
+		// The zones act for the account on its own character only; the others' follow the server's messages.
+		CharacterContainer characterContainer = GetComponent<CharacterContainer>();
+		bool isMine = characterContainer != null && characterContainer.IsMine();
 
 		// The Collider2D component created when assigning a polygon Collider2D on a sprite can return multiple results. Unless you're
 		// manually creating your own collider polygons, you should be able to assume that the first result is the one you're looking for.
@@ -125,7 +128,7 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 			if (overlap[i].tag == "PaintBucket")
 			{
 				BucketPrefab bucketPrefab = overlap[i].gameObject.GetComponentInParent<BucketPrefab>();
-				if (bucketPrefab)
+				if (bucketPrefab && isMine)
 				{
 					Engine.Main.SendClass(new CTSApplyEffect()
 					{
@@ -142,14 +145,14 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 			{
 				IsInJail = true;
 				
-				if (WasInJail == false)
+				if (WasInJail == false && isMine)
 				{
 					CanvasInterface.Instance.panelSpecialMapInfo.DisplayJail();
 				}
 			}
 		}
 
-		if (isInWater == true && wasInWaterPreviousFixedUpdate == false)
+		if (isInWater == true && wasInWaterPreviousFixedUpdate == false && isMine)
 		{
 			IsEnteringWater = true;
 			enteringWaterTimer = ENTERING_WATER_BLOCK_JUMP_TIME;
@@ -201,7 +204,7 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 
 		wasInWaterPreviousFixedUpdate = isInWater;
 
-		if (WasInJail == true && IsInJail == false)
+		if (WasInJail == true && IsInJail == false && isMine)
 		{
 			CanvasInterface.Instance.panelSpecialMapInfo.StopJail();
 		}

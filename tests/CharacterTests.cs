@@ -133,6 +133,18 @@ public class CharacterTests
     }
 
     [Fact]
+    public void J35_AnotherPlayersCharacterInTheWaterSendsNothingForMine()
+    {
+        using Play play = new Play("player");
+        using Other other = play.Join();
+        CharacterContainer theirs = CharacterContainer.Find(other.Name);
+        other.Send(new CTSUpdatePosition { X = -6, Y = -4 });
+        Assert.True(play.Until(() => theirs.transform.position.x == -6));
+        Run(play, 0.5f);
+        Assert.False(play.Sent("CTSCharacterEnterWater"));
+    }
+
+    [Fact]
     public void J35_TheMapsWaterAndBouncyGroundActOnMine()
     {
         using Play play = new Play("player");
