@@ -57,6 +57,19 @@ public class HudTests
     }
 
     [Fact]
+    public void J104_APanelIsDraggedByItsTextButNotByItsButton()
+    {
+        using Play play = new Play("player");
+        play.Do("key I");
+        Transform panel = CanvasInterface.Instance.panelInventory.transform;
+        Vector3 moved = panel.localPosition + new Vector3(50, 20, 0);
+        play.Do("drag panelInventory/goMoneyText 50 20");
+        Assert.Equal(moved, panel.localPosition);
+        play.Do("drag panelInventory/ButtonClose 50 20");
+        Assert.Equal(moved, panel.localPosition);
+    }
+
+    [Fact]
     public void J105_ACornerResizesItsPanelButNotBelowItsFirstSize()
     {
         using Play play = new Play();

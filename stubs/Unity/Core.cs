@@ -262,9 +262,18 @@ namespace UnityEngine
             return null;
         }
 
+        private bool Answers(Type type) => autoAnswer && !destroyed && typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(Object).Assembly;
+
         internal Component AnswerStandIn(Type type)
         {
-            if (!autoAnswer || destroyed || !typeof(Component).IsAssignableFrom(type) || type.Assembly != typeof(Object).Assembly)
+            if (!Answers(type))
+            {
+                return null;
+            }
+            // In Unity a text, or a layout of the game's children (the stand-in's own parts stand deeper), holds no button
+            // or field unless the scene gives it one.
+            if (typeof(UI.Selectable).IsAssignableFrom(type) && (GetComponentNoAnswer(typeof(TMPro.TMP_Text)) != null
+                || GetComponentNoAnswer(typeof(UI.Text)) != null || rectTransform.children.Any(child => child.go.standInDepth <= standInDepth)))
             {
                 return null;
             }
@@ -273,7 +282,7 @@ namespace UnityEngine
         }
 
         // A part of a stand-in object (e.g. an input field's text), made on first use.
-        internal T StandInChild<T>(string childName) where T : Component
+        internal T StandInChild<T>(string childName)
         {
             GameObject blank = new GameObject(childName);
             blank.autoAnswer = true;
@@ -317,7 +326,8 @@ namespace UnityEngine
             {
                 return all[0];
             }
-            return (T)(object)AnswerStandIn(typeof(T));
+            // A text or image asked from below, as a button's label, is a part below it.
+            return typeof(UI.Graphic).IsAssignableFrom(typeof(T)) && Answers(typeof(T)) ? StandInChild<T>(name) : (T)(object)AnswerStandIn(typeof(T));
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
