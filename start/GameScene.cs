@@ -74,11 +74,12 @@ public static class GameScene
         camera.AddComponent<PixelPerfectCamera>();
         camera.AddComponent<Camera2DMaxAreaView>();
         new GameObject("EventSystem").AddComponent<EventSystem>();
-        // The map's floor and sides, on the layer that the characters stand on.
+        // The map's floor, sides and top, on the layer that the characters stand on.
         GameObject ground = new GameObject("Ground");
         ground.layer = (int)LayerManager.SpecialLayers.Ground;
         float width = CommonSettings.MAP_X_SIZE_FLOAT, height = CommonSettings.MAP_Y_SIZE_FLOAT;
-        foreach (float[] box in new[] { new[] { 0, 0.5f - height / 2, width, 1 }, new[] { -0.5f - width / 2, 0, 1, height }, new[] { 0.5f + width / 2, 0, 1, height } })
+        foreach (float[] box in new[] { new[] { 0, 0.5f - height / 2, width, 1 }, new[] { -0.5f - width / 2, 0, 1, height }, new[] { 0.5f + width / 2, 0, 1, height },
+            new[] { 0, 0.5f + height / 2, width, 1 } })
         {
             BoxCollider2D side = ground.AddComponent<BoxCollider2D>();
             side.offset = new Vector2(box[0], box[1]);
@@ -123,7 +124,8 @@ public static class GameScene
             GameObject corner = new GameObject("ResizeAnchor");
             corner.transform.SetParent(panel.transform, false);
             Rect area = panel.GetComponent<RectTransform>().rect;
-            corner.transform.localPosition = new Vector3(area.xMax, area.yMin, 0); // bottom right
+            corner.transform.localPosition = new Vector3(area.xMax, area.yMin, 0); // bottom right, anchored there
+            ((RectTransform)corner.transform).anchorMin = ((RectTransform)corner.transform).anchorMax = new Vector2(1, 0);
             corner.AddComponent<ResizeAnchor>();
         }
         canvas.SetActive(true);

@@ -721,7 +721,25 @@ namespace UnityEngine
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
+        private Vector2 size = new Vector2(100f, 100f);
+
+        // A child anchored to a point of this rect (anchorMin = anchorMax) keeps its place from that point as the rect is resized.
+        public Vector2 sizeDelta
+        {
+            get { return size; }
+            set
+            {
+                Vector2 change = value - size;
+                size = value;
+                foreach (Transform child in children)
+                {
+                    if (child is RectTransform r && r.anchorMin == r.anchorMax)
+                    {
+                        r.localPosition += new Vector3((r.anchorMin.x - pivot.x) * change.x, (r.anchorMin.y - pivot.y) * change.y, 0f);
+                    }
+                }
+            }
+        }
 
         internal RectTransform()
         {
