@@ -18,7 +18,7 @@ public class ButtonTouchMainAction : MonoBehaviour
         Instance = this;
         // The lambda reads onTouchFunction on each click, so SetActionAndShow can swap the action
         // without adding listeners.
-        GetComponent<Button>().onClick.AddListener(() => { onTouchFunction(); });
+        GetComponent<Button>().onClick.AddListener(() => { onTouchFunction?.Invoke(); });
     }
 
     // Update is called once per frame

@@ -176,7 +176,7 @@ public class Camera2DMaxAreaView : MonoBehaviour
             Vector2 v2 = this.transform.position;
             Vector2 v3 = go.transform.position;
             float relativeX = v3.x - v2.x;
-            float relativeY = v3.y + v2.y;
+            float relativeY = v3.y - v2.y;
             go.transform.position = new Vector2(relativeX * RATIO_X_MOVEMENT_PARALIX, relativeY * RATIO_Y_MOVEMENT_PARALIX);
         }
     }

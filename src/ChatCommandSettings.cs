@@ -433,7 +433,7 @@ public class ChatCommandSettings
     {
         var commandParams = GetAllUserCommandParts();
 
-        if(FullTemplate.Split(" ").Length != commandParams.Length)
+        if(FullTemplate.Split(" ").Length < commandParams.Length) // more parts than the template; a value left out takes its default
         {
             return defaultValue;
         }
@@ -455,7 +455,7 @@ public class ChatCommandSettings
     {
         var commandParams = GetAllUserCommandParts();
 
-        if (FullTemplate.Split(" ").Length != commandParams.Length)
+        if (FullTemplate.Split(" ").Length < commandParams.Length) // more parts than the template; a value left out takes its default
         {
             return defaultValue;
         }

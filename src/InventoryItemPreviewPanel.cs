@@ -202,7 +202,7 @@ public class InventoryItemPreviewPanel : MonoBehaviour
 					if (!StickyDecorationCollider.HasAnyStickyDecorationCollider())
 					{
 						CanvasInterface.Instance.AddCanalMessage("This item can't be used in this room", EnumCanalMessageType.SYSTEM);
-						break;
+						return; // not used: kept, and nothing sent
 					}
 					// Create a new sticky decoration based on the inventory item
 					// Use the sprite_id directly as it should match EnumRessourcesSpriteId

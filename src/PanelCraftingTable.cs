@@ -484,7 +484,7 @@ public class PanelCraftingTable : PanelBase
     /// </summary>
     private void OnPayForCraftButtonClicked()
     {
-        if (currentRecipe == null)
+        if (!isMiniGameActive || currentRecipe == null)
             return;
         
         // Check if player has required ingredients
@@ -507,14 +507,13 @@ public class PanelCraftingTable : PanelBase
     /// </summary>
     private void OnCraftComplete(bool hasPaidForCraft = false)
     {
-        AudioManager.Instance.PlaySfx(EnumSfx.CRAFT_SUCCESS);
-
         isMiniGameActive = false;
-        ShowResult("Success", Color.green);
         
         // Check if player still has required ingredients (in case inventory changed)
         if (HasRequiredIngredients(currentRecipe))
         {
+            AudioManager.Instance.PlaySfx(EnumSfx.CRAFT_SUCCESS);
+            ShowResult("Success", Color.green);
             RemoveIngredientsFromInventory(currentRecipe);
             string goName = currentGameObjectCraftingTable != null ? currentGameObjectCraftingTable.name : "";
             Engine.Main.SendClass(new CTSCrafting_SuccessfullyCraftedItem
@@ -524,6 +523,10 @@ public class PanelCraftingTable : PanelBase
                 resultItemSpriteId = currentRecipe.resultItem.sprite_id,
                 hasPaidForCraft = hasPaidForCraft
             });
+        }
+        else
+        {
+            ShowResult("Missing required ingredients!", Color.red);
         }
         
         // Refresh recipes to update button states

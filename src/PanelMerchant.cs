@@ -46,7 +46,7 @@ public class PanelMerchant : PanelBase
 
     public void Refresh()
     {
-        goMoneyText.GetComponent<TMPro.TextMeshProUGUI>().text = Engine.GetAccount().money + "";
+        goMoneyText.GetComponent<TMPro.TextMeshProUGUI>().text = Engine.GetAccount()?.money + "";
 
         // Without a target or an inventory, both grids keep whatever they showed before.
         if (Engine.GetAccount() == null || Engine.GetAccount().ItemsInventory == null || goTarget == null)

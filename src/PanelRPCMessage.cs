@@ -64,7 +64,7 @@ public class PanelRPCMessage : PanelBase
             var objectiveStepId = int.Parse(step["objective_step_id"].ToString());
             step = QuestsManager.GetQuestStep(currentQuest, objectiveStepId);
         }
-        string npc_target_name = "";
+        string npc_target_name = QuestsManager.GetNPCToTalkTo(currentQuest, (int)step["step_id"]);
 
 
         var TextRPC = goTextRPC.GetComponent<TextMeshProUGUI>();

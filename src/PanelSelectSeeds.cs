@@ -26,6 +26,8 @@ public class PanelSelectSeeds : PanelBase
     {
         int i = 0;
         Log.show("Refresh()", EnumLogLevel.NORMAL);
+        UtilsUnity.DeleteAllChildren(goContent); // the previous refresh's cells
+        stacks.Clear();
         foreach (var stack in Engine.GetAccount().StacksInventory)
         {
             if (stack.ItemId == EnumItemId.SEED_ECALUPTOS)

@@ -882,6 +882,7 @@ public class PetContainer : MonoBehaviour
         // Bare red + ghost verte alignées sur le serveur : pas de redescente, plus d'animation ghost, plus de shake.
         this.goLifeBar.GetComponentInChildren<Image>().fillAmount = hP / MaxLife;
         this.goGhostLifeBar.GetComponentInChildren<Image>().fillAmount = hP / MaxLife;
+        this.GhostHP = hP; // the ghost bar's next animation starts from here
         this.goLifeText.GetComponentInChildren<Text>().text = hP.ToString() + " / " + MaxLife.ToString();
 
         if (this.CurrentHP > 0)

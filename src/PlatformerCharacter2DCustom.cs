@@ -419,8 +419,8 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 			}
 			
 			// The Rigidbody2D.velocity component of the character's Rigidbody2D.
-			// Ajouter le boost de pente à la vélocité verticale
-			m_Rigidbody2D.linearVelocity = new Vector2(directionMovingX * m_MaxSpeed + customForce.x, m_Rigidbody2D.linearVelocity.y + slopeBoost);
+			// Le boost de pente est la vitesse verticale de la montée : elle la remplace si elle est plus grande, sans s'y ajouter à chaque appel
+			m_Rigidbody2D.linearVelocity = new Vector2(directionMovingX * m_MaxSpeed + customForce.x, slopeBoost > 0f ? Mathf.Max(m_Rigidbody2D.linearVelocity.y, slopeBoost) : m_Rigidbody2D.linearVelocity.y);
 
 			// If the input is moving the player right and the player is facing left...
 			if (directionMovingX > 0 && !IsFacingRight)

@@ -146,6 +146,8 @@ public class PlayerPlant : MonoBehaviour
         double timeElapsed = CommonUtility.CalculateSecondsFromNowUTCAndDateTime(plantedDateTimeUTC);
 
         CommonPlantsSeedsSettings.PlantExtraSetting extraSetting = CommonPlantsSeedsSettings.GetPlantExtraSetting(seedId);
+        // Without the seed's settings there is no grow time to draw by; Update keeps such a slot growing.
+        if (extraSetting == null) return;
         int totalSteps = plantSprites.Steps.Count;
         double totalGrowthTime = extraSetting.TotalTimeToGrowInSeconds;
         // For example, a 600 s grow time over 4 steps gives 150 s per step.

@@ -41,13 +41,13 @@ public class PrefabInteractiveGiftMap : RoomServerPrefab
                 }
             } else
             {
-                ButtonTouchMainAction.Instance?.Hide();
+                HideMyTouchAction();
                 goCanvas.SetActive(false);
                 goButtonGet.SetActive(false);
             }
         } else
         {
-            ButtonTouchMainAction.Instance?.Hide();
+            HideMyTouchAction(); // another gift's action stays
             goCanvas.SetActive(false);
             goButtonGet.SetActive(false);
         }
@@ -76,7 +76,13 @@ public class PrefabInteractiveGiftMap : RoomServerPrefab
     void OnDestroy()
     {
         // The touch button hides when the gift it points at goes.
-        if (ButtonTouchMainAction.Instance && ButtonTouchMainAction.Instance.onTouchFunction == (System.Func<bool>)TryOpenGift)
+        HideMyTouchAction();
+    }
+
+    /// <summary>Hides the touch button unless it holds another gift's action.</summary>
+    void HideMyTouchAction()
+    {
+        if (ButtonTouchMainAction.Instance && (ButtonTouchMainAction.Instance.onTouchFunction == null || ButtonTouchMainAction.Instance.onTouchFunction == (System.Func<bool>)TryOpenGift))
         {
             ButtonTouchMainAction.Instance.Hide();
         }

@@ -29,7 +29,7 @@ public static class QuestsManager
       'steps': [
         { 'step_id': 1, 'npc_name': 'Nova', 'message': 'Could you bring this letter to Kiro, the merchant?',
           'options': [ { 'message': 'I will bring it.', 'consequence': { 'next_step_id': 2 } } ] },
-        { 'step_id': 2, 'npc_name': 'Nova', 'message': 'Kiro is waiting for the letter.', 'objective_step_id': 3 },
+        { 'step_id': 2, 'npc_name': 'Nova', 'message': '%npc_target_name% is waiting for the letter.', 'objective_step_id': 3 },
         { 'step_id': 3, 'npc_name': 'Kiro', 'message': 'A letter from Nova! Thank you, %playername%.',
           'options': [ { 'message': 'Here it is.', 'consequence': { 'finish_quest': true } } ] } ] }
 ]";

@@ -126,9 +126,8 @@ public class ResizeAnchor : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
             newWidth = Mathf.Max(newWidth, initialPanelSize.x > 0 ? initialPanelSize.x : 200f); // Fallback to 200 if no initial size
             newHeight = Mathf.Max(newHeight, initialPanelSize.y > 0 ? initialPanelSize.y : 150f); // Fallback to 150 if no initial size
 
-            // Calculate the actual change in panel size
-            Vector2 currentSize = panelRect.sizeDelta;
-            Vector2 actualSizeDelta = new Vector2(newWidth, newHeight) - currentSize;
+            // Calculate the change in panel size since the drag began, as the position is set from the original one
+            Vector2 actualSizeDelta = new Vector2(newWidth, newHeight) - originalPanelSize;
 
             // Calculate position adjustment to keep the opposite corner fixed
             Vector3 positionDelta = CalculatePositionDelta(actualSizeDelta, rawSizeDelta);
@@ -148,7 +147,7 @@ public class ResizeAnchor : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
         Vector3[] corners = new Vector3[4];
         panelRect.GetWorldCorners(corners);
         RectTransform canvasRect = canvas.GetComponent<RectTransform>();
-        Camera cam = eventCamera ?? Camera.main;
+        Camera cam = eventCamera; // null on a screen-space overlay canvas, whose corners are already in screen points
 
         Vector3 oppositeCorner;
         switch (corner)

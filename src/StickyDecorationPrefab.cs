@@ -482,6 +482,7 @@ public class StickyDecorationPrefab : MonoBehaviour
     /// </summary>
     private void OnRotateButtonUp()
     {
+        if (!isRotateButtonPressed) return; // a pointer exit after the release: the press is over
         isRotateButtonPressed = false;
 
         // Si l'utilisateur n'a pas fait de rotation continue, c'est un clic court

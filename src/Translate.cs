@@ -33,14 +33,21 @@ public class Translate
         }
 
         // Parameters are translated too. An unused one comes back null and is replaced by its own
-        // placeholder, so "{1}" stays literal in the output.
-        resultString = string.Format(
-            resultString, 
-            Get(dynamicParamString)  ?? "{0}",
-            Get(dynamicParamString2) ?? "{1}",
-            Get(dynamicParamString3) ?? "{2}",
-            Get(dynamicParamString4) ?? "{3}"
-        );
+        // placeholder, so "{1}" stays literal in the output. A text that is no format (a literal
+        // brace, a placeholder above {3}) stays as it is.
+        try
+        {
+            resultString = string.Format(
+                resultString, 
+                Get(dynamicParamString)  ?? "{0}",
+                Get(dynamicParamString2) ?? "{1}",
+                Get(dynamicParamString3) ?? "{2}",
+                Get(dynamicParamString4) ?? "{3}"
+            );
+        }
+        catch (FormatException)
+        {
+        }
 
         return resultString;
     }

@@ -59,11 +59,11 @@ public class UIInventoryItem : MonoBehaviour, IPointerEnterHandler, IEventSystem
 
     private void Update()
     {
-        // _lastVisibilityCheck starts at -1, so the first Update always checks. Time.time is
-        // scaled time, so while Time.timeScale is 0 the check does not repeat.
-        if (Time.time - _lastVisibilityCheck >= VISIBILITY_CHECK_INTERVAL)
+        // _lastVisibilityCheck starts at -1, so the first Update always checks. The time is
+        // unscaled, so the check repeats while Time.timeScale is 0 too.
+        if (Time.realtimeSinceStartup - _lastVisibilityCheck >= VISIBILITY_CHECK_INTERVAL)
         {
-            _lastVisibilityCheck = Time.time;
+            _lastVisibilityCheck = Time.realtimeSinceStartup;
             bool _wasVisible = _cachedVisibility;
             _cachedVisibility = IsVisibleCached();
             // A parent hidden through PanelBase or CanvasGroup alpha leaves this object active, so
@@ -434,7 +434,7 @@ public class UIInventoryItem : MonoBehaviour, IPointerEnterHandler, IEventSystem
         _cacheInitialized = false;
         InitializeVisibilityCache();
         _cachedVisibility = IsVisibleCached();
-        _lastVisibilityCheck = Time.time;
+        _lastVisibilityCheck = Time.realtimeSinceStartup;
     }
 
     private void OnDestroy()

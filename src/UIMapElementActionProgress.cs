@@ -91,6 +91,7 @@ public class UIMapElementActionProgress : MonoBehaviour
 
         if (spriteToolused != null)
         {
+            gameObjectProgressIcon.SetActive(true);
             gameObjectProgressIcon.GetComponent<Image>().sprite = spriteToolused;
         } else
         {
@@ -161,14 +162,15 @@ public class UIMapElementActionProgress : MonoBehaviour
         // Ensure exact completion
         UpdateProgress(1f);
 
+        // Done before the callback, which may start another gather on this bar
+        isGathering = false;
+        gatherCoroutine = null;
+
         // Call completion callback
         if (onGatherComplete != null)
         {
             onGatherComplete();
         }
-
-        isGathering = false;
-        gatherCoroutine = null;
     }
 
     private void UpdateProgress(float progress)

@@ -119,8 +119,8 @@ public class CanvasInterface : MonoBehaviour
     public const string COMMAND_SET_SIZE_SMALL = "/small";
     public const string COMMAND_SET_SIZE = "/setsize <playername> 0.5";
     public const string COMMAND_SET_SIZE2 = "/size <playername> 0.5";
-    public const string COMMAND_SET_OPACITY = "/setopacity <playername> 0.5";
-    public const string COMMAND_SET_OPACITY2 = "/opacity <playername> 0.5";
+    public const string COMMAND_SET_OPACITY = "/setopacity";
+    public const string COMMAND_SET_OPACITY2 = "/opacity";
     public const string COMMAND_SET_FLIP = "/setflip";
     public const string COMMAND_SET_FLIP2 = "/flip";
 
@@ -545,7 +545,7 @@ public class CanvasInterface : MonoBehaviour
                 string dateText = Translate.Get("{0} at {1}", startDateTime.ToString("dddd"), startDateTime.ToString("HH:mm"));
                 TimeSpan noWordTimeDiff = startDateTime - timeNow;
                 
-                if(noWordTimeDiff.Days <= 1)
+                if(startDateTime.Date <= timeNow.Date.AddDays(1))
                 {
                     dateText = Translate.Get("Tomorrow at {0}", startDateTime.ToString("HH:mm"));
                     if(noWordTimeDiff.TotalHours < 24 && startDateTime.DayOfYear == timeNow.DayOfYear) 
@@ -1084,6 +1084,7 @@ public class CanvasInterface : MonoBehaviour
             case COMMAND_PRIVATE_MESSAGE:
             case COMMAND_PRIVATE_MESSAGE2:
                 // Private Message
+                if (splittedMessage.Count < 2) break; // no recipient
                 newMessage = message.Trim().Replace(splittedMessage[0] + " " + splittedMessage[1] + " ", "");
                 Engine.Main.SendClass(new CTSSendPrivateMessage() { To = splittedMessage[1], Message = newMessage });
                 AddCanalMessage("To <b>" + splittedMessage[1] + "</b>: " + newMessage, EnumCanalMessageType.PRIVATE_MESSAGE);
@@ -1091,6 +1092,7 @@ public class CanvasInterface : MonoBehaviour
                 break;
             case COMMAND_EXCHANGE:
                 // Exchange
+                if (splittedMessage.Count < 2) break; // no recipient
                 if (splittedMessage.Count > 1 && splittedMessage[1] == Engine.GetAccount().playername)
                 {
                     AddCanalMessage("You cannot exchange with yourself!", EnumCanalMessageType.ERROR);

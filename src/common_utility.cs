@@ -62,14 +62,14 @@ public class CommonUtility
     }
     public static TimeSpan GetLocalTimeZoneUTCDiff()
     {
-        // Offset as of the moment of the call, taken from two clock reads.
-        return DateTime.Now - DateTime.UtcNow;
+        // The local zone's offset at the moment of the call.
+        return TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
     }
 
     public static DateTime SetTimeInDateTime(DateTime dateTime, int hours, int minutes = 0, int seconds = 0, int milliseconds = 0)
     {
         // Keeps the date and replaces the time of day. Hours of 24 or more carry into later days.
-        TimeSpan timeSpan = new TimeSpan(hours, minutes, seconds);
+        TimeSpan timeSpan = new TimeSpan(0, hours, minutes, seconds, milliseconds);
         dateTime = dateTime.Date + timeSpan;
         return dateTime;
     }

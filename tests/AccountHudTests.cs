@@ -210,10 +210,10 @@ public class AccountHudTests
     {
         using Play play = new Play("player");
         using Other modo = play.Join("modo");
-        modo.Send(new CTSKickCommand { To = "player", Message = "Be nice to the others" });
+        modo.Send(new CTSKickCommand { To = "player", Message = "Be nice to the others {all}" });
         Assert.True(play.Until(() => PanelKickMessage.Instance));
         play.Do("show goKickMessage");
-        Assert.Contains("goKickMessage: Be nice to the others", play.Seen);
+        Assert.Contains("goKickMessage: Be nice to the others {all}", play.Seen); // a brace is text, not a format
 
         play.Do("click goReloadGameButton");
         Assert.True(play.Until(() => SceneManager.GetActiveScene().name == GameScene.GAME && CharacterContainer.Mine));

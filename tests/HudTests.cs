@@ -78,5 +78,10 @@ public class HudTests
         Assert.True(panel.sizeDelta.x > 100 && panel.sizeDelta.y > 100);
         play.Do("drag panelLogin/ResizeAnchor -300 300");
         Assert.Equal(new Vector2(100, 100), panel.sizeDelta);
+
+        panel.GetComponentInChildren<ResizeAnchor>().corner = ResizeAnchor.ResizeCorner.BottomLeft; // a corner on the left, over many drag events
+        Vector3 before = panel.localPosition;
+        play.Do("drag panelLogin/ResizeAnchor -100 0");
+        Assert.Equal(before.x - (panel.sizeDelta.x - 100), panel.localPosition.x, 2); // moved by the whole growth, not the last event's
     }
 }

@@ -120,6 +120,8 @@ public class InventoryTests
         play.Do("click CraftTableAction", "click UICraftingRecipeItem(Clone)", "click PanelCraftingTable/goButtonPayForCraft");
         Assert.Equal("Success", Text(PanelCraftingTable.Instance.goMiniGameResultText));
         Assert.True(play.Until(() => Quantity(29) == 1));
+        play.Do("click PanelCraftingTable/goButtonPayForCraft", "wait 0.5"); // again before the table resets: the craft is done
+        Assert.Equal(1, Quantity(29));
         Assert.Equal(249, Engine.GetAccount().money);
         Assert.Equal(2, Quantity(33));
     }

@@ -137,6 +137,12 @@ public class MapObjectsTests
         play.Do("show goProgressBarText");
         Assert.Matches(@"goProgressBarText: (49|5\d)% • 1\ds", play.Seen);
         Assert.Equal(0.375f, plot.goSpritePlant.transform.localScale.x, 1);
+
+        growing.RessourceSpriteId = (EnumRessourcesSpriteId)999; // a seed without settings: the plot stays, without a grow time
+        SendToRoom(play, new STCSendInfoRoom_InteractiveDecors { InteractiveDecors = new[] { growing } });
+        Assert.True(play.Until(() => !plot.IsGrowing()));
+        play.Do("wait 0.1");
+        Assert.DoesNotContain(play.Log, line => line.Contains("Exception: "));
     }
 
     [Fact]
@@ -351,6 +357,8 @@ public class MapObjectsTests
         play.Do("click goUseButton");
         Assert.Contains("This item can't be used in this room", play.Seen);
         Assert.False(Find<StickyDecorationPrefab>());
+        Assert.Equal(1, Count(96)); // kept, and not used up on the server
+        Assert.False(play.Sent("CTSManualUseInventoryItem"));
     }
 
     [Fact]
@@ -386,8 +394,12 @@ public class MapObjectsTests
         Assert.True(play.Until(() => Find<PrefabInteractiveGiftMap>()));
         Assert.Equal("GIFT_0", Find<PrefabInteractiveGiftMap>().GetGOSID());
         play.WalkTo(-4.5f);
+        SendToRoom(play, new STCSendInfoRoom_RoomServerPrefab { GOSID = "GIFT_1", PosX = 4.5f, PosY = -4f });
+        Assert.True(play.Until(() => Object.FindObjectsByType<PrefabInteractiveGiftMap>().Length == 2));
+        play.Do("wait 0.1");
+        Assert.True(ButtonTouchMainAction.Instance.gameObject.activeSelf); // a far gift leaves the near one's action
         play.Do("key E");
-        Assert.True(play.Until(() => Count(96) == 1 && !Find<PrefabInteractiveGiftMap>()));
+        Assert.True(play.Until(() => Count(96) == 1 && Object.FindObjectsByType<PrefabInteractiveGiftMap>().Length == 1));
     }
 
     [Fact]

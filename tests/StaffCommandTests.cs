@@ -45,6 +45,8 @@ public class StaffCommandTests
         Assert.Equal("Map_-2_0", (string)player.Wait("STCTeleportMapCommand")["data"]["Map"]);
         play.Do("say /mute player 30");
         Assert.Equal(30f, (float)player.Wait("STCMuteCommand")["data"]["TimeSeconds"]);
+        play.Do("say /mute player"); // the time left out takes its default, the target stays
+        player.Wait(m => (string)m["type"] == "STCMuteCommand" && (float)m["data"]["TimeSeconds"] == 60f);
     }
 
     [Fact]
@@ -77,6 +79,8 @@ public class StaffCommandTests
         JObject effect = player.Wait("STCApplyEffect");
         Assert.Equal("player", (string)effect["data"]["To"]);
         Assert.Equal("#0000FF", (string)effect["data"]["characterEffect"]["stringValue"]);
+        play.Do("say /opacity player 0.5");
+        player.Wait(m => (string)m["type"] == "STCApplyEffect" && (float)m["data"]["characterEffect"]["floatValue"] == 0.5f);
     }
 
     [Fact]

@@ -135,6 +135,7 @@ public class WardrobeQuestsTests
         PanelRPCMessage.Instance.ShowCurrentQuestsListNPC("Nova");
         PanelRPCMessage.Instance.OnClickLink(0, "OpenQuest__a_letter_for_kiro");
         PanelRPCMessage.Instance.OnClickLink(0, "consequence_next_step_id__2");
+        Assert.Contains("<b>Kiro</b> is waiting for the letter.", RPCText); // the step's target NPC
         Assert.True(play.Until(() => QuestsManager.GetNPCDiscussionCurrentQuestList("Kiro").Count == 1));
 
         PanelRPCMessage.Instance.ShowCurrentQuestsListNPC("Kiro");
