@@ -34,10 +34,10 @@ public class Account
 
     private List<GdbCharacterQuest> QuestsProgress;
 
-    internal float AddEnergy(float v)
+    internal float AddEnergy(float amount)
     {
         // Energy is kept within 0..100. Example: 95 + 10 gives 100, and 5 - 10 gives 0.
-        Energy += v;
+        Energy += amount;
         if (Energy < 0) Energy = 0;
         if (Energy > 100) Energy = 100;
         return Energy;
@@ -121,20 +121,20 @@ public class Account
         CharacterContainer.Mine.UpdateSkinConfig(SkinConfig);
     }
 
-    internal float RemoveEnergy(float e)
+    internal float RemoveEnergy(float amount)
     {
-        return AddEnergy(-e);
+        return AddEnergy(-amount);
     }
 
-    internal float AddHP(float v)
+    internal float AddHP(float amount)
     {
-        HP = GameFormula.ApplyPlayerHPDelta(HP, v);
+        HP = GameFormula.ApplyPlayerHPDelta(HP, amount);
         return HP;
     }
 
-    internal float RemoveHP(float e)
+    internal float RemoveHP(float amount)
     {
-        return AddHP(-e);
+        return AddHP(-amount);
     }
 
     public bool hasRole(EnumUserRole enumUserRole)

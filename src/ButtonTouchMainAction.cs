@@ -27,10 +27,10 @@ public class ButtonTouchMainAction : MonoBehaviour
         
     }
 
-    public void SetActionAndShow(Func<bool> myMethodName, Sprite icon = null)
+    public void SetActionAndShow(Func<bool> onTouch, Sprite icon = null)
     {
         gameObject.SetActive(true);
-        onTouchFunction = myMethodName;
+        onTouchFunction = onTouch;
     }
 
     public void Hide()

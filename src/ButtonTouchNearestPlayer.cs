@@ -27,12 +27,12 @@ public class ButtonTouchNearestPlayer : MonoBehaviour
         
     }
 
-    public void SetActionAndShow(Func<bool> myMethodName, string text = "", Sprite icon = null)
+    public void SetActionAndShow(Func<bool> onTouch, string text = "", Sprite icon = null)
     {
         // Activate first: GetComponentInChildren skips inactive objects by default, so the Text
         // would not be found.
         gameObject.SetActive(true);
-        onTouchFunction = myMethodName;
+        onTouchFunction = onTouch;
         this.GetComponentInChildren<Text>().text = text;
     }
 

@@ -173,10 +173,10 @@ public class Camera2DMaxAreaView : MonoBehaviour
         GameObject go = GameObject.FindGameObjectWithTag("Background");
         if (go != null)
         {
-            Vector2 v2 = this.transform.position;
-            Vector2 v3 = go.transform.position;
-            float relativeX = v3.x - v2.x;
-            float relativeY = v3.y - v2.y;
+            Vector2 cameraPosition = this.transform.position;
+            Vector2 backgroundPosition = go.transform.position;
+            float relativeX = backgroundPosition.x - cameraPosition.x;
+            float relativeY = backgroundPosition.y - cameraPosition.y;
             go.transform.position = new Vector2(relativeX * RATIO_X_MOVEMENT_PARALIX, relativeY * RATIO_Y_MOVEMENT_PARALIX);
         }
     }

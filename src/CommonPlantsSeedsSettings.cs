@@ -14,7 +14,7 @@ public class CommonPlantsSeedsSettings
     };
     private static void README()
     {
-        PlantExtraSetting plantExtraSetting1 = GetPlantExtraSetting(EnumRessourcesSpriteId.SEED_ECALYPTUS);
+        PlantExtraSetting plantExtraSetting = GetPlantExtraSetting(EnumRessourcesSpriteId.SEED_ECALYPTUS);
 
         List<EnumRessourcesSpriteId> seedsKeyList = SeedsList;
         CommonSettings.GetNPCMerchantItemsForSale("Kiro");

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [Table("users")]
-public class DbUser2
+public class DbUser
 {
     [PrimaryKey, AutoIncrement, Indexed]
     public int Id { get; set; }
@@ -33,7 +33,7 @@ public class DbUser2
 }
 
 [Table("user_inventories")]
-public class DbUserInventory2
+public class DbUserInventory
 {
     [PrimaryKey, AutoIncrement, Indexed]
     public int Id { get; set; }
@@ -312,7 +312,7 @@ public class GdbCharacterInventoryItemLocalManager
             return;
         }
 
-        var newDurability = lowestDurability - (float)toolConfiguration.percentageDurabilityForEachUse.Value;
+        var newDurability = lowestDurability - toolConfiguration.percentageDurabilityForEachUse.Value;
         if (newDurability < 0f)
         {
             newDurability = 0f;

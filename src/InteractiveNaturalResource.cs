@@ -159,10 +159,10 @@ public class InteractiveNaturalResource : MonoBehaviour {
         // Update progress UI during harvest if harvesting
         if (isHarvesting && harvestingStartTime.HasValue) {
             TimeSpan elapsed = TimeServer.GetTimeServerNow() - harvestingStartTime.Value;
-            float currentProgress = (float)elapsed.TotalSeconds;
+            float elapsedSeconds = (float)elapsed.TotalSeconds;
 
-            if (currentProgress < harvestingDuration) {
-                float progress = Mathf.Clamp01(currentProgress / harvestingDuration);
+            if (elapsedSeconds < harvestingDuration) {
+                float progress = Mathf.Clamp01(elapsedSeconds / harvestingDuration);
                 UpdateHarvestingProgressUI(progress);
             }
             // If progress >= duration, server will send pickup message with predictableId
@@ -222,7 +222,7 @@ public class InteractiveNaturalResource : MonoBehaviour {
                 
         // try best -> less 
         foreach (int toolSpriteId in toolSpriteIds) {
-            if (Engine.GetAccount().ItemsInventory.Find(item1 => item1.sprite_id == toolSpriteId) != null) {
+            if (Engine.GetAccount().ItemsInventory.Find(item => item.sprite_id == toolSpriteId) != null) {
                 return toolSpriteId;
             }
         }

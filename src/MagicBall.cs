@@ -33,9 +33,9 @@ public class MagicBall : MonoBehaviour
        
     }
 
-    internal void ThrowRightSide(bool isRightSide, Vector2 pos, Vector2 vdirection)
+    internal void ThrowRightSide(bool isRightSide, Vector2 pos, Vector2 direction)
     {
-        this.direction = vdirection;
+        this.direction = direction;
         this.isRightDirection = isRightSide;
         transform.position = pos;
     }
@@ -48,9 +48,9 @@ public class MagicBall : MonoBehaviour
         Destroy(this.gameObject);
     }
 
-    public void SetOwner(string o)
+    public void SetOwner(string playername)
     {
-        OwnerPlayername = o;
+        OwnerPlayername = playername;
     }
 
     internal void SetPetOwner(int dBId)

@@ -141,15 +141,15 @@ public class PanelPetManager : PanelBase
             }
             
             // Get the inventory item data from the pet's food list
-            GdbCharacterInventoryItem p_inventoryItem = petFoodItems[i];
+            GdbCharacterInventoryItem foodItem = petFoodItems[i];
             
-            if (p_inventoryItem != null)
+            if (foodItem != null)
             {            
                 // Setup UI item - pass quantity 1 for selection and only allow SELECT button
                 GdbCharacterInventoryItem tempItem = new GdbCharacterInventoryItem()
                 {
-                    type = p_inventoryItem.type,
-                    sprite_id = p_inventoryItem.sprite_id,
+                    type = foodItem.type,
+                    sprite_id = foodItem.sprite_id,
                     quantity = 1,
                     metadata = ""
                 };
@@ -180,7 +180,7 @@ public class PanelPetManager : PanelBase
             }
             else
             {
-                Debug.LogWarning($"PanelPetManager: InventoryItemSetting not found for itemId {p_inventoryItem?.sprite_id}, skipping display");
+                Debug.LogWarning($"PanelPetManager: InventoryItemSetting not found for itemId {foodItem?.sprite_id}, skipping display");
                 itemObj.SetActive(false);
             }
         }

@@ -52,12 +52,12 @@ public class PanelSeedSelection : PanelBase
 
         foreach (var inventoryItem in availableSeeds)
         {
-            GameObject panel = Instantiate(RessourcesManager.Main.UIInventoryItem);
-            panel.transform.SetParent(goItemsCellsContainer.transform);
-            panel.transform.localScale = Vector3.one;
-            panel.GetComponent<UIInventoryItem>().Setup(inventoryItem.type, inventoryItem.quantity, inventoryItem.sprite_id, inventoryItem.metadata, true);
+            GameObject goCell = Instantiate(RessourcesManager.Main.UIInventoryItem);
+            goCell.transform.SetParent(goItemsCellsContainer.transform);
+            goCell.transform.localScale = Vector3.one;
+            goCell.GetComponent<UIInventoryItem>().Setup(inventoryItem.type, inventoryItem.quantity, inventoryItem.sprite_id, inventoryItem.metadata, true);
 
-            panel.GetComponentInChildren<Button>().onClick.AddListener(() =>
+            goCell.GetComponentInChildren<Button>().onClick.AddListener(() =>
             {
 
                 // Add the seed to the plant

@@ -35,13 +35,13 @@ public class PanelSmileys : PanelBase
             {
                 var go = Instantiate(RessourcesManager.Main.UIButtonItemPanelSmileys);
                 go.GetComponentInChildren<Image>().sprite = RessourcesManager.Main.spritesEmojis[i];
-                int tempId = i;
+                int smileyIndex = i;
                 go.GetComponentInChildren<Button>().onClick.AddListener(() =>
                 {
                     Engine.Main.SendClass(new CTSSendPlayerSmiley
                     {
                         From = Engine.GetAccount().playername,
-                        IndexSmiley = tempId
+                        IndexSmiley = smileyIndex
                     });
                 });
                 go.transform.SetParent(goGridLayout.transform);

@@ -37,18 +37,18 @@ public class SkinManager : MonoBehaviour {
     public void SetColorsFromString(string colorsString, bool isRealColors = true) {
         if (colorsString == null || colorsString.Equals("")) return;
 
-        string[] temp = colorsString.Split(',');
+        string[] colors = colorsString.Split(',');
 
-        for (int i = 0; i < temp.Length; i++) {
+        for (int i = 0; i < colors.Length; i++) {
 
             var list = GetComponentsInChildren<SkinElement>().ToList().FindAll(t => t.groupId == i);
 
             foreach (SkinElement s in list) {
                 if (isRealColors) {
-                    s.SetRealColorHex(temp[i]);
+                    s.SetRealColorHex(colors[i]);
                 }
                 else {
-                    s.SetTempColorHex(temp[i]);
+                    s.SetTempColorHex(colors[i]);
                 }
             }
 
@@ -56,13 +56,13 @@ public class SkinManager : MonoBehaviour {
     }
 
     public int CountColorGroups() {
-        int r = 0;
+        int maxGroupId = 0;
         foreach (SkinElement s in GetComponentsInChildren<SkinElement>()) {
-            if(s.groupId > r) {
-                r = s.groupId;
+            if(s.groupId > maxGroupId) {
+                maxGroupId = s.groupId;
             }
         }
-        return r + 1;// starts 0
+        return maxGroupId + 1;// starts 0
     }
 
     public void RevertRealColors() {
@@ -72,12 +72,12 @@ public class SkinManager : MonoBehaviour {
     }
 
     public void GenerateRandomTemporaryColor() {
-        List<string> str = new List<string>();
-        int temp = CountColorGroups();
-        for (int i = 0; i < temp; i++) {
-            str.Add(UtilsUnity.ToHex(UtilsUnity.ToColor(UnityEngine.Random.Range(0, 999999))));
+        List<string> colors = new List<string>();
+        int colorGroupsCount = CountColorGroups();
+        for (int i = 0; i < colorGroupsCount; i++) {
+            colors.Add(UtilsUnity.ToHex(UtilsUnity.ToColor(UnityEngine.Random.Range(0, 999999))));
         }
-        SetColorsFromString(string.Join(",", str.ToArray()), false);
+        SetColorsFromString(string.Join(",", colors.ToArray()), false);
     }
 
     public void ApplyCurrentColorsAsReal() {
@@ -95,8 +95,8 @@ public class SkinManager : MonoBehaviour {
 
         SkinElement[] elements = GetComponentsInChildren<SkinElement>();
 
-        int temp = CountColorGroups();
-        for (int i = 0; i < temp; i++) {
+        int colorGroupsCount = CountColorGroups();
+        for (int i = 0; i < colorGroupsCount; i++) {
             list.Add(UtilsUnity.ToHex(elements.ToList().Find(t => t.groupId == i).GetCurrentSeeingColor()));
         }
 
@@ -108,8 +108,8 @@ public class SkinManager : MonoBehaviour {
 
         SkinElement[] elements = GetComponentsInChildren<SkinElement>();
 
-        int temp = CountColorGroups();
-        for (int i = 0; i < temp; i++) {
+        int colorGroupsCount = CountColorGroups();
+        for (int i = 0; i < colorGroupsCount; i++) {
             list.Add(elements.ToList().Find(t => t.groupId == i).GetCurrentSeeingColor());
         }
 

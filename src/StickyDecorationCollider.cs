@@ -97,7 +97,7 @@ public class StickyDecorationCollider : MonoBehaviour
         Vector2 closestPointOnEdge = col2D.ClosestPoint(position);
 
         // Push that point slightly inward towards the collider's center
-        Vector2 colliderCenter = (Vector2)col2D.bounds.center;
+        Vector2 colliderCenter = col2D.bounds.center;
         // Example: edge point (2,0) with the bounds centre at (0,0) gives direction (-1,0) and an
         // inner point of (1.9,0). If the edge point sits on the centre, normalized yields zero and
         // the edge point is kept.
@@ -118,8 +118,8 @@ public class StickyDecorationCollider : MonoBehaviour
     void Start()
     {
         // Snap areas start hidden and are only shown through ShowAllStickyDecorationColliders.
-        MeshRenderer MeshRenderer   = gameObject.GetComponentInChildren<MeshRenderer>();
-        MeshRenderer.enabled        = false;
+        MeshRenderer meshRenderer   = gameObject.GetComponentInChildren<MeshRenderer>();
+        meshRenderer.enabled        = false;
     }
 
     void Update()

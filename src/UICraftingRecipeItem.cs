@@ -100,17 +100,17 @@ public class UICraftingRecipeItem : MonoBehaviour {
         UtilsUnity.DeleteAllChildren(goResultItemContainer);
 
         // Instantiate the result item
-        GameObject goRequiredItem = GameObject.Instantiate(RessourcesManager.Main.UIInventoryItem);
-        RectTransform rtRequiredItem = goRequiredItem.GetComponent<RectTransform>();
-        rtRequiredItem.SetParent(goResultItemContainer.GetComponent<RectTransform>(), false);
-        rtRequiredItem.localScale = Vector3.one;
-        rtRequiredItem.anchorMin = new Vector2(0.5f, 0.5f);
-        rtRequiredItem.anchorMax = new Vector2(0.5f, 0.5f);
-        rtRequiredItem.anchoredPosition = Vector2.zero;
-        rtRequiredItem.sizeDelta = new Vector2(80, 80); // Slightly larger for result
+        GameObject goResultItem = GameObject.Instantiate(RessourcesManager.Main.UIInventoryItem);
+        RectTransform rtResultItem = goResultItem.GetComponent<RectTransform>();
+        rtResultItem.SetParent(goResultItemContainer.GetComponent<RectTransform>(), false);
+        rtResultItem.localScale = Vector3.one;
+        rtResultItem.anchorMin = new Vector2(0.5f, 0.5f);
+        rtResultItem.anchorMax = new Vector2(0.5f, 0.5f);
+        rtResultItem.anchoredPosition = Vector2.zero;
+        rtResultItem.sizeDelta = new Vector2(80, 80); // Slightly larger for result
 
         // Setup the inventory item
-        UIInventoryItem uiInventoryItem = goRequiredItem.GetComponent<UIInventoryItem>();
+        UIInventoryItem uiInventoryItem = goResultItem.GetComponent<UIInventoryItem>();
         if (uiInventoryItem != null) {
             uiInventoryItem.Setup(resultItem.type, resultItem.quantity, resultItem.sprite_id, true);
         }

@@ -38,7 +38,7 @@ public class UIMapElementActionButton : MonoBehaviour
 		// Returns null when nothing matches and auto-create is off. On creation the prefab is
 		// instantiated and the component is taken from its children.
 		UIMapElementActionButton actionButton = All.Find((UIMapElementActionButton item) => item.gameObjectSource == gameObjectTarget);
-		if (!(bool)actionButton && IsAutoCreateIfNotFoundEnabled)
+		if (!actionButton && IsAutoCreateIfNotFoundEnabled)
 		{
 			actionButton = UnityEngine.Object.Instantiate(RessourcesManager.Main.UIMapElementActionButton).GetComponentInChildren<UIMapElementActionButton>();
 			actionButton.gameObjectSource = gameObjectTarget;
@@ -202,12 +202,12 @@ public class UIMapElementActionButton : MonoBehaviour
 			return;
 		}
 		Vector3 screenPoint = Camera.main.WorldToScreenPoint(target.position);
-		Vector3 vector = new Vector3(screenPoint.x, screenPoint.y);
+		Vector3 buttonPosition = new Vector3(screenPoint.x, screenPoint.y);
 
 		if (gameObjectIndicatorBottom != null) gameObjectIndicatorBottom.SetActive(true);
 
 		// The button sits 115 px below the target's screen point.
-		vector.y = screenPoint.y - 115f;
+		buttonPosition.y = screenPoint.y - 115f;
 
 		if (gameObjectButtonAction != null)
 		{
@@ -216,7 +216,7 @@ public class UIMapElementActionButton : MonoBehaviour
 			else gameObjectButtonAction.transform.localPosition = new Vector3(0f, 10.9f, 0f);
 		}
 
-		transform.position = new Vector3(vector.x, vector.y, 0f);
+		transform.position = new Vector3(buttonPosition.x, buttonPosition.y, 0f);
 	}
 	
 	public void SetActionAndShow(System.Func<bool> onClickFunction, Transform transformTarget, Sprite RessourcesManager_SPRITE_ = null)

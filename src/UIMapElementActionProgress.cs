@@ -70,12 +70,12 @@ public class UIMapElementActionProgress : MonoBehaviour
         // Screen-space placement: the bar sits 115 pixels below the target's screen point, e.g. a
         // target at (400,600) puts it at (400,485), with z always 0.
         Vector3 screenPosition     = Camera.main.WorldToScreenPoint(target.position);
-        Vector3 screenPosition2    = new Vector3(screenPosition.x, screenPosition.y);
+        Vector3 barPosition        = new Vector3(screenPosition.x, screenPosition.y);
 
         gameObjectIndicatorBottom.SetActive(true);
-        screenPosition2.y          = screenPosition.y - 115f;
+        barPosition.y              = screenPosition.y - 115f;
         
-        transform.position         = new Vector3(screenPosition2.x,screenPosition2.y,0);
+        transform.position         = new Vector3(barPosition.x,barPosition.y,0);
     }
 
     public void SetActionAndShow(System.Func<bool> onClickFunction, Transform transformTarget, Sprite spriteToolused = null)

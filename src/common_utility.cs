@@ -101,10 +101,10 @@ public class CommonUtility
             return "Somewhere";
         // Needs at least three '_' parts with integer coordinates, otherwise indexing or int.Parse
         // throws.
-        string[] array = roomName.Split('_');
-        string realName = array[0];
-        int x = int.Parse(array[1]);
-        int y = int.Parse(array[2]);
+        string[] nameParts = roomName.Split('_');
+        string realName = nameParts[0];
+        int x = int.Parse(nameParts[1]);
+        int y = int.Parse(nameParts[2]);
         return $"{realName} [{x}, {y}]";
     }
 
@@ -332,10 +332,10 @@ public class RoomNameInfoData
     {
         try
         {
-            string[] array = roomName.Split('_');
-            worldName = array[0];
-            tileX = int.Parse(array[1]);
-            tileY = int.Parse(array[2]);
+            string[] nameParts = roomName.Split('_');
+            worldName = nameParts[0];
+            tileX = int.Parse(nameParts[1]);
+            tileY = int.Parse(nameParts[2]);
         }
         catch (Exception)
         {
