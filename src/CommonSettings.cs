@@ -257,8 +257,7 @@ public class CommonSettings
     List<int> getChestClothesPerLevel(EnumClothType clothType, int level = 1)
     {
         if (level < 1) { level = 1; }
-        var ret = new List<List<int>>();
-        ret = getChestClothes(clothType);
+        var ret = getChestClothes(clothType);
         if (level - 1 < ret.Count && ret[level - 1] != null)
         {
             return ret[level - 1];
@@ -773,7 +772,7 @@ public class CommonSettings
         int CONST_WEIGHT_IF_NAKED = 1000;
         int CONST_WEIGHT_EACH_LEVEL = 160;
 
-        int playerLevelClamped = Math.Max(1, Math.Min(playerLevel, 5));
+        int playerLevelClamped = Math.Max(1, Math.Min(playerLevel, MAX_LEVEL_PLAYER));
 
         int finalWeight = CONST_WEIGHT_IF_NAKED + (playerLevelClamped * CONST_WEIGHT_EACH_LEVEL);
         return finalWeight;

@@ -420,8 +420,7 @@ public class PanelCraftingTable : PanelBase
         }
         else
         {
-            int showSuccessCount = successCount;
-            ShowResult(string.Format("{0}/3", showSuccessCount), Color.green);
+            ShowResult(string.Format("{0}/3", successCount), Color.green);
             UpdateProgressDisplay();
             
             // Randomize for next attempt

@@ -79,7 +79,7 @@ public class PanelLogin : PanelBase
     /// </summary>
     internal void AutoFocus()
     {
-        EventSystem.current.SetSelectedGameObject(goInputUsername.gameObject, null);
+        EventSystem.current.SetSelectedGameObject(goInputUsername, null);
     }
 
     internal void ClickLogin()

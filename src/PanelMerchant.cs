@@ -96,13 +96,13 @@ public class PanelMerchant : PanelBase
                 npcName = GetCurrentNPCTargetGameObjectName(),
                 gain = uiInventoryItem.GetSkChestGain()
             });
-            GameAnalytics.Record("shop_buy", "item", (object)gain.Value, "item_type", (object)gain.Type, "price", (object)price);
-            GameAnalytics.RecordOnce("ga_once_first_purchase", "first_purchase", "item", (object)gain.Value);
+            GameAnalytics.Record("shop_buy", "item", gain.Value, "item_type", gain.Type, "price", price);
+            GameAnalytics.RecordOnce("ga_once_first_purchase", "first_purchase", "item", gain.Value);
         }
         catch (NoMoneyException)
         {
             PanelAlert.Instance?.ShowWithMessage(Translate.Get("Not enough money!"));
-            GameAnalytics.Record("shop_buy_fail", "reason", (object)"no_money");
+            GameAnalytics.Record("shop_buy_fail", "reason", "no_money");
         }
 
         // The panel closes after every buy attempt, whether it succeeded or not.
@@ -131,7 +131,7 @@ public class PanelMerchant : PanelBase
             gain = uiInventoryItem.GetSkChestGain()
         });
 
-        GameAnalytics.Record("shop_sell", "item", (object)gain.Value, "price", (object)price);
+        GameAnalytics.Record("shop_sell", "item", gain.Value, "price", price);
 
         return false;
     }

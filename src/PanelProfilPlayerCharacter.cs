@@ -80,9 +80,7 @@ public class PanelProfilPlayerCharacter : PanelBase
             Debug.Log(Username);
             Debug.Log(Engine.GetAccount().playername);
 
-            List<ChatCommandSettings> commands = new List<ChatCommandSettings>();
-
-            commands = ChatCommandSettings.GetCommandsListFor(Engine.GetAccount().role,true, isMe);
+            List<ChatCommandSettings> commands = ChatCommandSettings.GetCommandsListFor(Engine.GetAccount().role,true, isMe);
 
             for (int i = 0; i < commands.Count; i++)
             {

@@ -65,8 +65,7 @@ public class PanelWorldMap : PanelBase
 
     public string GetMapNameFromCoordinates(string worldName, int tileX, int tileY)
     {
-        var playerMap = $"{worldName}_{tileX}_{tileY}";
-        return playerMap;
+        return $"{worldName}_{tileX}_{tileY}";
     }
 
     public int GetPlayersCounterFromMap(string worldName, int tileX, int tileY)

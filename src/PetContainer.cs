@@ -105,8 +105,8 @@ public class PetContainer : MonoBehaviour
             {
                 isArrivedNearDestination = false;
                  // Réduire la variabilité de la vitesse
-                 float tmpSpeed = speed * Time.deltaTime * (UnityEngine.Random.value * 0.8f + 0.8f);
-                transform.position = Vector3.MoveTowards(transform.position, currentLoopDestination, tmpSpeed);
+                 float step = speed * Time.deltaTime * (UnityEngine.Random.value * 0.8f + 0.8f);
+                transform.position = Vector3.MoveTowards(transform.position, currentLoopDestination, step);
                 SetSideLookingToPosition(currentLoopDestination);
             }
             else
@@ -382,7 +382,7 @@ public class PetContainer : MonoBehaviour
         return CharacterContainer.Find(CurrentPlayernameTarget);
     }
 
-    // Nouvelle fonction pour obtenir un nombre aléatoire déterministe
+    // Fonction pour obtenir un nombre aléatoire déterministe
     private float DeterministicRandom(int seed)
     {
         // Utilisation d'un algorithme de type Linear Congruential Generator (LCG)
@@ -422,9 +422,7 @@ public class PetContainer : MonoBehaviour
             Mathf.Cos(angleOffset) * xAmplitude,
             Mathf.Sin(angleOffset) * yAmplitude);
 
-        Vector2 customizedInitialPos = initialPosition;
-
-        return customizedInitialPos + offset;
+        return initialPosition + offset;
     }
 
     // Fonction pour calculer la position d'attaque du pet en fonction du temps - DÉTERMINISTE
@@ -831,9 +829,9 @@ public class PetContainer : MonoBehaviour
 
     internal static PetContainer Instantiate(STCSendInfoRoom_WildPets pet)
     {
-        PetContainer peta = PetContainer.Find(pet.IdDb);
+        PetContainer existingPet = PetContainer.Find(pet.IdDb);
 
-        GameObject go = peta ? peta.gameObject : Instantiate(RessourcesManager.Main.PetContainerPrefab);
+        GameObject go = existingPet ? existingPet.gameObject : Instantiate(RessourcesManager.Main.PetContainerPrefab);
         go.GetComponent<PetContainer>().Setup(pet);
         return go.GetComponent<PetContainer>();
     }

@@ -51,18 +51,18 @@ public class PixelSnap : MonoBehaviour
 
         //pixels to units
         //this is the orthographic size of the camera
-        float h = (float)cam.pixelHeight;
+        float h = cam.pixelHeight;
         var cameraOrthoSize = cam.orthographicSize;
 
         // World units per screen pixel: ortho size 5 at 1080 pixels high gives 10/1080 ≈ 0.00926,
         // so pixelsPerUnit is 108.
-        var pixelratio = (float)(2 * cameraOrthoSize / h);
+        var pixelratio = 2 * cameraOrthoSize / h;
         var pixelsPerUnit = 1f / pixelratio;
 
         //base pos
         var cameraPos = cam.transform.position.xy();
         var objPos = actualPosition.xy();
-        var dts = (Vector2)objPos - cameraPos;
+        var objToCam = objPos - cameraPos;
 
         var cameraBias = new Vector2(0f, 0f);
         // With an odd pixel count the camera centre falls mid-pixel, so the grid is shifted by
@@ -105,8 +105,6 @@ public class PixelSnap : MonoBehaviour
                 spriteBias = spritePivotPosition - spritePivotFractPosition;
             }
         }
-
-        var objToCam = dts;
 
         if (retroMode)
         {

@@ -25,8 +25,7 @@ public class Platformer2DUserControlCustom : MonoBehaviour
 	
 	private bool IsIntervalThrowBallPassed()
 	{
-		DateTime lastThrowingBallDateTime = lastThrowingBallTime;
-		DateTime lastThrowingBallWithInterval = lastThrowingBallDateTime.AddMilliseconds(MILLISECONDS_THROW_BALL_INTERVAL);
+		DateTime lastThrowingBallWithInterval = lastThrowingBallTime.AddMilliseconds(MILLISECONDS_THROW_BALL_INTERVAL);
 		if(lastThrowingBallWithInterval < DateTime.Now)
 		{
 			return true;

@@ -49,7 +49,7 @@ public class PlayerPlant : MonoBehaviour
         // Growing plots get no callback and no sprite, but the button is still shown because
         // isGrowing is passed as visible.
         System.Func<bool> actionCallback = isEmpty ? TryPlant : (isHarvestable ? TryHarvest : null);
-        Sprite sprite = isEmpty ? RessourcesManager.Main.SPRITE_SEED : (isHarvestable ? RessourcesManager.Main.SPRITE_MAKE_ACTION_HAND_CIRCLED : (Sprite)null);
+        Sprite sprite = isEmpty ? RessourcesManager.Main.SPRITE_SEED : (isHarvestable ? RessourcesManager.Main.SPRITE_MAKE_ACTION_HAND_CIRCLED : null);
 
         Engine.DisplayActionButtonIfNearby(gameObject, transform, 0.5f, isEmpty || isHarvestable || isGrowing, actionCallback, sprite);
     }
@@ -135,17 +135,14 @@ public class PlayerPlant : MonoBehaviour
 
     public void RefreshSprite()
     {
-        EnumRessourcesSpriteId seedId = seedRessourceId;
-        DateTime plantedDateTimeUTC = plantedAtDateTimeUTC;
-
         // An empty slot keeps whatever sprite state it had before.
         if (!isSlotTaken) return;
 
-        PlantSpritesSetting plantSprites = PlantsManager.Main.GetPlantSpritesSetting(seedId);
+        PlantSpritesSetting plantSprites = PlantsManager.Main.GetPlantSpritesSetting(seedRessourceId);
 
-        double timeElapsed = CommonUtility.CalculateSecondsFromNowUTCAndDateTime(plantedDateTimeUTC);
+        double timeElapsed = CommonUtility.CalculateSecondsFromNowUTCAndDateTime(plantedAtDateTimeUTC);
 
-        CommonPlantsSeedsSettings.PlantExtraSetting extraSetting = CommonPlantsSeedsSettings.GetPlantExtraSetting(seedId);
+        CommonPlantsSeedsSettings.PlantExtraSetting extraSetting = CommonPlantsSeedsSettings.GetPlantExtraSetting(seedRessourceId);
         // Without the seed's settings there is no grow time to draw by; Update keeps such a slot growing.
         if (extraSetting == null) return;
         int totalSteps = plantSprites.Steps.Count;
@@ -171,7 +168,6 @@ public class PlayerPlant : MonoBehaviour
             }
         }
 
-        // Réajustement du calcul de stepEndTime
         var stepEndTime = timePerStep * (currentStepIndex + 1);
 
         // Apply overall scaling for all sprites
@@ -206,7 +202,7 @@ public class PlayerPlant : MonoBehaviour
     {
         // Only items with these sprite ids are sent. Any other item is ignored silently, with no
         // feedback.
-        if (gdbCharacterInventoryItem.sprite_id == 0 || 14 == gdbCharacterInventoryItem.sprite_id || 16 == gdbCharacterInventoryItem.sprite_id)
+        if (gdbCharacterInventoryItem.sprite_id == (int)EnumRessourcesSpriteId.SEED_ECALYPTUS || (int)EnumRessourcesSpriteId.SEED_TOMATO == gdbCharacterInventoryItem.sprite_id || (int)EnumRessourcesSpriteId.SEED_TREE_WOOD == gdbCharacterInventoryItem.sprite_id)
         {
             Engine.Main.SendClass(new CTSDecors_PlantSeedItemOnInteractiveDecor() { gdbCharacterInventoryItem = gdbCharacterInventoryItem, IDSID = GetComponent<InteractiveDecorSID>()?.IDSID });
         }

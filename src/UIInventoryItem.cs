@@ -253,7 +253,7 @@ public class UIInventoryItem : MonoBehaviour, IPointerEnterHandler, IEventSystem
         {
             Type = SkChestGain_TYPE_,
             Quantity = quantity,
-            Value = spriteId.ToString() ?? ""
+            Value = spriteId.ToString()
         };
         goTextQuantity.SetActive(false);
         goTextQuantity.GetComponent<TextMeshProUGUI>().text = quantity.ToString();
@@ -356,7 +356,7 @@ public class UIInventoryItem : MonoBehaviour, IPointerEnterHandler, IEventSystem
         bool needsRebuild = _cachedTooltipText == ""
             || _lastCachedQuantity != _quantity
             || _lastCachedQuantityNeeded != _quantityNeeded
-            || (currentDurability >= 0 && Mathf.Abs(_lastCachedDurability - currentDurability) > VISIBILITY_CHECK_INTERVAL);
+            || (currentDurability >= 0 && Mathf.Abs(_lastCachedDurability - currentDurability) > 0.1f);
 
         if (!needsRebuild && !string.IsNullOrEmpty(_cachedTooltipText))
         {

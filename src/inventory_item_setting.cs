@@ -325,15 +325,13 @@ public class InventoryItemSetting
         if (setting.initialDurability > 0)
             metadata = JsonConvert.SerializeObject(new { durability = setting.initialDurability });
 
-        GdbCharacterInventoryItem newItem = new GdbCharacterInventoryItem
+        return new GdbCharacterInventoryItem
         {
             type = setting.InventoryItemType,
             sprite_id = setting.SpriteId,
             quantity = quantity,
             metadata = metadata,
         };
-
-        return newItem;
     }
 
     public static string GetHumanReadableCharacteristicsInfo(GdbCharacterInventoryItem inventoryItem)
