@@ -502,8 +502,6 @@ public class ChatCommandSettings
 
     internal string GetDefaultTemplateWithValues(string username)
     {
-        FullTemplate.Replace("<playername>", username);
-
         List<string> splitResult = new List<string>();
 
         foreach (string s in FullTemplate.Split(" "))

@@ -30,7 +30,6 @@ public class DbRoomPet
     public int XP { get; internal set; } = 0; // Could be to handle level up later, new stats, etc
     public DateTime LastFoodFedAt { get; set; }
     
-    // new properties
     public float FriendlyPercentage { get; set; } // Satisfaction: it indicates the mood of the pet
     public float FullPercentage { get; set; } // it indicates if the pet is full or hungry
     public string FavFoodItemsJson { get; set; } = null;

@@ -33,10 +33,6 @@ public partial class Engine
         On<STCTeleportP2PCommand>(m => MoveMine(m.X, m.Y));
     }
 
-    /// <summary>
-    /// The room's objects and players shown so far go, made inactive at once so that the new room's state finds
-    /// none of them.
-    /// </summary>
     /// <summary>The server's pets are wild: they have no owner (a newly made pet's prefab owner slot, if it holds one, goes).</summary>
     private static void SetWildPet(STCSendInfoRoom_WildPets data)
     {
@@ -49,6 +45,10 @@ public partial class Engine
         pet.SetOwner(null);
     }
 
+    /// <summary>
+    /// The room's objects and players shown so far go, made inactive at once so that the new room's state finds
+    /// none of them.
+    /// </summary>
     private static void ClearRoomObjects()
     {
         Component[] shown = FindObjectsByType<PetContainer>().Where(pet => pet.IsWild()).Cast<Component>()

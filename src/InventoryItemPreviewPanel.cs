@@ -212,8 +212,8 @@ public class InventoryItemPreviewPanel : MonoBehaviour
 						0f, // relX
 						0f, // relY
 						Engine.GetAccount().playername, // stickedToPlayerName
-						0f, // remainingDurationSecondsAtStickingTime
-						null // stickedAt (now - no duration limit)
+						0f, // rotation
+						null // placedDate (now - no duration limit)
 					);
 					// Enable editor mode for the new sticky decoration
 					if (stickyDecoration != null)

@@ -37,7 +37,7 @@ public class PanelTooltip : PanelBase
             if (mousePos.x > Screen.width - sizeX) mousePos.x += -sizeX;
 
             // Top corner
-            float HeightSizeMouse = Screen.height - sizeY - 0;
+            float HeightSizeMouse = Screen.height - sizeY;
             if (mousePos.y > HeightSizeMouse) mousePos.y = HeightSizeMouse;
 
             // Bottom corner

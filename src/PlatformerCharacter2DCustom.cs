@@ -213,7 +213,6 @@ public class PlatformerCharacter2DCustom : MonoBehaviour
 
 		float distance = 0.5f;
 		Vector2 position = transform.position;
-		position.y -= 0;
 		RaycastHit2D hit;
 		hit = Physics2D.Raycast(position, -Vector2.up, distance, m_WhatIsGround);
 

@@ -543,12 +543,11 @@ public class CanvasInterface : MonoBehaviour
                 string countDownToStartString = GetCountdownTimeString(diffTimeFromStart);
                 
                 string dateText = Translate.Get("{0} at {1}", startDateTime.ToString("dddd"), startDateTime.ToString("HH:mm"));
-                TimeSpan noWordTimeDiff = startDateTime - timeNow;
                 
                 if(startDateTime.Date <= timeNow.Date.AddDays(1))
                 {
                     dateText = Translate.Get("Tomorrow at {0}", startDateTime.ToString("HH:mm"));
-                    if(noWordTimeDiff.TotalHours < 24 && startDateTime.DayOfYear == timeNow.DayOfYear) 
+                    if(diffTimeFromStart.TotalHours < 24 && startDateTime.DayOfYear == timeNow.DayOfYear) 
                     {
                         dateText = Translate.Get("Today at {0}", startDateTime.ToString("HH:mm"));
                     }
@@ -1169,8 +1168,8 @@ public class CanvasInterface : MonoBehaviour
                 commandExecuted = true;
                 break;
             case COMMAND_FPS:
-                float signalRSFps = Engine.GetAverageFPSSinceGameStart();
-                AddCanalMessage("Average FPS: " + signalRSFps.ToString("0.00"), EnumCanalMessageType.INFO_GAME);
+                float averageFps = Engine.GetAverageFPSSinceGameStart();
+                AddCanalMessage("Average FPS: " + averageFps.ToString("0.00"), EnumCanalMessageType.INFO_GAME);
                 commandExecuted = true;
                 break;
 
@@ -1226,9 +1225,9 @@ public class CanvasInterface : MonoBehaviour
         bool isScrollMaxNecessary = false;
 
         // CHECK IF IN SCROLLVIEW SCROLLED TO LOW
-        TMP_InputField tMP_InputField = goScrollView.GetComponentInChildren<TMP_InputField>();
-        TMP_Text tmpText = tMP_InputField.textComponent;
-        RectTransform rectTextArea = tMP_InputField.textViewport;
+        TMP_InputField chatLogField = goScrollView.GetComponentInChildren<TMP_InputField>();
+        TMP_Text tmpText = chatLogField.textComponent;
+        RectTransform rectTextArea = chatLogField.textViewport;
             
         Debug.Log("DebugStep1 ");
         Debug.Log(tmpText.rectTransform.anchoredPosition.y);
@@ -1318,11 +1317,11 @@ public class CanvasInterface : MonoBehaviour
     {
         // we wait for render
         yield return new WaitForFixedUpdate();
-        TMP_InputField tMP_InputField = goScrollView.GetComponentInChildren<TMP_InputField>();
-        TMP_Text tmpText = tMP_InputField.textComponent;
-        RectTransform rectTextArea = tMP_InputField.textViewport;
+        TMP_InputField chatLogField = goScrollView.GetComponentInChildren<TMP_InputField>();
+        TMP_Text tmpText = chatLogField.textComponent;
+        RectTransform rectTextArea = chatLogField.textViewport;
         // we set scrollView position to the max
-        tmpText.rectTransform.anchoredPosition = new Vector2(tmpText.rectTransform.anchoredPosition.x, (tmpText.preferredHeight - rectTextArea.rect.height) * 1);
+        tmpText.rectTransform.anchoredPosition = new Vector2(tmpText.rectTransform.anchoredPosition.x, (tmpText.preferredHeight - rectTextArea.rect.height));
     }
 
     public void Refresh()
@@ -1350,8 +1349,7 @@ public class CanvasInterface : MonoBehaviour
             return "";
         }
         string[] splittedString = roomName.Split('_');
-        string nameMap = "";
-        nameMap = Translate.Get(splittedString[0]);
+        string nameMap = Translate.Get(splittedString[0]);
         nameMap += " [" + splittedString[1] + ", " + splittedString[2] + "]";
         return nameMap;
     }
@@ -1429,7 +1427,7 @@ public class CanvasInterface : MonoBehaviour
         return false;
     }
 
-    public static bool IsUserPointerOverUI() {
+    public static bool IsUserPointerNotOverUI() {
         return !EventSystem.current.IsPointerOverGameObject();
     }
 
