@@ -1092,7 +1092,7 @@ public class CanvasInterface : MonoBehaviour
             case COMMAND_EXCHANGE:
                 // Exchange
                 if (splittedMessage.Count < 2) break; // no recipient
-                if (splittedMessage.Count > 1 && splittedMessage[1] == Engine.GetAccount().playername)
+                if (splittedMessage[1] == Engine.GetAccount().playername)
                 {
                     AddCanalMessage("You cannot exchange with yourself!", EnumCanalMessageType.ERROR);
                     commandExecuted = true;
@@ -1321,7 +1321,7 @@ public class CanvasInterface : MonoBehaviour
         TMP_Text tmpText = chatLogField.textComponent;
         RectTransform rectTextArea = chatLogField.textViewport;
         // we set scrollView position to the max
-        tmpText.rectTransform.anchoredPosition = new Vector2(tmpText.rectTransform.anchoredPosition.x, (tmpText.preferredHeight - rectTextArea.rect.height));
+        tmpText.rectTransform.anchoredPosition = new Vector2(tmpText.rectTransform.anchoredPosition.x, tmpText.preferredHeight - rectTextArea.rect.height);
     }
 
     public void Refresh()
